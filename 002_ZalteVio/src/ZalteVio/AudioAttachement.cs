@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ZalteVio
+{
+    public class AudioAttachement : MonoBehaviour
+    {
+        public AudioClip Clip;
+    }
+}

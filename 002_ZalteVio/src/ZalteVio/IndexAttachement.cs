@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace ZalteVio
+{
+    public class IndexAttachement : MonoBehaviour
+    {
+        public int Index;
+    }
+}

@@ -1,0 +1,10 @@
+using Rapid.Unity;
+using ZalteVio.Movies;
+
+namespace ZalteVio
+{
+    public class MovieTag : MonoExtended
+    {
+        public MovieInfo Data { get; set; }
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using Rapid.Unity;
+using Rapid;
+using Rapid.Sprites;
+using Rapid.Unity.TextAnimation;
+
+namespace ZalteVio.ToddlerGarage
+{
+	/// <summary>
+	/// A pooled object with no behaviour of its own.
+	/// </summary>
+	public class MudPuddle : PooledObject
+	{
+	}
+}

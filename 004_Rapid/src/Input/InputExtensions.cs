@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Rapid.Input
+{
+    public static class InputExtensions
+    {
+        public static bool ToBool(this ButtonState state)
+        {
+            // Relies on the ButtonState declaration order: every state declared up to JustTouched
+            // counts as pressed.
+            return state <= ButtonState.JustTouched;
+        }
+    }
+}

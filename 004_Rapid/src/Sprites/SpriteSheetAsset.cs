@@ -1,0 +1,19 @@
+using System;
+using UnityEngine;
+using Rapid;
+using Rapid.Xml;
+using Rapid.IO;
+using Rapid.Text;
+using Rapid.Unity;
+
+namespace Rapid.Sprites
+{
+	/// <summary>
+	/// Asset holding a set of sprite atlases.
+	/// </summary>
+	[System.Serializable]
+	public class SpriteSheetAsset : ScriptableObject
+	{
+		[SerializeField, HideInInspector]       public SpriteAtlas[] Atlases;
+	}
+}
