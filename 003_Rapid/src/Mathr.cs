@@ -99,7 +99,7 @@ namespace Rapid
 		/// NextPowerOfTwo returns a value strictly greater than x (8 gives 16), so exact powers are
 		/// returned here before that call. 0 gives 1.
 		/// </summary>
-		public static int ClosestNextPowerOfTwo (int x) 
+		public static int ClosestNextPowerOfTwo (this int x) 
 		{ return IsPowerOfTwo (x) ? x : NextPowerOfTwo (x); }
 		/// <summary>
 		/// Same rule as the int overload: exact powers are returned as they are.
@@ -318,7 +318,7 @@ namespace Rapid
 		/// </summary>
 		/// <param name="p"></param>
 		/// <returns></returns>
-		public static byte PercentToByte (float p) { return ClampByte (p * 255); }
+		public static byte PercentToByte (this float p) { return ClampByte (p * 255); }
 		#endregion
 
 		#region NibbleMath
@@ -531,14 +531,14 @@ namespace Rapid
 		/// </summary>
 		/// <param name="val"></param>
 		/// <returns></returns>
-		public static int Abs (int   val) { return (val < 0) ? (-val) : val; }
+		public static int Abs (this int   val) { return (val < 0) ? (-val) : val; }
 		/// <summary>
 		/// Returns the absolute value of a value, which
 		/// is always a positive value
 		/// </summary>
 		/// <param name="val"></param>
 		/// <returns></returns>
-		public static float Abs (float val) { return (val < 0) ? (-val) : val; }
+		public static float Abs (this float val) { return (val < 0) ? (-val) : val; }
 		/// <summary>
 		/// Returns the absolute value of a value, which
 		/// is always a positive value
@@ -1097,7 +1097,7 @@ namespace Rapid
 		/// </summary>
 		/// <param name="percent"></param>
 		/// <returns></returns>
-		public static float Clamp01 (float val) { return val < 0f ? 0f : val > 1f ? 1f : val; }
+		public static float Clamp01 (this float val) { return val < 0f ? 0f : val > 1f ? 1f : val; }
 		/// <summary>
 		/// Clamps a value in positive way.
 		/// <seealso cref="Mathr.ClampNegative"/>
@@ -1304,7 +1304,7 @@ namespace Rapid
 		/// </summary>
 		/// <param name="value"></param>
 		/// <returns></returns>
-		public static bool IsZero (float value) { return value <= Epsilon && value >= -Epsilon; }
+		public static bool IsZero (this float value) { return value <= Epsilon && value >= -Epsilon; }
 		/// <summary>
 		/// Returns true if supplied value falls in -maxDelta - maxDelta range
 		/// </summary>
@@ -1494,7 +1494,7 @@ namespace Rapid
 		/// <param name="val"></param>
 		/// <param name="toInterval"></param>
 		/// <returns></returns>
-		public static float Snap (float val, float toInterval) { return Round (val / toInterval) * toInterval; }
+		public static float Snap (this float val, float toInterval) { return Round (val / toInterval) * toInterval; }
 		/// <summary>
 		/// Rounds the value away from zero, to the next integer.
 		/// </summary>
@@ -2147,7 +2147,7 @@ namespace Rapid
 		/// <param name="from"></param>
 		/// <param name="to"></param>
 		/// <returns></returns>
-		public static float Lerp (float value, float from, float to)
+		public static float Lerp (this float value, float from, float to)
 		{
 			if (value < 0f) return from;
 			if (value > 1f) return to;
@@ -2161,7 +2161,7 @@ namespace Rapid
 		/// <param name="from"></param>
 		/// <param name="to"></param>
 		/// <returns></returns>
-		public static float LerpUnclamped (float value, float from, float to)
+		public static float LerpUnclamped (this float value, float from, float to)
 		{ 
 			// This form returns to exactly at value 1 in float arithmetic, which from + (to -
 			// from) * value does not always do.
@@ -2689,7 +2689,7 @@ namespace Rapid
 		/// <param name="a"></param>
 		/// <param name="newBase"></param>
 		/// <returns></returns>
-		public static int LogInt (int a, int newBase)
+		public static int LogInt (this int a, int newBase)
 		{
 			// Rounds to the nearest integer instead of truncating, so exact powers that come back
 			// from Math.Log as 2.999… still give 3. Non-powers round too: LogInt (12, 2) is 4.

@@ -279,10 +279,10 @@ namespace Rapid
 		{
 			var xx = to.x - from.x;
 			var yy = to.y - from.y;
-			// throwOverflow requests a checked conversion into flong. The int square itself is
-			// computed before that conversion.
-			var x = new flong( xx * xx, throwOverflow:true );
-			var y = new flong( yy * yy, throwOverflow:true );
+			// useMultiple shifts the int square into flong's whole-number form. The int square
+			// itself is computed before that conversion.
+			var x = new flong( xx * xx, useMultiple:true );
+			var y = new flong( yy * yy, useMultiple:true );
 			// The flong raw value is handed to fint unchanged, so this relies on flong and fint
 			// sharing one fractional scale and on the root fitting within fint's range.
 			return new fint( flong.Sqrt( x + y ).raw );
@@ -292,8 +292,8 @@ namespace Rapid
 		//! Euclidean distance from one point to another.
 		public static fint EuclideanDistanceFixed( Point2 distance )
 		{
-			var x = new flong( distance.x * distance.x, throwOverflow:true );
-			var y = new flong( distance.y * distance.y, throwOverflow:true );
+			var x = new flong( distance.x * distance.x, useMultiple:true );
+			var y = new flong( distance.y * distance.y, useMultiple:true );
 			return new fint( flong.Sqrt( x + y ).raw );
 		}
 
@@ -584,7 +584,7 @@ namespace Rapid
 		public flong MagnitudeF { get { return flong.Sqrt( SquaredMagnitude ); } }
 
 		//! Returns the normal of a direction by vector normalization.
-		public Point2 Normal { get { return new Point2( Mathr.SignZero( x ), Mathr.Sign( y ) ); } }
+		public Point2 Normal { get { return new Point2( Mathr.SignZero( x ), Mathr.SignZero( y ) ); } }
 
 		//! Whether the point is a power of two.
 		public bool IsPowerOfTwo { get { return Mathr.IsPowerOfTwo( x ) && Mathr.IsPowerOfTwo( y ); } }
@@ -874,7 +874,7 @@ namespace Rapid
 
 
 		//! March step towards the point or its diagonal if maxStep allows it.
-		public void StepTo( Point2 p, int maxStep )
+		public void StepTo( Point2 p, int maxStep = 1 )
 		{
 			// Each axis moves up to maxStep independently, so the path runs diagonal until one
 			// axis is reached.

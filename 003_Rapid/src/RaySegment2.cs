@@ -170,8 +170,10 @@ namespace Rapid {
 
 		public bool IsAxisAligned { get { return StepDirectionHelper.IsStraightStep(this.Direction); } }
 	
-		public RayStepper2 CreateStepper() {
-			return new RayStepper2(this.Origin, this.End);
+		public LineStepper2 CreateStepper() {
+			var stepper = new LineStepper2();
+			stepper.InitializeLine(this.Origin.x, this.Origin.y, this.End.x, this.End.y);
+			return stepper;
 		}
 		
 		public Point2 GetPoint(int at) {

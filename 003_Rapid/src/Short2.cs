@@ -1063,7 +1063,7 @@ namespace Rapid
 			get
 			{
 				// Each component collapses to its sign helper. For example, (3,-5) becomes (1,-1).
-				return new Short2(Mathr.SignZero(x), Mathr.Sign(y));
+				return new Short2(Mathr.SignZero(x), Mathr.SignZero(y));
 			}
 		}
 

@@ -16,7 +16,7 @@ namespace Rapid
 		private const long n100m = 100000000L;
 		private const long n1t = 1099511627776L;
 
-		public static bool IsWhiteSpaceOrNewLine(char c)
+		public static bool IsWhiteSpaceOrNewLine(this char c)
 		{
 			switch(c)
 			{
@@ -34,7 +34,7 @@ namespace Rapid
 			return Char.IsWhiteSpace(c);
 		}
 
-		public static bool IsPrintAndNotWhite(char c)
+		public static bool IsPrintAndNotWhite(this char c)
 		{
 			switch(c)
 			{
@@ -56,7 +56,7 @@ namespace Rapid
 			return c == '\t';
 		}
 
-		public static int ToDigit(char c)
+		public static int ToDigit(this char c)
 		{
 			switch(c)
 			{

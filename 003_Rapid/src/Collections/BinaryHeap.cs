@@ -114,7 +114,7 @@ namespace Rapid.Collections
             // end up ordered.
             int endIndex = EndIndex;
             for (int i = endIndex; i >= 0; --i)
-                SinkDown(i);
+                BubbleUp(i);
         }
 
         public void Add(T element)

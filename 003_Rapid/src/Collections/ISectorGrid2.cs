@@ -4,6 +4,13 @@ using System.Collections.Generic;
 namespace Rapid.Collections
 {
 	/// <summary>
+	/// Common base of the sector grid interfaces.
+	/// </summary>
+	public interface ISectorGrid2
+	{
+	}
+
+	/// <summary>
 	/// Specifies a 2-dimensional grid for continuous positional data.
 	/// This interface defines a common grid of sectors in a rectangular layout tiled across a two-dimensional range of locations or positions.
 	/// Thus specifying a grid not only for indexing sectors, but also neighboring locations and sectors. Specifically,

@@ -6,6 +6,9 @@ namespace Rapid.IO
 	public enum SerializeFlags
 	{	None = 0x00000000,
 		Optional = 0x00000001,
+		AttributeOnly = 0x00000002,
+		Xml = 0x00000004,
+		OverrideAttribute = 0x00000008,
 
 		DefaultFlags = None }
 

@@ -190,7 +190,7 @@ namespace Rapid.Json
                     default:
                         {
                             // Words other than numbers, strings or nodes are matched without
-                            // regard to case; anything else is skipped to the end of the line.
+                            // regard to case; the rest of the line is then skipped.
                             if (StringTools.MatchAnyCase(data, i, "false"))
                             {
                                 node.Values.Add(key, false);
@@ -199,15 +199,11 @@ namespace Rapid.Json
                             {
                                 node.Values.Add(key, true);
                             }
-
-                            if (StringTools.MatchAnyCase(data, i, "null"))
+                            else if (StringTools.MatchAnyCase(data, i, "null"))
                             {
                                 node.Values.Add(key, null);
                             }
-                            else
-                            {
-                                ReadValueCollection(ref data, ref i, builder, node);
-                            }
+                            ReadValueCollection(ref data, ref i, builder, node);
                             break;
                         }
 
@@ -322,7 +318,7 @@ namespace Rapid.Json
         }
 
         /// <summary>
-        /// Skips to just past the next newline without storing anything.
+        /// Skips to the next newline without storing anything; the caller's ++i steps past it.
         /// </summary>
         private static void ReadValueCollection(ref string data, ref int i, StringBuilder builder, SjsonNode node)
         {
@@ -332,7 +328,6 @@ namespace Rapid.Json
             {
                 if (StringTools.IsNewlineAtIndex(data,ref i))
                 {
-                    ++i;
                     return;
                 }
 

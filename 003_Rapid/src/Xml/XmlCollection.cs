@@ -3,9 +3,6 @@ using System.Text;
 using System.IO;
 using System.Collections.Generic;
 
-using Rapid.Storage;
-using Rapid.Generics;
-
 namespace Rapid.Xml
 {
     public sealed class XmlCollection

@@ -76,6 +76,8 @@ namespace Rapid.Xml
                 // When a closing marker follows, end is its position and the loop jumps past it;
                 // e.g. "a$x$b" with x = "1" gives "a1b".
                 int end = StringTools.ExtractBetween(str, out varName, XmlGlobalDeclarator, i);
+                // Without a closing marker the rest is copied as it is.
+                if (end < 0) { sb.Append(str, i, str.Length - i); break; }
 
                 if (i < end)
                 {
@@ -174,9 +176,10 @@ namespace Rapid.Xml
 
                 string referenceName;
                 int end = StringTools.ExtractBetween(str, out referenceName, XmlGlobalDeclarator, i);
+                // Without a closing marker the rest is copied as it is.
+                if (end < 0) { sb.Append(str, i, str.Length - i); break; }
 
-                // When no closing marker is found (end not past i), the text is copied back with
-                // markers and the scan resumes at end.
+                // A self-reference is copied back with its markers and the scan resumes at end.
                 if (i < end && referenceName != varName)
                 {
                     XmlNode refNode;

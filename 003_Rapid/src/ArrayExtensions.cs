@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+
+namespace Rapid
+{
+    public static class ArrayExtensions
+    {
+        /// <summary>
+        /// A copy longer by expandBy slots; the added slots hold default(T).
+        /// </summary>
+        public static T[] GetExpandedCopy<T>(this T[] array, int expandBy)
+        {
+            var copy = new T[array.Length + expandBy];
+            Array.Copy(array, copy, array.Length);
+            return copy;
+        }
+
+        public static T[] GetCopy<T>(this T[] array)
+        {
+            return (T[])array.Clone();
+        }
+
+        /// <summary>
+        /// Binary search of count sorted elements from start. Returns -1 when item is not found;
+        /// a null comparer uses the default one.
+        /// </summary>
+        public static int BinarySearch<T>(this T[] array, int start, int count, T item, IComparer<T> comparer)
+        {
+            int index = Array.BinarySearch(array, start, count, item, comparer);
+            return index < 0 ? -1 : index;
+        }
+
+        public static int BinarySearch<T>(this T[] array, int count, T item)
+        {
+            return BinarySearch(array, 0, count, item, null);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Rapid
+{
+    public enum StringSearchOptions
+    {
+        Contains,
+        ContainsAnyCase,
+        StartsWith,
+        StartsWithAnyCase,
+        EndsWith,
+        EndsWithAnyCase
+    }
+}

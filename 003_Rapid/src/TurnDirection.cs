@@ -1,0 +1,8 @@
+namespace Rapid
+{
+    public enum TurnDirection
+    {
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,171 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rapid;
+using Xunit;
+
+namespace Game.Tests
+{
+    // L1 fixed-point maths and L2 integer grid geometry (003_Rapid).
+    public class RapidMathTests
+    {
+        [Fact]
+        public void FixedPoint_ArithmeticSqrtAndTrig()
+        {
+            flong a = flong.FromDouble(1.5);
+            flong b = flong.FromDouble(2.25);
+            Assert.Equal(3.375, (a * b).DoubleValue);
+            Assert.Equal(3.5, (flong.FromWholeNumber(7) / 2).DoubleValue);
+            Assert.Equal(4.0, flong.Sqrt(16).DoubleValue, 3);
+            Assert.Equal(1.0, flong.Sin(flong.PiOver2).DoubleValue, 2);
+            // The table lookup works in whole degrees, so results are within a few hundredths.
+            Assert.InRange(flong.Cos(flong.PiOver2).DoubleValue, -0.06, 0.06);
+            Assert.InRange(flong.Atan2(flong.One, flong.One).DoubleValue, Math.PI / 4 - 0.01, Math.PI / 4 + 0.01);
+
+            // fint shares flong's 12-bit scale, so raw values carry over unchanged.
+            Assert.Equal(flong.Half.raw, fint.Half.raw);
+            Assert.Equal(5, Point2.EuclideanDistanceFixed(new Point2(1, 1), new Point2(4, 5)).IntValue);
+            Assert.Equal(5, new FVector2(3, 4).Magnitude.IntValue);
+            Assert.Equal(1.0, fint.Sin(new fint(flong.PiOver2.raw)).FloatValue, 2);
+            Assert.InRange(FVector2.Angle(FVector2.Right, FVector2.Up).FloatValue, Math.PI / 2 - 0.01, Math.PI / 2 + 0.01);
+            Assert.Equal(7, (fint.FromWholeNumber(2) * 3 + fint.One).IntValue);
+        }
+
+        [Fact]
+        public void FixedPoint_LineStepperWalksLikeTheFloatOne()
+        {
+            var fixedStepper = new LineStepperFixed2();
+            fixedStepper.InitializeLine(new FVector2(0, 0), new FVector2(4, 2));
+            var floatStepper = new LineStepper2();
+            floatStepper.InitializeLine(0, 0, 4, 2);
+
+            var walked = new List<Point2>();
+            while (fixedStepper.Step())
+            {
+                Assert.True(floatStepper.Step());
+                Assert.Equal(floatStepper.Current, fixedStepper.Current);
+                walked.Add(fixedStepper.Current);
+            }
+            Assert.False(floatStepper.Step());
+            Assert.Equal(new[] { new Point2(1, 0), new Point2(2, 1), new Point2(3, 1), new Point2(4, 2) }, walked);
+        }
+
+        [Fact]
+        public void FixedPoint_ErrorPaths()
+        {
+            Assert.Throws<ArithmeticException>(() => flong.Sqrt(flong.OneMinus));
+            Assert.Throws<ArithmeticException>(() => flong.Asin(flong.Two));
+            Assert.Throws<DivideByZeroException>(() => flong.One / flong.Zero);
+            Assert.Throws<DivideByZeroException>(() => fint.One / fint.Zero);
+            Assert.Equal(flong.Zero, flong.Atan2(flong.Zero, flong.Zero));
+        }
+
+        [Theory]
+        [InlineData(0, 1, StepDirection2.North)]
+        [InlineData(1, 1, StepDirection2.NorthEast)]
+        [InlineData(1, 0, StepDirection2.East)]
+        [InlineData(1, -1, StepDirection2.SouthEast)]
+        [InlineData(0, -1, StepDirection2.South)]
+        [InlineData(-1, -1, StepDirection2.SouthWest)]
+        [InlineData(-1, 0, StepDirection2.West)]
+        [InlineData(-1, 1, StepDirection2.NorthWest)]
+        [InlineData(0, 0, StepDirection2.NoDirection)]
+        public void Grid_StepDirectionsRoundTrip(int x, int y, StepDirection2 direction)
+        {
+            Assert.Equal(direction, new Point2(x * 5, y * 5).ToStepDirection());
+            Assert.Equal(direction, new Short2((short)(x * 3), (short)(y * 3)).ToStepDirection());
+            Assert.Equal(new Point2(x, y), direction.GetDirection());
+            Assert.Equal(x == 0 || y == 0, direction.IsStraightStep());
+
+            var p = new Point2(10, 10);
+            p.Step(direction);
+            Assert.Equal(new Point2(10 + x, 10 + y), p);
+            var s = new Short2((short)10, (short)10);
+            s.Step(direction);
+            Assert.Equal(new Short2((short)(10 + x), (short)(10 + y)), s);
+
+            Assert.Equal(AnchorHelper.FromDirection(new Point2(x, y)).GetDirection(), new Point2(x, y));
+        }
+
+        [Theory]
+        [InlineData(5, 0, 1, 0)]
+        [InlineData(0, -7, 0, -1)]
+        [InlineData(3, -5, 1, -1)]
+        public void Grid_NormalKeepsZeroAxes(int x, int y, int nx, int ny)
+        {
+            Assert.Equal(new Point2(nx, ny), new Point2(x, y).Normal);
+            Assert.Equal(new Short2((short)nx, (short)ny), new Short2((short)x, (short)y).Normal);
+        }
+
+        [Fact]
+        public void Grid_GrowingSquareCoversEachRingCellOnce()
+        {
+            var segments = RaySegment2.GrowingSquare(0, 3);
+            var cells = new List<Point2>();
+            foreach (var segment in segments)
+                for (int i = 0; i <= segment.Distance && !(segment.Direction == StepDirection2.NoDirection && i > 0); i++)
+                    cells.Add(segment.GetPoint(i));
+
+            Assert.Equal(cells.Count, cells.Distinct().Count());
+            for (int y = -3; y <= 3; y++)
+                for (int x = -3; x <= 3; x++)
+                    Assert.Contains(new Point2(x, y), cells);
+        }
+
+        [Fact]
+        public void Grid_RaySegmentStepperEndsAtEnd()
+        {
+            var segment = new RaySegment2(new Point2(2, 3), StepDirection2.SouthWest, 4);
+            Assert.Equal(new Point2(-2, -1), segment.End);
+            var stepper = segment.CreateStepper();
+            int steps = 0;
+            while (stepper.Step())
+                Assert.Equal(segment.GetPoint(++steps), stepper.Current);
+            Assert.Equal(4, steps);
+        }
+
+        [Fact]
+        public void Grid_NeighborsAndBoxes()
+        {
+            var p = new Point2(0, 0);
+            Assert.Equal(4, p.Neighbors(NeighborsType2.Parallel).Count());
+            Assert.Equal(8, p.Neighbors(NeighborsType2.All).Count());
+            Assert.Equal(NeighborsType2.Diagonal, p.Allignment(new Point2(3, -3)));
+
+            // Negative sizes are reordered so Min stays below Max.
+            var box = new PointRect3(0, 0, 0, 4, -2, 2);
+            Assert.Equal(new Point3(0, -2, 0), box.Min);
+            Assert.Equal(16, box.CellCapacity);
+        }
+
+        [Theory]
+        [InlineData(RectangleAnchor2.Left, RectangleAnchor2.Top, RectangleAnchor2.TopLeft)]
+        [InlineData(RectangleAnchor2.TopLeft, RectangleAnchor2.BottomRight, RectangleAnchor2.TopLeft)]
+        [InlineData(RectangleAnchor2.None, RectangleAnchor2.Bottom, RectangleAnchor2.Bottom)]
+        [InlineData(RectangleAnchor2.Center, RectangleAnchor2.BottomRight, RectangleAnchor2.BottomRight)]
+        public void Anchor_CombinePerAxis(RectangleAnchor2 a, RectangleAnchor2 b, RectangleAnchor2 expected)
+        {
+            Assert.Equal(expected, AnchorHelper.Combine(a, b));
+        }
+
+        [Fact]
+        public void Mask_LowestDepthPrefersSignedAndNarrow()
+        {
+            Assert.Equal(BitDepth.Signed8, Mask.LowestPossibleDepth(BitDepth.Unsigned16, BitDepth.Signed8));
+            Assert.Equal(BitDepth.Unsigned16, Mask.LowestPossibleDepth(BitDepth.Unsigned16, BitDepth.Unsigned32));
+            Assert.Equal(BitDepth.Signed16, Mask.LowestPossibleDepth(-200));
+            Assert.Equal(BitDepth.Unsigned8, Mask.LowestPossibleDepth(200));
+        }
+
+        [Theory]
+        [InlineData(LoopMode.Loop, 1.2f, 0.2f, true)]
+        [InlineData(LoopMode.Reverse, -0.2f, 0.8f, false)]
+        public void Mathr_LoopWrapsTimer(LoopMode mode, float timer, float expected, bool direction)
+        {
+            bool forward = !direction;
+            Assert.True(mode.Loop(ref timer, ref forward, 0f, 1f));
+            Assert.Equal(expected, timer, 4);
+            Assert.Equal(direction, forward);
+        }
+    }
+}
