@@ -1,0 +1,305 @@
+// Stand-in for the Unity engine (UnityEngine): GameObject. Only the members the project's code calls.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> _components = new List<Component>();
+		internal Transform _transform;
+		internal bool _activeSelf = true;
+		int _layer;
+		string _tag = "Untagged";
+
+		public GameObject() : this("New Game Object") { }
+
+		public GameObject(string name)
+		{
+			this.name = name;
+			Engine.RegisterGameObject(this);
+			_transform = (Transform)AddComponentRaw(typeof(Transform));
+		}
+
+		public GameObject(string name, params Type[] components) : this(name)
+		{
+			foreach (Type t in components) AddComponent(t);
+		}
+
+		public Transform transform { get { return _transform; } }
+		public GameObject gameObject { get { return this; } }
+
+		public bool activeSelf { get { return _activeSelf; } }
+
+		public bool activeInHierarchy
+		{
+			get
+			{
+				if (!_activeSelf || _destroyed) return false;
+				Transform p = _transform._parent;
+				return p == null || p.gameObject.activeInHierarchy;
+			}
+		}
+
+		public bool active
+		{
+			get { return activeInHierarchy; }
+			set { SetActive(value); }
+		}
+
+		public void SetActive(bool value)
+		{
+			if (_activeSelf == value) return;
+			_activeSelf = value;
+			Engine.RefreshActive(this);
+		}
+
+		public void SetActiveRecursively(bool state)
+		{
+			SetFlagRecursive(this, state);
+			Engine.RefreshActive(this);
+		}
+
+		static void SetFlagRecursive(GameObject go, bool state)
+		{
+			go._activeSelf = state;
+			foreach (Transform c in go._transform._children) SetFlagRecursive(c.gameObject, state);
+		}
+
+		public int layer
+		{
+			get { return _layer; }
+			set { _layer = value; }
+		}
+
+		public string tag
+		{
+			get { return _tag; }
+			set { _tag = value ?? "Untagged"; }
+		}
+
+		public bool CompareTag(string tag) { return _tag == tag; }
+
+		// Adds a component without Awake/OnEnable (used by the constructor and Instantiate).
+		internal Component AddComponentRaw(Type type)
+		{
+			GameObject prev = Engine._constructingOwner;
+			Engine._constructingOwner = this;
+			Component c;
+			try { c = (Component)Activator.CreateInstance(type, true); }
+			finally { Engine._constructingOwner = prev; }
+			c._gameObject = this;
+			_components.Add(c);
+			Engine.RegisterComponent(c);
+			return c;
+		}
+
+		public Component AddComponent(Type componentType)
+		{
+			if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract)
+			{
+				Debug.LogError("AddComponent asking for invalid type " + componentType);
+				return null;
+			}
+			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+					if (t != null && GetComponent(t) == null) AddComponent(t);
+			}
+			Component c = AddComponentRaw(componentType);
+			Engine.ComponentAdded(c);
+			return c;
+		}
+
+		public T AddComponent<T>() where T : Component { return (T)(object)AddComponent(typeof(T)); }
+
+		public Component AddComponent(string className) { return AddComponent(Engine.FindType(className)); }
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in _components)
+				if (!c._destroyed && type.IsInstanceOfType(c)) return c;
+			return null;
+		}
+
+		public T GetComponent<T>() where T : Component { return (T)(object)GetComponent(typeof(T)); }
+
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in _components)
+				if (!c._destroyed && c.GetType().Name == type) return c;
+			return null;
+		}
+
+		public Component[] GetComponents(Type type)
+		{
+			List<Component> r = new List<Component>();
+			foreach (Component c in _components)
+				if (!c._destroyed && type.IsInstanceOfType(c)) r.Add(c);
+			return r.ToArray();
+		}
+
+		public T[] GetComponents<T>() where T : Component
+		{
+			List<T> r = new List<T>();
+			foreach (Component c in _components)
+				if (!c._destroyed && c is T) r.Add((T)(object)c);
+			return r.ToArray();
+		}
+
+		public Component GetComponentInChildren(Type type)
+		{
+			if (!activeInHierarchy) return null;
+			Component c = GetComponent(type);
+			if (c != null) return c;
+			foreach (Transform t in _transform._children)
+			{
+				c = t.gameObject.GetComponentInChildren(type);
+				if (c != null) return c;
+			}
+			return null;
+		}
+
+		public T GetComponentInChildren<T>() where T : Component { return (T)(object)GetComponentInChildren(typeof(T)); }
+
+		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
+
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			List<Component> r = new List<Component>();
+			CollectInChildren(type, includeInactive, r);
+			return r.ToArray();
+		}
+
+		internal void CollectInChildren(Type type, bool includeInactive, List<Component> r)
+		{
+			if (!includeInactive && !activeInHierarchy) return;
+			foreach (Component c in _components)
+				if (!c._destroyed && type.IsInstanceOfType(c)) r.Add(c);
+			foreach (Transform t in _transform._children) t.gameObject.CollectInChildren(type, includeInactive, r);
+		}
+
+		public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
+		{
+			return Engine.CastArray<T>(GetComponentsInChildren(typeof(T), includeInactive));
+		}
+
+		public Component GetComponentInParent(Type type)
+		{
+			for (Transform t = _transform; t != null; t = t._parent)
+			{
+				if (!t.gameObject.activeInHierarchy) continue;
+				Component c = t.gameObject.GetComponent(type);
+				if (c != null) return c;
+			}
+			return null;
+		}
+
+		public T GetComponentInParent<T>() where T : Component { return (T)(object)GetComponentInParent(typeof(T)); }
+
+		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool got = Engine.SendMessageTo(this, methodName, value);
+			if (!got && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
+
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+		{
+			bool got = false;
+			for (Transform t = _transform; t != null; t = t._parent)
+				got |= Engine.SendMessageTo(t.gameObject, methodName, value);
+			if (!got && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+
+		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
+
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			bool got = Broadcast(this, methodName, parameter);
+			if (!got && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+		}
+
+		static bool Broadcast(GameObject go, string methodName, object parameter)
+		{
+			if (!go.activeInHierarchy) return false;
+			bool got = Engine.SendMessageTo(go, methodName, parameter);
+			foreach (Transform t in go._transform._children.ToArray()) got |= Broadcast(t.gameObject, methodName, parameter);
+			return got;
+		}
+
+		public static GameObject Find(string name)
+		{
+			if (name == null) return null;
+			bool rooted = name.StartsWith("/");
+			string[] parts = name.Trim('/').Split('/');
+			foreach (GameObject go in Engine.SceneObjects())
+			{
+				if (!go.activeInHierarchy || go.name != parts[parts.Length - 1]) continue;
+				Transform t = go._transform;
+				bool ok = true;
+				for (int i = parts.Length - 2; i >= 0 && ok; i--)
+				{
+					t = t._parent;
+					ok = t != null && t.gameObject.name == parts[i];
+				}
+				if (ok && rooted && t._parent != null) ok = false;
+				if (ok) return go;
+			}
+			return null;
+		}
+
+		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
+
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject go in Engine.SceneObjects())
+				if (go.activeInHierarchy && go._tag == tag) return go;
+			return null;
+		}
+
+		public static GameObject[] FindGameObjectsWithTag(string tag)
+		{
+			List<GameObject> r = new List<GameObject>();
+			foreach (GameObject go in Engine.SceneObjects())
+				if (go.activeInHierarchy && go._tag == tag) r.Add(go);
+			return r.ToArray();
+		}
+
+		public static GameObject CreatePrimitive(PrimitiveType type)
+		{
+			GameObject go = new GameObject(type.ToString());
+			MeshFilter mf = go.AddComponent<MeshFilter>();
+			mf.sharedMesh = new Mesh { name = type.ToString() };
+			mf.sharedMesh.bounds = new Bounds(Vector3.zero, Vector3.one);
+			go.AddComponent<MeshRenderer>();
+			if (type == PrimitiveType.Capsule) go.AddComponent<CapsuleCollider>();
+			else go.AddComponent<BoxCollider>();
+			return go;
+		}
+
+		internal override void DestroyNow() { Engine.DestroyGameObject(this); }
+
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+		public Collider collider { get { return GetComponent<Collider>(); } }
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
+		public Camera camera { get { return GetComponent<Camera>(); } }
+		public Animation animation { get { return GetComponent<Animation>(); } }
+		public ParticleEmitter particleEmitter { get { return GetComponent<ParticleEmitter>(); } }
+		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
+	}
+}
