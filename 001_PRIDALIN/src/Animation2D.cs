@@ -14,7 +14,17 @@ namespace PRIDALIN
 			LocalPosition,
 			EulerAngles,
 			LocalEulerAngles,
-			LocalScale
+			LocalScale,
+
+			// The names the 002 games use; each animates the property of the mode it equals.
+			ExponentialOut = Position, EaseTo = Position, MoveTo = Position, position = Position,
+			Translate = Position, Global = Position, GLOBAL_POSITION = Position, SetTo = Position,
+			Absolute = Position, fixedTime = Position, bezier = Position, Linear = Position,
+			Constant = Position, ConstantVelocity = Position,
+			Move = LocalPosition, ExponentialInOut_Local = LocalPosition, EaseInOut = LocalPosition,
+			LocalAbsolute = LocalPosition, AddToCurrent = LocalPosition, Animate = LocalPosition,
+			localPosition = LocalPosition, TranslateWithVector = LocalPosition, Local = LocalPosition,
+			xReverse = LocalScale, ScaleTo = LocalScale, RoundCurve = LocalScale
 		}
 
 		public enum AnimationType : int
@@ -189,6 +199,16 @@ namespace PRIDALIN
 			activeAnimationsTweens.Add( cntrl );
 
 			ActivateTweenController(cntrl , myTransform , to , animationMode , repeat , delay , LengthOfAnimation , pridalinAnimCurve , DeviationOfEachCoordinate );
+		}
+
+		public static void DoAnimate(this Transform myTransform , Vector3 to , Animation2D.AnimationMode animationMode , bool repeat , float delay , PRIDALINAnimationCurve pridalinAnimCurve , float LengthOfAnimation)
+		{
+			DoAnimate(myTransform , to , animationMode , repeat , delay , pridalinAnimCurve , LengthOfAnimation , Vector3.one);
+		}
+
+		public static void DoAnimate(this Transform myTransform , Vector3 to , Animation2D.AnimationMode animationMode , bool repeat , float delay , PRIDALINAnimationCurve pridalinAnimCurve)
+		{
+			DoAnimate(myTransform , to , animationMode , repeat , delay , pridalinAnimCurve , 1f);
 		}
 		#endregion AnimationFunctions
 	
