@@ -15,5 +15,14 @@ namespace Rapid
                     return false;
             return true;
         }
+
+        /// <summary>
+        /// Adds default elements until the list holds count of them.
+        /// </summary>
+        public static void ExpandCapacity<T>(this List<T> list, int count)
+        {
+            if (list.Capacity < count) list.Capacity = count;
+            while (list.Count < count) list.Add(default(T));
+        }
     }
 }

@@ -138,7 +138,7 @@ namespace Rapid {
 			else FlagOffAt(ref mask, flagIndex);
 		}
 
-		public static bool GetFlagAt(int mask, int flagIndex) {
+		public static bool GetFlagAt(this int mask, int flagIndex) {
 			return ((1 << flagIndex) & mask) != 0;
 		}
 

@@ -1377,7 +1377,7 @@ namespace Rapid
 		/// </summary>
 		/// <param name="val"></param>
 		/// <returns></returns>
-		public static float Floor (float val) { return val < 0f ? ((int)val) - 1 : ((int)val); }
+		public static float Floor (float val) { return val < 0f && val != (int)val ? ((int)val) - 1 : ((int)val); }
 		/// <summary>
 		/// Gets the int absolute floor value of the supplied value.
 		/// 1.000 -> 1
@@ -1387,8 +1387,8 @@ namespace Rapid
 		/// </summary>
 		/// <param name="val"></param>
 		/// <returns></returns>
-		public static int FloorInt (float val) { return val < 0f ? ((int)val) - 1 : ((int)val); }
-		public static short FloorShort (float val) { return val < 0f ? ((short)((int)val - 1)) : ((short)val); }
+		public static int FloorInt (float val) { return val < 0f && val != (int)val ? ((int)val) - 1 : ((int)val); }
+		public static short FloorShort (float val) { return val < 0f && val != (int)val ? ((short)((int)val - 1)) : ((short)val); }
 		/// <summary>
 		/// Gets the double absolute floor value of the supplied value.
 		/// 1.000 -> 1.000
@@ -1398,7 +1398,7 @@ namespace Rapid
 		/// </summary>
 		/// <param name="val"></param>
 		/// <returns></returns>
-		public static double Floor (double val) { return val < 0d ? ((long)val) - 1L : ((long)val); }
+		public static double Floor (double val) { return val < 0d && val != (long)val ? ((long)val) - 1L : ((long)val); }
 		/// <summary>
 		/// Gets the int absolute floor value of the supplied value.
 		/// 1.000 -> 1
@@ -1408,7 +1408,7 @@ namespace Rapid
 		/// </summary>
 		/// <param name="val"></param>
 		/// <returns></returns>
-		public static int FloorInt (double val) { return val < 0d ? ((int)val) - 1 : ((int)val); }
+		public static int FloorInt (double val) { return val < 0d && val != (int)val ? ((int)val) - 1 : ((int)val); }
 		/// <summary>
 		/// Gets the float nearest value of the supplied value.
 		/// 1.5 -> 2.000

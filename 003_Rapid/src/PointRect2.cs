@@ -13,6 +13,12 @@ namespace Rapid
 
         public int Width { get { return Max.x - Min.x; } set { Max.x = Min.x + value; } }
         public int Height { get { return Max.y - Min.y; } set { Max.y = Min.y + value; } }
+        public Point2 Size { get { return Max - Min; } set { Max = Min + value; } }
+
+        /// <summary>
+        /// Min is inside and Max outside, so neighbouring rects never share a point.
+        /// </summary>
+        public bool Contains(Point2 p) { return p.x >= Min.x && p.y >= Min.y && p.x < Max.x && p.y < Max.y; }
 
         public PointRect2(Point2 min, Point2 max)
         {

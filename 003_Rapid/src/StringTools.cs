@@ -1149,7 +1149,7 @@ namespace Rapid
 		/// <summary>
 		/// Converts all given items to strings and returns a string representing all items in given collection.
 		/// </summary>
-		public static string ToString<T>(IList<T> array, char separator = ' ')
+		public static string ToString<T>(this IList<T> array, char separator = ' ')
 		{
 			if(array == null || array.Count <= 0)
 				return string.Empty;

@@ -23,7 +23,7 @@ namespace Rapid.Unity.Gui
     {
       base.OnInput();
       // The pointer is marked as down before any click, so receivers see it as pressed.
-      _assignedInput.SetState(PointerData.InputStateDown);
+      _assignedInput.SetState(ActionState.Down);
 
       if (!ClickOnRelease) OnClick();
     }

@@ -173,12 +173,12 @@ namespace Rapid.Unity.Gui
     {
       // BoundsExtend grows the hit area on each side, e.g. bounds 0..1 with extend 0.5 gives
       // -0.5..1.5.
-      get { return (Bounds3.min) - _boundsExtend; }
+      get { return (Vector2)(Bounds3.min) - _boundsExtend; }
     }
 
     public virtual Vector2 BoundsMax
     {
-      get { return (Bounds3.max) + _boundsExtend; }
+      get { return (Vector2)(Bounds3.max) + _boundsExtend; }
     }
 
     public virtual bool Touches(Vector2 point)
@@ -291,7 +291,7 @@ namespace Rapid.Unity.Gui
 
       // if object disabled during touch event, release it
       if (_assignedInput.IsAssigned)
-        _assignedInput.Pointer.State = RInput.InputState.Idle;
+        _assignedInput.Pointer.State = RInput.ActionState.Idle;
       _assignedInput.Release();
     }
 

@@ -30,7 +30,7 @@ namespace Rapid.Unity.Gui
 
     public override void OnInput()
     {
-      _assignedInput.SetState(PointerData.InputStateDown);
+      _assignedInput.SetState(ActionState.Down);
       _dragging = false;
       _startDrag = _assignedInput.WorldPosition;
 
@@ -97,7 +97,7 @@ namespace Rapid.Unity.Gui
     public virtual void StartDrag()
     {
       _dragging = true;
-      _assignedInput.SetState(PointerData.InputStateDrag);
+      _assignedInput.SetState(ActionState.Dragging);
     }
 
     public virtual void ReleaseDrag()

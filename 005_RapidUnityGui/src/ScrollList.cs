@@ -160,13 +160,13 @@ namespace Rapid.Unity.Gui
 			if(_invertDirection)
 			{
 				if(_scrollPos < 0f) return _scrollPos;
-				if(_scrollPos > -ScrollBound) return 0f;
+				if(_scrollPos < -ScrollBound) return 0f;
 				
 				return Mathr.Abs(_scrollPos + ScrollBound);
 			}
 			
 			if(_scrollPos > 0f) return _scrollPos;
-			if(_scrollPos < ScrollBound) return 0f;
+			if(_scrollPos > ScrollBound) return 0f;
 			
 			return -Mathr.Abs(ScrollBound - _scrollPos);
 		}
@@ -331,6 +331,7 @@ namespace Rapid.Unity.Gui
 						if(Mathr.Approximately(_scrollPos, _snapNearest, SnapThreshold))
 						{
 							_scrollPos = _snapNearest;
+							UpdatePosition();
 							_snapping = 0;
 							
 							if(_reciever != null)
@@ -388,7 +389,7 @@ namespace Rapid.Unity.Gui
 					_scrollVelocity += (_snapNearest - _startDragPos) * 0.05f;
 				
 					_assignedInput.Pointer.AssignedObject = null;
-					_assignedInput.Pointer.State = (byte)InteractiveState.Activated;
+					_assignedInput.Pointer.State = (byte)ActionState.Activated;
 					_assignedInput.Pointer = null;
 					_assignedInput.Reset();
 				}
@@ -401,7 +402,7 @@ namespace Rapid.Unity.Gui
 				{
 					if(Mathr.Abs(_measuredDelta) > MinimumDragThreshold)
 					{
-						_assignedInput.SetState((byte)InteractiveState.Dragging);
+						_assignedInput.SetState((byte)ActionState.Dragging);
 						_moved = true;
 					}
 					else
@@ -485,7 +486,7 @@ namespace Rapid.Unity.Gui
 			// control.
 			if(!_moved)
 			{
-				pointer.SetState((byte)InteractiveState.Pressed);
+				pointer.SetState((byte)ActionState.Pressed);
 				foreach(Rapid.Unity.Gui.Control con in _containedControls)
 				{
 					con.Release(pointer);
@@ -511,7 +512,7 @@ namespace Rapid.Unity.Gui
 			_startDragPos = _scrollPos.Snap(Spacing);
 			_scrollVelocity = 0f;
 			_measuredDelta = 0f;
-			_assignedInput.SetState((byte)InteractiveState.Pressed);
+			_assignedInput.SetState((byte)ActionState.Pressed);
 		}
 		
 		public virtual void ReleaseDrag()

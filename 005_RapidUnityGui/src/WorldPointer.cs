@@ -19,8 +19,8 @@ namespace Rapid.Unity.Gui
 		public Vector2 Delta { get { return WorldPosition - _lastPosition; } }
 		
 		public bool IsAssigned { get { return Pointer != null; } }
-		public bool IsActive { get { return Pointer != null && Pointer.State != (byte)InteractiveState.Inactive; } }
-		public bool IsDragging { get { return Pointer != null && Pointer.State == (byte)InteractiveState.Dragging; } }
+		public bool IsActive { get { return Pointer != null && Pointer.State != (byte)ActionState.Inactive; } }
+		public bool IsDragging { get { return Pointer != null && Pointer.State == (byte)ActionState.Dragging; } }
 		
 		public WorldPointer(InputPointer p, Camera camera, Vector2 w)
 		{

@@ -18,6 +18,7 @@ namespace Rapid.Collections
 		bool ContainsIndex(int index);
 		Point2 Clamp(Point2 p);
 		void Clamp(ref Point2 p);
+		void SetSize(Point2 size);
 	}
 
 	/// <summary>

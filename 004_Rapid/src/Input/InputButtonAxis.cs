@@ -9,6 +9,8 @@ namespace Rapid.Input
     public sealed class InputButtonAxis : InputBase
     {
         private float _value = 0;
+        // Separate from the state's frame stamp, as in InputAxis.
+        private int _valueSampledFrame = -1;
 
         private KeyCode _positive;
         private KeyCode _negative;
@@ -70,13 +72,13 @@ namespace Rapid.Input
         {
             int sampleFrame = InputManager.FrameCount;
 
-            if (sampleFrame == _sampledFrame)
+            if (sampleFrame == _valueSampledFrame)
             {
                 return _value;
             }
             // Positive wins when both keys are held: holding both yields 1, not 0.
             _value = UnityEngine.Input.GetKey(PositiveButton) ? 1 : (UnityEngine.Input.GetKey(NegativeButton) ? -1 : 0);
-            _sampledFrame = sampleFrame;
+            _valueSampledFrame = sampleFrame;
             return _value;
         }
 

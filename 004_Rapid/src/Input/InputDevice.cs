@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Rapid.Util;
 using UnityEngine;
 
 namespace Rapid.Input
@@ -99,7 +98,7 @@ namespace Rapid.Input
 
         /// <summary>
         /// _gamepadIndex is the numeric value of the ControllerId as a byte. None leaves the device
-        /// disconnected with no inputs. Controllers after Joy4 have no setup and throw.
+        /// disconnected with no inputs. Controllers after Gamepad4 have no setup and throw.
         /// </summary>
         public InputDevice(ControllerId controller)
         {
@@ -116,9 +115,9 @@ namespace Rapid.Input
                 SetupKeyboardMouseInputs();
                 return;
             }
-            // Only controllers up to Joy4 get their own axes and keycodes; the ordering of the
+            // Only controllers up to Gamepad4 get their own axes and keycodes; the ordering of the
             // ControllerId enum decides which ones.
-            if (controller <= ControllerId.Joy4)
+            if (controller <= ControllerId.Gamepad4)
             {
                 UpdateDeviceName();
                 SetupGamepadAxes();

@@ -6,9 +6,9 @@ namespace Rapid.Input
     {
         public static bool ToBool(this ButtonState state)
         {
-            // Relies on the ButtonState declaration order: every state declared up to JustTouched
+            // Relies on the ButtonState declaration order: every state declared up to Down
             // counts as pressed.
-            return state <= ButtonState.JustTouched;
+            return state <= ButtonState.Down;
         }
     }
 }

@@ -317,7 +317,10 @@ namespace Rapid.Input
                 if (_inputs[i] == null)
                     continue;
 
-                mapNode.Add(_inputs[i].ToXml());
+                // FromXml finds the action by this Id.
+                XmlNode inputNode = _inputs[i].ToXml();
+                inputNode.CreateAttribute("Id", GetActionName(i));
+                mapNode.Add(inputNode);
             }
             return mapNode;
         }

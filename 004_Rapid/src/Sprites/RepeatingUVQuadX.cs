@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Rapid;
 using Rapid.Unity;
-using Rapid.Scene;
 using Rapid.Xml;
 
 namespace Rapid.Sprites

@@ -1,9 +1,5 @@
 using Rapid.Unity;
 using Rapid.Xml;
-using RapidGL;
-using RapidGL.Collision;
-using RapidGL.Gameplay;
-using RapidGL.Unity;
 using UnityEngine;
 
 namespace Rapid.Sprites

@@ -118,7 +118,7 @@ namespace Rapid.Sprites
 
 		public float OpacityPercent 
 		{
-			get { return Opacity * Const.Div255; }
+			get { return Opacity * Mathr.ByteToPercent; }
 			// Clamped to 0..1 before scaling, e.g. 0.5 gives 127.
 			set { Opacity = (byte)(Mathr.Clamp01(value) * 255); }
 		}

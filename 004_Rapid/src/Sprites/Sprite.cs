@@ -191,7 +191,7 @@ namespace Rapid.Sprites
 			RevertToStatic();
 		}
 
-		public override void OnCreated(ICloneable source)
+		public override void OnCreated(Unity.ICloneable source)
 		{
             base.OnCreated(source);
 			if (source == null) return;
@@ -202,7 +202,7 @@ namespace Rapid.Sprites
 			}
 		}
 
-		public override void Clone(ICloneable source)
+		public override void Clone(Unity.ICloneable source)
 		{
             base.Clone(source);
 			Sprite srcs = source as Sprite;

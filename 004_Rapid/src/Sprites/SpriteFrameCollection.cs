@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Rapid.Endar2D;
 using UnityEngine;
 using Rapid;
 using Rapid.Collections;
-using Rapid.Serialization;
 using Rapid.Unity;
 using Rapid.Xml;
 // ReSharper disable RedundantNameQualifier
@@ -313,7 +311,7 @@ namespace Rapid.Sprites
 		internal void InitializeSolid(int frame, IGrid2<Color32> map)
 		{
 			// Solid is cleared first, so any early return leaves the frame marked non-solid.
-			Flags[frame] = (SpriteFrameFlags)(Mask.SetFlags((Byte)Flags[frame], (int)SpriteFrameFlags.Solid, false));
+			Flags[frame] = (SpriteFrameFlags)(Mask.SetFlags((Byte)Flags[frame], (byte)SpriteFrameFlags.IsSolid, false));
 			for (int z = 0; z < map.Height; z++)
 			{
 				for (int w = 0; w < map.Width; w++)
@@ -323,7 +321,7 @@ namespace Rapid.Sprites
 					if (map.Get(w, z).a < 255) return;
 				}
 			}
-			Flags[frame] = (SpriteFrameFlags)(Mask.SetFlags((Byte)Flags[frame], (int)SpriteFrameFlags.Solid, true));
+			Flags[frame] = (SpriteFrameFlags)(Mask.SetFlags((Byte)Flags[frame], (byte)SpriteFrameFlags.IsSolid, true));
 		}
 
 		///<summary>Sets a non-determined option on solidity.</summary>
@@ -331,10 +329,10 @@ namespace Rapid.Sprites
 		///<param name="solid">The desired option.</param>
 		public void SetSolid(int frame, FrameOpacity solid)
 		{
-			// Both flags are rewritten on every call. HasSolidityData ends up set only for
+			// Both flags are rewritten on every call. IsSolidUnknown ends up set only for
 			// FrameOpacity.Unknown, and Solid only for FrameOpacity.Solid.
-			Flags[frame] = (SpriteFrameFlags)(Mask.SetFlags((Byte)Flags[frame], (int)SpriteFrameFlags.Solid, solid == FrameOpacity.Solid));
-			Flags[frame] = (SpriteFrameFlags)(Mask.SetFlags((Byte)Flags[frame], (int)SpriteFrameFlags.HasSolidityData, solid == FrameOpacity.Unknown));
+			Flags[frame] = (SpriteFrameFlags)(Mask.SetFlags((Byte)Flags[frame], (byte)SpriteFrameFlags.IsSolid, solid == FrameOpacity.Solid));
+			Flags[frame] = (SpriteFrameFlags)(Mask.SetFlags((Byte)Flags[frame], (byte)SpriteFrameFlags.IsSolidUnknown, solid == FrameOpacity.Unknown));
 		}
 
 		///<summary>Easy write boolean transparency to a sprite frame.</summary>

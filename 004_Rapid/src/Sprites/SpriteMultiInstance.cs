@@ -1,4 +1,3 @@
-using Rapid.Core;
 using Rapid.Unity;
 using UnityEngine;
 using Rapid.Xml;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Rapid.Text;
 using Rapid.Collections;
 using Rapid.IO;
 using Rapid.Xml;

@@ -4,7 +4,6 @@ using Color = UnityEngine.Color32;
 
 using Rapid;
 using Rapid.Unity;
-using Rapid.Scene;
 using Rapid.Xml;
 
 namespace Rapid.Sprites

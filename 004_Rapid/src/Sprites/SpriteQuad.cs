@@ -223,7 +223,7 @@ namespace Rapid.Sprites
             else _meshFilter.sharedMesh = _mesh;
         }
 
-        public override void Clone(ICloneable other)
+        public override void Clone(Unity.ICloneable other)
         {
             // The mesh has to exist before the base copies state, since property setters push
             // values into it.

@@ -3,7 +3,6 @@ using UnityEngine;
 using Rapid;
 using Rapid.Xml;
 using Rapid.IO;
-using Rapid.Text;
 using Rapid.Unity;
 
 namespace Rapid.Sprites
@@ -14,6 +13,6 @@ namespace Rapid.Sprites
 	[System.Serializable]
 	public class SpriteSheetAsset : ScriptableObject
 	{
-		[SerializeField, HideInInspector]       public SpriteAtlas[] Atlases;
+		[SerializeField, HideInInspector]       public SpriteAtlasAsset[] Atlases;
 	}
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
 using Rapid.Collections;
-using Rapid.Generic;
 using Rapid.IO;
 using Rapid.Xml;
 

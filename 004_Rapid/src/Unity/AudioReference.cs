@@ -180,7 +180,7 @@ namespace Rapid.Unity
         /// Only the first call performs a lookup, because IsInitialized is set before it; later
         /// calls return true without searching again, whatever the outcome.
         /// </summary>
-        public bool Initialize(object sender)
+        public bool Initialize(object sender = null)
         {
             if (IsInitialized)
                 return true;
@@ -205,7 +205,7 @@ namespace Rapid.Unity
         /// Unlike Initialize, IsInitialized is set only when the lookup finds a collection, so a
         /// failed call can be retried later.
         /// </summary>
-        public bool TryInitialize(object sender)
+        public bool TryInitialize(object sender = null)
         {
             if (IsInitialized)
                 return true;

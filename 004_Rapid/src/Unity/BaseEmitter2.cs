@@ -1,6 +1,5 @@
 using Rapid.Collections;
 using Rapid.IO;
-using Rapid.Text;
 using UnityEngine;
 using Rapid;
 using System;
@@ -155,6 +154,29 @@ namespace Rapid.Unity
         public virtual IEffect IGetEffect()
         {
             return null;
+        }
+
+        /// <summary>
+        /// The time particles take to cover the distance at the mean start speed; world distances
+        /// are measured against the emitter's scale.
+        /// </summary>
+        public float CalculateLifeTimeOverDistance(float distance, bool local)
+        {
+            float speed = (_minRandomSpeed + _maxRandomSpeed) * 0.5f;
+            if (!local) speed *= CachedTransform.lossyScale.x;
+            return distance / speed;
+        }
+
+        public void ScaleLifeTime(float scale)
+        {
+            _minRandomLifetime *= scale;
+            _maxRandomLifetime *= scale;
+            InitValues();
+        }
+
+        public void ScaleLifeTimeByDistance(float distance, bool local)
+        {
+            ScaleLifeTime(CalculateLifeTimeOverDistance(distance, local));
         }
 
         #endregion

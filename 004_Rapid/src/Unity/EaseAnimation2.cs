@@ -109,6 +109,11 @@ namespace Rapid.Unity
     public EaseAnimationKeyframe2 StartKey{ get{return startKey;} }
     public EaseAnimationKeyframe2 Endkey{ get{return endKey;} }
 
+    public void Initialize()
+    {
+      Initialize(_next);
+    }
+
     public void Initialize(EaseAnimation2 next)
     {
       _next = next;

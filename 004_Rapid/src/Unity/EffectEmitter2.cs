@@ -205,7 +205,7 @@ namespace Rapid.Unity {
 				p.Rotation2D = _startRotation;
 
 				switch (_simulationSpace) {
-					case Space.Local:
+					case Space.Self:
 						p.CachedTransform.parent = CachedTransform;
 						p.CachedTransform.localRotation = Radians2.EulerDegreesZ(_startRotation);
 						p.CachedTransform.localPosition = GetRandomSpawnOffset();

@@ -133,7 +133,7 @@ namespace Rapid.Unity {
 				case State.Fadeout:
 					// The timer counts down, so the factor goes from 1 at spawn to 0 at the end;
 					// with Duration 4 and 1 second left the factor is 0.25.
-					_colorObj.Tint = ColorExtensions.Lerp(_timer * _durationK, StartColor, EndColor);
+					_colorObj.Tint = ColorExtensions.Lerp(_timer * _durationK, EndColor, StartColor);
 					if (_timer <= 0) {
 						DeSpawn();
 					}

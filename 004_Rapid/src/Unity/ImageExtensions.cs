@@ -106,6 +106,33 @@ namespace Rapid.Unity
 
         #endregion
 
+        #region SIZE/MAP
+
+        public static Point2 GetSize(this Texture texture)
+        {
+            return new Point2(texture.width, texture.height);
+        }
+
+        /// <summary>
+        /// The texture's pixels as a grid, row by row from the bottom as GetPixels32 gives them.
+        /// </summary>
+        /// <summary>
+        /// Sets every pixel to the colour (Apply uploads it).
+        /// </summary>
+        public static void Clear(this Texture2D texture, Color32 color)
+        {
+            Color32[] pixels = new Color32[texture.width * texture.height];
+            for (int i = 0; i < pixels.Length; i++) pixels[i] = color;
+            texture.SetPixels32(pixels);
+        }
+
+        public static Rapid.Collections.IGrid2<Color32> ToMap(this Texture2D texture)
+        {
+            return Grid2.CreateGrid<Color32>(texture.GetSize(), texture.GetPixels32());
+        }
+
+        #endregion
+
         #region COMPILE
 
         public static Texture2D ToTexture(this IGrid2<Color32> map)
@@ -122,6 +149,15 @@ namespace Rapid.Unity
         public static bool SavePngToFile(this Rapid.Collections.IGrid2<Color32> map, string path, bool overwrite)
         {
             return map.ToTexture().SavePngToFile(path, overwrite);
+        }
+        /// <summary>
+        /// False, writing nothing, when the file exists and overwrite is off.
+        /// </summary>
+        public static bool SavePngToFile(this Texture2D texture, string path, bool overwrite)
+        {
+            if (!overwrite && File.Exists(path)) return false;
+            File.WriteAllBytes(path, texture.EncodeToPNG());
+            return true;
         }
 
         #endregion
@@ -344,9 +380,9 @@ namespace Rapid.Unity
                 bottomRight = map.GetClamped(texel.x + 1, texel.y + 1);
             }
 
-            Color32 top = topLeft.GetMultiplyRgba(invRatio.x).Add(topRight.GetMultiplyRgba(ratio.x));
+            Color32 top = topLeft.GetMultiplyRgba(invRatio.x).GetAddRgba(topRight.GetMultiplyRgba(ratio.x));
             Color32 right = bottomRight.GetMultiplyRgba(ratio.x);
-            return top.Mul(invRatio.y).Add(bottomLeft.Mul(invRatio.x).GetAddRgba(right).GetMultiplyRgba(ratio.y));
+            return top.GetMultiplyRgba(invRatio.y).GetAddRgba(bottomLeft.GetMultiplyRgba(invRatio.x).GetAddRgba(right).GetMultiplyRgba(ratio.y));
         }
         public static Rapid.Collections.IGrid2<Color32> GetResizedMap(this Rapid.Collections.IGrid2<Color32> source, Point2 newSize, FilterMode filter)
         {
@@ -550,7 +586,7 @@ namespace Rapid.Unity
                         default:
                             //blend overlay and grid color together and write result to grid
                             Color32 gridCol = grid[i0];
-                            grid[i0] = gridCol.Blend(overlay[i1]);
+                            grid[i0] = overlay[i1].Blend(gridCol);
                             break;
                     }
                     i0++;

@@ -15,7 +15,7 @@ namespace Rapid.Unity
 	/// random sub effect, or the next one in turn, depending on SpawnMode.
 	/// </summary>
 	[Serializable]
-	public class MultiEffect : IEffectSpawner, IBinarySerializable
+	public class MultiEffect : IEffectSpawner, IBinarySerializable, IObjectReference
 	{
 		private const int BinVersion = 1;
 		

@@ -1,12 +1,11 @@
 using System;
-using Rapid.Serialize;
 using UnityEngine;
 
 
 namespace Rapid.Unity
 {
 	[Serializable]
-    public class ParticleType : IEffectSpawner
+    public class ParticleType : IEffectSpawner, IObjectReference
 	{
 		private static System.Type EffectParticleType = typeof(IParticleSystem);
 		protected IParticleSystem _particles = null;
@@ -102,7 +101,7 @@ namespace Rapid.Unity
 		/// IsInitialized is set before any check, so a call that throws is not retried; later calls
 		/// return true even if _particles is still null.
 		/// </summary>
-		public bool Initialize(object sender)
+		public bool Initialize(object sender = null)
 		{
 			if (IsInitialized) return true;
 			IsInitialized = true;
@@ -249,7 +248,7 @@ namespace Rapid.Unity
         {
             get { return Id; }
         }
-        string Rapid.IObjectReference.Id
+        string IObjectReference.Id
         {
             get { return Id; }
         }

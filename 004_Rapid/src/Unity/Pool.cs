@@ -6,6 +6,7 @@ using UnityEngine;
 
 using Rapid.IO;
 using Rapid.Sprites;
+using Sprite = Rapid.Sprites.Sprite;
 using Rapid.Collections;
 using Rapid.Xml;
 
@@ -420,6 +421,16 @@ namespace Rapid.Unity
 			return _handles.Contains(poolobject);
 		}
 		
+		/// <summary>
+		/// Destroys the object and drops it from the pool; an object not in the pool is ignored.
+		/// </summary>
+		public void Remove(IPooled poolobject)
+		{
+			int i = _handles.IndexOf(poolobject);
+			if (i >= 0)
+				RemoveHandle(i);
+		}
+		
 		public void AllocateObjects(int num)
 		{
 			if (_prefab == null)
@@ -521,7 +532,7 @@ namespace Rapid.Unity
 			if (_lastIndex > max)
 				_lastIndex = max;
 
-			int tries = 1;
+			int tries = 0;
 			// Starts one past the last leased slot and wraps to 0, so consecutive leases rotate
 			// through the list instead of always reusing the front entries.
 			for (int i = _lastIndex + 1; i != _lastIndex && tries < limit; ++i)

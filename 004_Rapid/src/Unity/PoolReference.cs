@@ -4,7 +4,6 @@ using System.IO;
 using Rapid;
 using Rapid.Collections;
 using Rapid.IO;
-using Rapid.Reflection;
 using Rapid.Xml;
 using UnityEngine;
 
@@ -209,7 +208,7 @@ namespace Rapid.Unity
         /// <summary>
         /// Throws an error if the init fails
         /// </summary>
-        public bool Initialize(object sender)
+        public bool Initialize(object sender = null)
         {
             // Already resolved references return at once, so a handle is never looked up twice.
             if (IsInitialized) return true;
@@ -230,7 +229,7 @@ namespace Rapid.Unity
         /// <summary>
         /// Bakes the reference
         /// </summary>
-        public bool TryInitialize(object sender)
+        public bool TryInitialize(object sender = null)
         {
             if (IsInitialized) return true;
 

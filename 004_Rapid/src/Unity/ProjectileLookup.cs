@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Rapid.Weaponry;
 using UnityEngine;
 
 namespace Rapid.Unity

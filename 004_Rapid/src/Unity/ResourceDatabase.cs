@@ -204,6 +204,23 @@ namespace Rapid.Unity
         }
 
         /// <summary>
+        /// Removes the resource from the first package collection holding it, then destroys it
+        /// when it is a Unity object.
+        /// </summary>
+        public bool DeleteResource(object resource)
+        {
+            int                     type = ResourcePackage.GuessResourceType(resource);
+            IResourcePackage        pkg  = type >= 0 ? ContainsObject(resource, type) : null;
+            if (pkg == null)
+                return false;
+
+            IResourceCollection     collection = pkg.GetCollection(type);
+            collection.RemoveResource(resource);
+            DeleteObject(resource, collection.ResourceType);
+            return true;
+        }
+
+        /// <summary>
         /// Returns the first package's collection for that type, whether or not it holds the
         /// resource; the resource argument is not read.
         /// </summary>
@@ -686,13 +703,13 @@ namespace Rapid.Unity
 
         /// <summary>
         /// Reads one entry in the layout WriteReferenceBytes produces: a type byte, then the
-        /// package name and id only when the entry was not Null. Any non-Null type byte, Embed
-        /// included, goes on to read two strings.
+        /// package name and id only for a FromPackage entry. A negative collection type looks the
+        /// id up in every collection of the package.
         /// </summary>
         public object ReadReference(BinaryReader reader, int collectionType)
         {
             ResourceReferenceType   type = (ResourceReferenceType) reader.ReadByte();
-            if (type == ResourceReferenceType.Null)
+            if (type != ResourceReferenceType.FromPackage)
                 return null;
 
             string                  package = reader.ReadString();
@@ -707,8 +724,16 @@ namespace Rapid.Unity
                 return null;
             }
 
+            if (collectionType < 0)
+                return pkg.TryFindResource(id);
+
             IResourceCollection     col     = pkg.GetCollection(collectionType);
             return col != null ? col.TryFindResource(id) : null;
+        }
+
+        public object ReadReference(BinaryReader reader, ResourceRequestResult request)
+        {
+            return ReadReference(reader, (int)request);
         }
 
         /// <summary>
@@ -751,13 +776,13 @@ namespace Rapid.Unity
             }
 
             int     type = ResourcePackage.GuessResourceType(obj);
-            // Nothing is written for an unsupported type, not even a Null byte. Inside
-            // WriteReferencesBytes the count then exceeds the entries written, and the reader
-            // falls out of step.
+            // An unsupported type is written as a Null entry, so a count written by
+            // WriteReferencesBytes still matches the entries.
             if (type < 0)
             {
                 UnityEngine.Debug.LogWarning("Object \"" + id + "\" of type \"" +
                                  obj.GetType() + "\" is not a supported type of resource, skipping.");
+                writer.Write( (byte)ResourceReferenceType.Null );
                 return;
             }
 
@@ -774,14 +799,14 @@ namespace Rapid.Unity
             IResourcePackage    pkg = ContainsObject(obj, type);
             if (pkg != null)
             {
-                writer.Write( (byte)ResourceReferenceType.Reference );
+                writer.Write( (byte)ResourceReferenceType.FromPackage );
                 writer.Write( pkg.PackageName );
                 writer.Write( id );
             }
             else
             {
-                // Embed writes only the type byte; no package name or id follows it here.
-                writer.Write( (byte)ResourceReferenceType.Embed );
+                // Embedded writes only the type byte; the reader takes it as no reference.
+                writer.Write( (byte)ResourceReferenceType.Embedded );
             }
         }
         

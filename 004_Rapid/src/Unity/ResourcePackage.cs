@@ -1238,7 +1238,7 @@ namespace Rapid.Unity
 			var num = Cubemaps.Count;
 			writer.Write(num);
 			for (int i = 0; i < num; i++)
-				writer.Write(Cubemaps[i]);
+				UnityBinarySerialization.Write(writer, Cubemaps[i]);
 		}
 
 		void WriteMaterials(BinaryWriter writer)
@@ -1285,8 +1285,9 @@ namespace Rapid.Unity
 			writer.Write(FontCollectionIndex);
 			var num = Fonts.Count;
 			writer.Write(num);
+			// Called through the class: writer.Write(font) would take Write(bool) by Object's bool conversion.
 			for (int i = 0; i < num; i++)
-				writer.Write(Fonts[i]);
+				UnityBinarySerialization.Write(writer, Fonts[i]);
 		}
 
 		void WriteObjects(BinaryWriter writer)
@@ -1306,14 +1307,13 @@ namespace Rapid.Unity
 		}
 
 		/// <summary>
-		/// Unlike the Unity-typed writers, this one always writes its index and writes a count of 0
-		/// when the collection is null or empty, so a reader receives a block with zero items.
+		/// Like the Unity-typed writers, an empty collection writes no block, since the header
+		/// counts only the non-empty collections.
 		/// </summary>
 		void WriteTexts(BinaryWriter writer)
 		{
+			if (Texts == null || Texts.Count <= 0) return;
 			writer.Write(TextResourceCollectionIndex);
-			if (Texts == null || Texts.Count <= 0) writer.Write(0);
-			else 
 			{
 				var num = Texts.Count;
 				writer.Write(num);
@@ -1323,9 +1323,8 @@ namespace Rapid.Unity
 
 		void WriteBinaries(BinaryWriter writer)
 		{
+			if (Binaries == null || Binaries.Count <= 0) return;
 			writer.Write(BinaryResourceCollectionIndex);
-			if (Binaries == null || Binaries.Count <= 0) writer.Write(0);
-			else
 			{
 				var num = Binaries.Count;
 				writer.Write(num);
@@ -1336,9 +1335,8 @@ namespace Rapid.Unity
 
 		void WritePhysicMaterials(BinaryWriter writer)
 		{
+			if (PhysicMaterialsExtended == null || PhysicMaterialsExtended.Count <= 0) return;
 			writer.Write(PhysicMaterialExtendedCollectionIndex);
-			if (PhysicMaterialsExtended == null || PhysicMaterialsExtended.Count <= 0) writer.Write(0);
-			else 
 			{
 				var num = PhysicMaterialsExtended.Count;
 				writer.Write(num);
@@ -1348,9 +1346,8 @@ namespace Rapid.Unity
 
 		void WritePools(BinaryWriter writer)
 		{
+			if (Pools == null || Pools.Count <= 0) return;
 			writer.Write(PoolCollectionIndex);
-			if (Pools == null || Pools.Count <= 0) writer.Write(0);
-			else
 			{
 				var num = Pools.Count;
 				writer.Write(num);
@@ -1360,9 +1357,8 @@ namespace Rapid.Unity
 
 		void WriteEffects(BinaryWriter writer)
 		{
+			if (Effects == null || Effects.Count <= 0) return;
 			writer.Write(EffectCollectionIndex);
-			if (Effects == null || Effects.Count <= 0) writer.Write(0);
-			else
 			{
 				var num = Effects.Count;
 				writer.Write(num);
@@ -1387,9 +1383,8 @@ namespace Rapid.Unity
 
 		void WriteSpriteAtlases(BinaryWriter writer)
 		{
+			if (SpriteAtlases == null || SpriteAtlases.Count <= 0) return;
 			writer.Write(SpriteAtlasCollectionIndex);
-			if (SpriteAtlases == null || SpriteAtlases.Count <= 0) writer.Write(0);
-			else
 			{
 				var num = SpriteAtlases.Count;
 				writer.Write(num);
@@ -1519,6 +1514,10 @@ namespace Rapid.Unity
 			if (numFonts > 0) Fonts = new ResourceCollection<Font>("Fonts", Mathr.ClosestNextPowerOfTwo(numFonts), new UnityResourceIdLookup<Font>());
 			for (int i = 0; i < numFonts; i++)
 			{
+				// WriteFonts files each font by name.
+				var font = new Font();
+				font.name = reader.ReadString();
+				Fonts.Add(font);
 			}
 		}
 
@@ -1616,6 +1615,9 @@ namespace Rapid.Unity
 			}
 			for (int i = 0; i < numSpriteAtlases; i++)
 			{
+				var atlas = ScriptableObject.CreateInstance<SpriteAtlasAsset>();
+				atlas.ReadBytes(reader);
+				SpriteAtlases.Add(atlas);
 			}
 		}
 

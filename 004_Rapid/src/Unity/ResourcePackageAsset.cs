@@ -5,7 +5,6 @@ using Rapid.Unity;
 using Rapid;
 using Rapid.Xml;
 using Rapid.IO;
-using Rapid.Text;
 using Rapid.Sprites;
 
 namespace Rapid.Unity

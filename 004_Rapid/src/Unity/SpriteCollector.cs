@@ -17,7 +17,7 @@ namespace Rapid.Unity
         public int AtlasResolutionID = 0;
 
         public List<SpriteCameraSetting> SpriteCameraSettings = null;
-        public List<SpriteAtlas> Atlases = null;
+        public List<SpriteAtlasAsset> Atlases = null;
 
         /// <summary>
         /// Unlike ResourceCollector, this creates a "[_Sprites_]" host object when no collector

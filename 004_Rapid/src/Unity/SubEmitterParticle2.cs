@@ -1,6 +1,5 @@
 using UnityEngine;
 using Rapid;
-using Rapid.Scene;
 using Rapid.Unity;
 
 namespace Rapid.Unity
