@@ -16,6 +16,18 @@ public static class Player
 	public static readonly Dictionary<string, string[]> Roots = new Dictionary<string, string[]>
 	{
 		{ "RapidRuntime", new[] { "Rapid.Unity.RapidRuntime" } },
+		{ "LanguageDatabase", new[] { "Rapid.Unity.RapidRuntime", "Rapid.Unity.Localization.LanguageDatabase" } },
+	};
+
+	// What a scene holds for the framework's components beside the blank placeholders.
+	static readonly Dictionary<string, Action<Component>> Scene = new Dictionary<string, Action<Component>>
+	{
+		{ "LanguageDatabase", c => {
+			var db = (Rapid.Unity.Localization.LanguageDatabase)c;
+			db.LanguageFiles = new List<Rapid.Unity.Localization.LanguageFileReference> {
+				new Rapid.Unity.Localization.LanguageFileReference { ResourcePath = "Language/Text" } };
+			db.TextFiles = new TextAsset[0];
+			db.FallbackMappings = new Rapid.Unity.Localization.LanguageMapping[0]; } },
 	};
 
 	public static int Main(string[] args)
@@ -28,6 +40,8 @@ public static class Player
 		}
 		int frames = args.Length > 1 ? int.Parse(args[1], CultureInfo.InvariantCulture) : 120;
 		Dictionary<int, Vector3> taps = ParseTaps(args.Length > 2 ? args[2] : "");
+		if (Environment.GetEnvironmentVariable("UNITY_STANDIN_RESOURCES") == null)
+			Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", ShippedResources());
 		Screen.SetResolution(1024, 768, false);
 		Load(args[0]);
 		for (int frame = 0; frame < frames; frame++)
@@ -77,6 +91,9 @@ public static class Player
 			GameObject go = new GameObject(type.Name);
 			go.SetActive(false);
 			Component component = go.AddComponent(type);
+			Action<Component> setup;
+			if (Scene.TryGetValue(type.Name, out setup))
+				setup(component);
 			FillReferences(component);
 			made.Add(new KeyValuePair<string, GameObject>(type.Name, go));
 			if (entry.Contains("("))
@@ -124,6 +141,18 @@ public static class Player
 			return Array.CreateInstance(type.GetElementType(), 0);
 		if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			return Activator.CreateInstance(type);
+		return null;
+	}
+
+	// The apps' Resources folder, found from the program up to the repository root.
+	static string ShippedResources()
+	{
+		for (string dir = AppContext.BaseDirectory; dir != null; dir = System.IO.Path.GetDirectoryName(dir))
+		{
+			string res = System.IO.Path.Combine(dir, "002_ZalteVio", "Resources");
+			if (System.IO.Directory.Exists(res))
+				return res;
+		}
 		return null;
 	}
 

@@ -107,8 +107,36 @@ namespace UnityEngine
 					if (t != null && GetComponent(t) == null) AddComponent(t);
 			}
 			Component c = AddComponentRaw(componentType);
+			FillSerialized(c);
 			Engine.ComponentAdded(c);
 			return c;
+		}
+
+		// As Unity's serializer does for a new script: null serialized arrays, lists and [Serializable]
+		// class fields get empty instances.
+		internal static void FillSerialized(object owner, int depth = 0)
+		{
+			if (depth > 7)
+				return;
+			for (Type t = owner.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+			{
+				foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.IsInitOnly || f.IsNotSerialized || f.GetValue(owner) != null)
+						continue;
+					Type ft = f.FieldType;
+					if (ft.IsArray)
+						f.SetValue(owner, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+						f.SetValue(owner, Activator.CreateInstance(ft));
+					else if (ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+					{
+						object value = Activator.CreateInstance(ft);
+						f.SetValue(owner, value);
+						FillSerialized(value, depth + 1);
+					}
+				}
+			}
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)(object)AddComponent(typeof(T)); }

@@ -42,6 +42,7 @@ namespace UnityEngine
 		public static ScriptableObject CreateInstance(System.Type type)
 		{
 			ScriptableObject so = (ScriptableObject)System.Activator.CreateInstance(type, true);
+			GameObject.FillSerialized(so);
 			Engine.RegisterScriptableObject(so);
 			return so;
 		}

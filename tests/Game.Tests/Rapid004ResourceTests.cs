@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Rapid.Collections;
+using Rapid.Unity;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // L8 resources: ResourcePackage binary save/read, ResourceDatabase lookups and references,
+    // ResourceCollection (004_Rapid).
+    [Collection("Engine")]
+    public class Rapid004ResourceTests : IDisposable
+    {
+        public Rapid004ResourceTests()
+        {
+            Engine.Reset();
+            ResourceDatabase.Current = null;
+        }
+
+        public void Dispose()
+        {
+            ResourceDatabase.Current = null;
+            Engine.Reset();
+        }
+
+        static ResourcePackage RoundTrip(ResourcePackage pkg, out long unread)
+        {
+            byte[] bytes = pkg.SerializeBytes(1);
+            var copy = new ResourcePackage();
+            using (var reader = new BinaryReader(new MemoryStream(bytes)))
+            {
+                copy.ReadBytes(reader);
+                unread = reader.BaseStream.Length - reader.BaseStream.Position;
+            }
+            return copy;
+        }
+
+        static Material NamedMaterial(string name)
+        {
+            var m = new Material(Shader.Find("Diffuse"));
+            m.name = name;
+            return m;
+        }
+
+        [Fact]
+        public void ResourcePackage_SavedBytesReadBackIntoANewPackage()
+        {
+            var pkg = new ResourcePackage("ui");
+            pkg.InitializeDeadCollections(texts: 2, binaries: 1);
+            pkg.Texts.Add(new TextResource("greeting", "hello"));
+            pkg.Texts.Add(new TextResource("farewell", "bye"));
+            pkg.Binaries.Add(new BinaryResource("blob", new byte[] { 1, 2, 3 }));
+
+            long unread;
+            var copy = RoundTrip(pkg, out unread);
+
+            Assert.Equal(0, unread);
+            Assert.Equal("ui", copy.PackageName);
+            Assert.Equal(2, copy.Texts.Count);
+            Assert.Equal("bye", copy.Texts.TryFind("farewell").Text);
+            Assert.Equal(new byte[] { 1, 2, 3 }, ((BinaryResource)copy.TryFindResource("blob")).Bytes);
+        }
+
+        [Fact]
+        public void ResourcePackage_HeaderCountsEveryBlockWritten()
+        {
+            // Only a later collection holds items: empty collections before it must not use up
+            // the block count of the header.
+            var pkg = new ResourcePackage("data");
+            pkg.InitializeDeadCollections(binaries: 1);
+            pkg.Binaries.Add(new BinaryResource("level", new byte[] { 9 }));
+            pkg.AddFont(new Font { name = "Arial" });
+
+            long unread;
+            var copy = RoundTrip(pkg, out unread);
+
+            Assert.Equal(0, unread);
+            Assert.Equal(new byte[] { 9 }, copy.Binaries.TryFind("level").Bytes);
+            Assert.Equal("Arial", copy.Fonts[0].name);
+            Assert.Null(copy.Texts);
+        }
+
+        [Fact]
+        public void ResourcePackage_UnknownVersionReadsNothingMore()
+        {
+            var copy = new ResourcePackage("kept");
+            var stream = new MemoryStream();
+            var writer = new BinaryWriter(stream);
+            writer.Write(2);
+            writer.Write("other");
+            stream.Position = 0;
+
+            Assert.Equal(2, copy.ReadHeaderBytes(new BinaryReader(stream)));
+            Assert.Equal("kept", copy.PackageName);
+        }
+
+        [Fact]
+        public void ResourceDatabase_EarlierPackagesShadowLaterOnesAndTypedLookupLooksPastThem()
+        {
+            var db = new ResourceDatabase();
+            var first = new ResourcePackage("first");
+            first.InitializeDeadCollections(texts: 1);
+            first.Texts.Add(new TextResource("logo", "text"));
+            var second = new ResourcePackage("second");
+            var tex = new Texture2D(4, 4) { name = "logo" };
+            second.AddTextures2D(new[] { tex });
+            db.AddPackages(new IResourcePackage[] { first, second, null, first });
+
+            Assert.Equal(3, db.Packages.Count);
+            Assert.IsType<TextResource>(db.TryFindResource("logo"));
+            Assert.Same(tex, db.TryFindResource("logo", "texture2d"));
+            Assert.Same(tex, db.TryFindTexture2D("logo"));
+            Assert.Same(second, db.ContainsTexture2D(tex));
+            Assert.Same(second, db.SearchPackageInPath("second/logo"));
+            Assert.Null(db.TryFindResource("missing"));
+        }
+
+        [Fact]
+        public void ResourceDatabase_DeleteResourceRemovesAndDestroys()
+        {
+            var db = new ResourceDatabase();
+            var mat = NamedMaterial("red");
+            db.AnyPackage.AddMaterials(mat);
+
+            Assert.True(db.DeleteResource((object)mat));
+            Assert.Null(db.TryFindMaterial("red"));
+            Engine.Step();
+            Assert.True(mat == null);
+
+            Assert.False(db.DeleteResource((object)NamedMaterial("loose")));
+            Assert.False(db.DeleteResource("nothing"));
+
+            db.AnyPackage.AddMaterials(NamedMaterial("blue"));
+            Assert.True(db.DeleteResource("blue"));
+            Assert.Null(db.TryFindMaterial("blue"));
+        }
+
+        [Fact]
+        public void ResourceDatabase_ReferencesReadBackInStepWithTheWriter()
+        {
+            var db = new ResourceDatabase();
+            var mat = NamedMaterial("stone");
+            db.AnyPackage.AddMaterials(mat);
+            var orphan = NamedMaterial("orphan");
+
+            var stream = new MemoryStream();
+            var writer = new BinaryWriter(stream);
+            // A package material, an unsupported object, nothing, and a material in no package.
+            db.WriteReferencesBytes(writer, new List<object> { mat, new object(), null, orphan, mat });
+            writer.Write(12345);
+            db.WriteReferenceBytes(writer, mat);
+            stream.Position = 0;
+            var reader = new BinaryReader(stream);
+
+            var read = new List<Material>();
+            db.ReadReferences(reader, read, ResourcePackage.MaterialCollectionIndex);
+
+            Assert.Equal(new[] { mat, null, null, null, mat }, read);
+            Assert.Equal(12345, reader.ReadInt32());
+            Assert.Same(mat, db.ReadReference(reader, ResourceRequestResult.FindBestSimilar));
+        }
+
+        [Fact]
+        public void ResourceDatabase_ReferenceToAMissingPackageReadsAsNull()
+        {
+            var db = new ResourceDatabase();
+            var stream = new MemoryStream();
+            var writer = new BinaryWriter(stream);
+            writer.Write((byte)ResourceReferenceType.FromPackage);
+            writer.Write("gone");
+            writer.Write("stone");
+            stream.Position = 0;
+
+            Assert.Null(db.ReadReference(new BinaryReader(stream), ResourcePackage.MaterialCollectionIndex));
+            Assert.Equal(stream.Length, stream.Position);
+        }
+
+        [Fact]
+        public void ResourceCollection_FindRulesAndValidCount()
+        {
+            var col = new ResourceCollection<Texture2D>("Textures", 2, new UnityResourceIdLookup<Texture2D>());
+            var a = new Texture2D(2, 2) { name = "ui/button" };
+            var b = new Texture2D(2, 2) { name = "ui/panel" };
+            col.AddRange(new[] { a, b });
+
+            Assert.Same(a, col.Find("ui/button"));
+            Assert.Throws<Exception>(() => col.Find("ui/none"));
+            Assert.Throws<Exception>(() => col.Find(""));
+            Assert.Null(col["ui/none"]);
+            Assert.Same(b, col.TryFindResource("res/ui/panel", 4));
+            Assert.Equal("texture2d", col.ResourceTypeName);
+
+            var found = new List<object>();
+            col.SearchContains("PANEL", found);
+            Assert.Equal(new object[] { b }, found);
+
+            UnityEngine.Object.DestroyImmediate(a);
+            Assert.Equal(2, col.Count);
+            Assert.Equal(1, col.GetValidResourcesCount());
+
+            col.RemoveResource("ui/panel");
+            Assert.Equal(1, col.Count);
+        }
+    }
+}
