@@ -4,6 +4,7 @@ using UnityEngine;
 using Rapid;
 using Rapid.Unity;
 using Rapid.Sprites;
+using Sprite = Rapid.Sprites.Sprite;
 
 public class FlashSprite : PooledObject
 {

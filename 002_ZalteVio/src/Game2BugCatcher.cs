@@ -1,8 +1,5 @@
-using RapidAI;
-using RapidAI.Fuzzy.ANFIS;
 using Rapid;
 using Rapid.Unity;
-using Rapid.RapidCS;
 using Rapid.Sprites;
 using Rapid.Input;
 using UnityEngine;
@@ -61,7 +58,7 @@ public class Game2BugCatcher : MonoExtended
     {
 		if(DragPointer != null)
         {
-            if(DragPointer.State == PointerState.Up)
+            if(DragPointer.State == ActionState.Up)
             {
                 DragPointer = null;
                 return;

@@ -13,6 +13,7 @@ using ZalteVio.Movies;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
+using Sprite = Rapid.Sprites.Sprite;
 
 public class Gaming1378 : MiniGame, IGuiEventReciever
 {

@@ -2,11 +2,8 @@ using UnityEngine;
 
 using Rapid;
 using Rapid.Unity;
-using Rapid.Utilities;
-using Rapid.Math;
 using Rapid.Sprites;
 using Rapid.Unity.Localization;
-using Rapid.Unity.Cameras;
 using ZalteVio.Movies;
 
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using PRIDALIN;
-using PRIDALIN.HitAction;
 
 
 /// <summary>

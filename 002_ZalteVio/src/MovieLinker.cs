@@ -171,15 +171,14 @@ public class MovieLinker : MonoExtended
 	public Color MovieBgColor = Color.black;
 	public bool IsPlaying {get;set;}
 
-	public void StreamMovie(string source, bool local)
+	public void StreamMovie(string source, bool local = false)
 	{
 		StartCoroutine(StreamMovieRoutine(source, local));
 	}
 
 	public IEnumerator StreamMovieRoutine(string source, bool local)
 	{
-		// A second call does nothing while a movie is playing. Return paths before the end leave
-		// IsPlaying set to true.
+		// A second call does nothing while a movie is playing.
 		if (IsPlaying) yield break;
 
 		IsPlaying = true;
@@ -201,18 +200,24 @@ public class MovieLinker : MonoExtended
 				}
 			}
 			LaunchMovie("file://" + path);
+			IsPlaying = false;
 			yield break;
 		}
 
 		if (Application.internetReachability == NetworkReachability.NotReachable)
 		{
 			PopupDialog.ShowPopup(LanguageDatabase.GetText("NoServer"), 2.5f, true);
+			IsPlaying = false;
 			yield break;
 		}
 
 		ReturnString result = new ReturnString();
 		yield return StartCoroutine(GetRealUrlRoutine(source, false, result));
-		if (result.Result == null) yield break;
+		if (result.Result == null)
+		{
+			IsPlaying = false;
+			yield break;
+		}
 
 		var url = result.Result;
 		if (Debug.isDebugBuild)

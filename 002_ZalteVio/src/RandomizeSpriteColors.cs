@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using RapidAI;
-using RapidAI.Fuzzy.ANFIS;
 using Rapid;
 using Rapid.Unity;
-using Rapid.RapidCS;
 using Rapid.Sprites;
 using Rapid.Input;
 using UnityEngine;

@@ -134,8 +134,8 @@ public class TopDownGame : MonoBehaviour
 		
 		if(BankLigth.GetComponent<Spriteloader>())
 		{
-			Car.LLigth.GetComponent<Spriteloader>().Start();
-			Destroy(Car.LLigth.GetComponent<Spriteloader>());
+			BankLigth.GetComponent<Spriteloader>().Start();
+			Destroy(BankLigth.GetComponent<Spriteloader>());
 			Aura.GetComponent<SpriteRenderer>().sprite = Car.LLigth.GetComponent<SpriteRenderer>().sprite;
 			BankLigth.sprite = Car.LLigth.GetComponent<SpriteRenderer>().sprite;
 		}

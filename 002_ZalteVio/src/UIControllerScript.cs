@@ -207,7 +207,7 @@ public class UIControllerScript : MonoBehaviour
 			if (Sounds.X) {
 				Sounds.X = null;
 			}
-			Application.LoadLevel("IndaiScene");
+			Application.LoadLevel("IndiaScene");
 		}
     }
 
@@ -217,9 +217,9 @@ public class UIControllerScript : MonoBehaviour
         soundOffButton.SetActive(false);
         backGroundMusicAudioSource.mute = false;
 		if (Sounds.X) {
-			Sounds.X.musix = 0;
+			Sounds.X.musix = 1;
 		}
-		PlayerPrefsX.SetInt("music", 0);
+		PlayerPrefsX.SetInt("music", 1);
         PlayerPrefs.Save();
     }
 
@@ -229,9 +229,9 @@ public class UIControllerScript : MonoBehaviour
         soundOffButton.SetActive(true);
         backGroundMusicAudioSource.mute = true;
 		if (Sounds.X) {
-			Sounds.X.musix = 1;
+			Sounds.X.musix = 0;
 		}
-		PlayerPrefsX.SetInt("music", 1);
+		PlayerPrefsX.SetInt("music", 0);
 		PlayerPrefs.Save();
             
     }

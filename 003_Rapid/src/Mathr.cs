@@ -860,7 +860,7 @@ namespace Rapid
 		/// <param name="a"></param>
 		/// <param name="b"></param>
 		/// <returns></returns>
-		public static float Max (float a, float b) { return (a > b ? a : b); }
+		public static float Max (this float a, float b) { return (a > b ? a : b); }
 		/// <summary>
 		/// Returns the largest float value between the three values supplied
 		/// </summary>
@@ -1052,7 +1052,7 @@ namespace Rapid
 		/// <param name="min"></param>
 		/// <param name="max"></param>
 		/// <returns></returns>
-		public static int Clamp (int val, int min, int max) { return (val < min ? min : (val > max ? max : val)); }
+		public static int Clamp (this int val, int min, int max) { return (val < min ? min : (val > max ? max : val)); }
 		/// <summary>
 		/// Clamps a value between minimum and maximum values, inclusive.
 		/// </summary>

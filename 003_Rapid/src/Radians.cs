@@ -204,7 +204,7 @@ namespace Rapid
         /// <summary>
         /// For example, -90 becomes 270. Both 0 and 360 pass through unchanged.
         /// </summary>
-        public static float WrapAbs(float angle)
+        public static float WrapAbs(this float angle)
         {
             while (angle < 0f) angle += 360f;
             while (angle > 360f) angle -= 360f;

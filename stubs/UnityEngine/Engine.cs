@@ -677,7 +677,7 @@ namespace UnityEngine
 			}
 		}
 
-		static bool Serialized(FieldInfo f)
+		internal static bool Serialized(FieldInfo f)
 		{
 			if (f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
 			if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) return false;

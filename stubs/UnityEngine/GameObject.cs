@@ -122,7 +122,7 @@ namespace UnityEngine
 			{
 				foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
 				{
-					if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.IsInitOnly || f.IsNotSerialized || f.GetValue(owner) != null)
+					if (!Engine.Serialized(f) || f.IsInitOnly || f.GetValue(owner) != null)
 						continue;
 					Type ft = f.FieldType;
 					if (ft.IsArray)

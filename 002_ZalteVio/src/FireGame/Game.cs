@@ -299,10 +299,11 @@ namespace FireGame
         }
 
         /// <summary>
-        /// Reports the face currently held in diceNum plus one, so the move is 1 to 6 squares.
+        /// Draws a new face into diceNum and reports it plus one, so the move is 1 to 6 squares.
         /// </summary>
         private IEnumerator rollDice()
         {
+            diceNum = randomDice;
             yield return new WaitForSeconds(0.103f);
 			
 			DiceRollCompleteEvent(diceNum + 1);

@@ -2,6 +2,7 @@ using UnityEngine;
 using Rapid;
 using Rapid.Unity;
 using Rapid.Sprites;
+using Sprite = Rapid.Sprites.Sprite;
 
 namespace ZalteVio {
     

@@ -6,7 +6,6 @@ using Rapid;
 using Rapid.Input;
 using Rapid.Sprites;
 using Rapid.Unity;
-using Rapid.Unity.Audio;
 using Rapid.Unity.Behaviours;
 using Rapid.Unity.Gui;
 using Rapid.Xml;
@@ -889,7 +888,7 @@ namespace ZalteVio
                 _dragPointer = pointer;
                 // In auto paint mode, the board takes the pointer so it can paint. The pointer
                 // state is then set to Unused2.
-                pointer.State = InputState.Unused2;
+                pointer.State = ActionState.Unused2;
                 return true;
             }
 

@@ -1,4 +1,5 @@
 using Rapid.Sprites;
+using Sprite = Rapid.Sprites.Sprite;
 using Rapid.Unity;
 using System;
 using System.Linq;

@@ -124,7 +124,7 @@ namespace ZalteVio {
         }
 
         public void SeekRotation(Vector2 up, float rotationSpeed) {
-            SeekRotation(Radians2.ToRadians(up) * Mathr.Rad2Deg, rotationSpeed);
+            SeekRotation(Radians2.ToRadians(up) * Mathf.Rad2Deg, rotationSpeed);
         }
         public void SeekRotation(float degrees, float rotationSpeed) {
             _currentSpeed = rotationSpeed;
@@ -197,7 +197,7 @@ namespace ZalteVio {
             Drawing.DebugDrawPartialEllipse2(
                 t.position,
                 new Vector2(DragHandleRadius, DragHandleRadius),
-                Mathr.Deg2Rad * MinAngle, Mathr.Deg2Rad * MaxAngle,
+                Mathf.Deg2Rad * MinAngle, Mathf.Deg2Rad * MaxAngle,
                 Color.green);
             Debug.DrawRay(t.position, Quaternion.Euler(0, 0, DragArc.AngleDegrees) * Vector3.up, Color.green);
 

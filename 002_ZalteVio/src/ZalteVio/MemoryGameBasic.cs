@@ -4,7 +4,6 @@ using Rapid.Input;
 using Rapid.Unity;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using Rapid.Unity.Internal;
 
 namespace ZalteVio
 {
@@ -239,7 +238,7 @@ namespace ZalteVio
 		{
 			_pointer = pointer;
 			// The pointer is only read each frame. The hit test runs in Update, not here.
-			_pointer.State = InputState.CanMove;
+			_pointer.State = ActionState.CanMove;
 			return true;
 		}
 	}

@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Rapid;
-using Rapid.Packing;
 using Rapid.Sprites;
+using Sprite = Rapid.Sprites.Sprite;
 using Rapid.Unity;
 using Rapid.Unity.Localization;
 using Rapid.Unity.Behaviours;

@@ -5,7 +5,6 @@ using Rapid.Unity;
 using Rapid.Unity.Behaviours;
 using Rapid.Unity.Gui;
 using Rapid.Unity.Localization;
-using Rapid.Unity.Values;
 using ZalteVio.Movies;
 using UnityEngine;
 

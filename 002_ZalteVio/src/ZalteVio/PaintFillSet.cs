@@ -3,8 +3,6 @@ using Rapid;
 using Rapid.Collections;
 using UnityEngine;
 using Rapid.Unity;
-using Rapid.Unity.Internal;
-using Texture = Rapid.Unity.OpenGl.Texture;
 
 namespace ZalteVio
 {

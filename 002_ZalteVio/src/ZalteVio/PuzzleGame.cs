@@ -242,7 +242,7 @@ namespace ZalteVio
 					_dragPointer = pointer;
 					// PreventDrag keeps the pointer from moving other things while a piece is
 					// held.
-					_dragPointer.State = InputState.PreventDrag;
+					_dragPointer.State = ActionState.PreventDrag;
 					_dragQuad = piece;
 					_dragQuad.Size2 = BigSize;
 					_dragQuad.transform.SetPosition(target);

@@ -1,7 +1,6 @@
 using System;
 
 using UnityEngine;
-using RExt = Rapid.RapidCS.RapidExtensions;
 
 namespace ZalteVio
 {

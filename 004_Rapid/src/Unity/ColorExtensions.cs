@@ -10,7 +10,7 @@ namespace Rapid.Unity
 		/// <summary>
 		/// a at t 0, b at t 1.
 		/// </summary>
-		public static Color32 Lerp(float t, Color32 a, Color32 b) { return Color32.Lerp(a, b, t); }
+		public static Color32 Lerp(this float t, Color32 a, Color32 b) { return Color32.Lerp(a, b, t); }
 		public static Color Lerp(float t, Color a, Color b) { return Color.Lerp(a, b, t); }
 
 		public static Color32 GetMultiplyRgba(this Color32 c, float f)

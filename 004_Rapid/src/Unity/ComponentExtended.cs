@@ -68,6 +68,27 @@ namespace Rapid.Unity
 			set { gameObject.layer = value; }
 		}
 
+		public virtual new Renderer renderer
+		{
+			get { return GetComponent<Renderer>(); }
+		}
+
+		/// <summary>
+		/// The first camera that renders this object's layer, or null.
+		/// </summary>
+		public Camera AppropriateCamera
+		{
+			get
+			{
+				Camera[] cameras = Camera.allCameras;
+				for (int i = 0; i < cameras.Length; i++)
+				{
+					if (Mask.GetFlagAt(cameras[i].cullingMask, gameObject.layer)) return cameras[i];
+				}
+				return null;
+			}
+		}
+
 		public Vector2 Position2
 		{
 			get { return CachedTransform.position; }

@@ -344,8 +344,16 @@ namespace Rapid.Unity {
             return _animations != null ? _animations.GetAnimation(name) : null;
         }
 
+        public void Play() {
+            Play(_defaultAnimation);
+        }
+
         public void Play(int anim) {
             Play(GetAnimation(anim), _reverse, _delay);
+        }
+
+        public void Play(string anim) {
+            Play(anim, _reverse, _delay);
         }
 
         public void Play(int anim, bool reversed) {

@@ -35,6 +35,8 @@ namespace Rapid.Unity
 		/// The integer point (components floored).
 		/// </summary>
 		public static Point2 Point(this Vector2 v) { return new Point2(v.x, v.y); }
+		public static Point2 Multiply(this Point2 p, Vector2 v) { return new Point2(p.x * v.x, p.y * v.y); }
+		public static Vector2 Divide(this Vector2 a, Vector2 b) { return new Vector2(a.x / b.x, a.y / b.y); }
 		public static Vector2 Vector(this Point2 p) { return new Vector2(p.x, p.y); }
 
 		public static Vector2 Size(this Rect r) { return new Vector2(r.width, r.height); }

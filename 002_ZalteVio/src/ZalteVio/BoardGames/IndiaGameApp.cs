@@ -418,6 +418,7 @@ namespace ZalteVio.BoardGames
 
             if( this._isRestoring )
             {
+                this._didRestore = true;
                 this.UpdatePurchased();
                 return;
             }
@@ -443,9 +444,10 @@ namespace ZalteVio.BoardGames
                 PopupLoader.Show( 6f );
             }
 
-            // Only raises the flag and shows the loader. Update then counts _restoreTimer down and
-            // closes the restore.
+            // Update counts _restoreTimer down and closes the restore.
             this._isRestoring = true;
+            this._restoreTimer = 2f;
+            Store.RestorePurchases();
         }
 
         private System.Collections.IEnumerator RestoreRoutine( float delay )
@@ -608,7 +610,7 @@ namespace ZalteVio.BoardGames
 
             if( result )
             {
-                pointer.State = PointerState.Active;
+                pointer.State = ActionState.Active;
             }
             else
             {
@@ -1078,6 +1080,9 @@ namespace ZalteVio.BoardGames
 
         private void PlayMovie( string source )
         {
+            if( MovieLinker.Instance.IsPlaying ) return;
+
+            MovieLinker.Instance.StreamMovie( source, false );
         }
     }
 }

@@ -466,10 +466,10 @@ namespace ZalteVio.Books
                 {
                     //Fine
                 }
-                else if (!this.IsDoneTurning && pointer.State != InputState.Closed)
+                else if (!this.IsDoneTurning && pointer.State != ActionState.Closed)
                     _queuePageTurns += dir ? 1 : -1;
 
-                pointer.State = InputState.Closed;
+                pointer.State = ActionState.Closed;
                 pointer.AssignedObject = null;
             }
 
@@ -485,13 +485,13 @@ namespace ZalteVio.Books
 
         public bool AssignPointer(InputPointer pointer)
         {
-            pointer.State = Rapid.Input.InputState.DownAssigned;
+            pointer.State = Rapid.Input.ActionState.DownAssigned;
             return true;
         }
 
         public void ReleasePointer(InputPointer pointer)
         {
-            if (pointer.State != InputState.Closed)
+            if (pointer.State != ActionState.Closed)
             {
                 // Page tap events are checked only while no turn is running.
                 if (_state == State.WaitForInput || _state == State.WaitForOption)

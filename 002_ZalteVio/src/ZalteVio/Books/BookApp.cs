@@ -338,7 +338,7 @@ namespace ZalteVio.Books
 
 			var result = Control.AssignPointer(this._pointers, Application.isEditor);
 
-			if (result) pointer.State = InputState.Down;
+			if (result) pointer.State = ActionState.Down;
 
 			if (MemoryGame.Active)
 				MemoryGame.AssignPointer(pointer);
@@ -691,6 +691,7 @@ namespace ZalteVio.Books
 
 			_isRestoring = true;
 			_restoreTimer = 2;
+			Store.RestorePurchases();
 		}
 
 		IEnumerator RestoreRoutine(float delay)

@@ -16,12 +16,12 @@ namespace ZalteVio.Books
 		public StoryText[] Texts;
 
 		/// <summary>
-		/// EnglishUS shares the English text. Returns null when no text matches the current
+		/// AmericanEnglish shares the English text. Returns null when no text matches the current
 		/// language.
 		/// </summary>
 		public StoryText GetStoryText()
 		{
-			SystemLanguageExtended language = LanguageDatabase.CurrentLanguage == SystemLanguageExtended.EnglishUS ? SystemLanguageExtended.English : LanguageDatabase.CurrentLanguage;
+			SystemLanguageExtended language = LanguageDatabase.CurrentLanguage == SystemLanguageExtended.AmericanEnglish ? SystemLanguageExtended.English : LanguageDatabase.CurrentLanguage;
 
 			for (int i = 0; i < Texts.Length; i++)
 			{
@@ -50,7 +50,7 @@ namespace ZalteVio.Books
 				textDivs[i] = textDivs[i].Trim();
 			}
 
-			bool isEnglishUS = LanguageDatabase.CurrentLanguage == SystemLanguageExtended.EnglishUS;
+			bool isEnglishUS = LanguageDatabase.CurrentLanguage == SystemLanguageExtended.AmericanEnglish;
 			string languageFolder = isEnglishUS ? SystemLanguageExtended.English.ToString() : LanguageDatabase.CurrentLanguage.ToString();
 
 			int pageNumber = 1;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using ZalteVio;
-using ZalteVio.SimpleCharacterController;
 using System.Collections.Generic;
 using ZalteVio.ToddlerGarage;
 namespace ZalteVio.FIARN{

@@ -2,7 +2,6 @@ using UnityEngine;
 using Rapid.Sprites;
 using Rapid.Unity;
 using Rapid.Unity.Gui;
-using Rapid.Unity.Common;
 using Rapid.Unity.Behaviours;
 using Rapid;
 

@@ -164,7 +164,7 @@ namespace ZalteVio.Movies
 				case State.Running:
 					if (_dragPointer != null)
 					{
-						if (_dragPointer.State != InputPointerState.Pressed)
+						if (_dragPointer.State != ActionState.Pressed)
 						{
 							_dragPointer = null;
 						}
@@ -307,7 +307,7 @@ namespace ZalteVio.Movies
 				_dragPointer = pointer;
 				// Forces Pressed so the first Update keeps the drag instead of dropping the
 				// pointer.
-				_dragPointer.State = InputPointerState.Pressed;
+				_dragPointer.State = ActionState.Pressed;
 				//Set current drag piece
 				_currentDragPiece = curr;
 			}

@@ -3,15 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Rapid;
 using Rapid.Collections;
-using Rapid.Content;
 using Rapid.Input;
-using Rapid.RapidCS;
-using Rapid.Serialization;
 using Rapid.Sprites;
-using Rapid.Sprites.Animation;
 using Rapid.Unity;
 using UnityEngine;
-using RExt = Rapid.RapidCS.RapidExtensions;
 
 namespace ZalteVio.Movies
 {
@@ -466,7 +461,7 @@ namespace ZalteVio.Movies
                 return true;
 
             BugCatcher.Drag(pointer);
-            pointer.State = PointerState.Handled;
+            pointer.State = ActionState.Handled;
 
             OnDrag();
 

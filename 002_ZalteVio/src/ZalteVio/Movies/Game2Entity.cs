@@ -2,15 +2,10 @@ using System;
 using System.Collections.Generic;
 using Rapid;
 using Rapid.Collections;
-using Rapid.Content;
 using Rapid.Input;
-using Rapid.RapidCS;
-using Rapid.Serialization;
 using Rapid.Sprites;
-using Rapid.Sprites.Animation;
 using Rapid.Unity;
 using UnityEngine;
-using RExt = Rapid.RapidCS.RapidExtensions;
 
 namespace ZalteVio.Movies
 {

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Rapid;
 using Rapid.Sprites;
+using Sprite = Rapid.Sprites.Sprite;
 using Rapid.Unity;
 using UnityEngine;
 using Mathr = Rapid.Mathr;

@@ -1,5 +1,6 @@
 using Rapid;
 using Rapid.Sprites;
+using Sprite = Rapid.Sprites.Sprite;
 using Rapid.Unity;
 using UnityEngine;
 

@@ -311,7 +311,7 @@ namespace ZalteVio.Movies
                 case Game7State.Aiming:
                     if (_dragPointer != null)
                     {
-                        if (_dragPointer.State == InputPointerState.Down)
+                        if (_dragPointer.State == ActionState.Down)
                         {
                             if (_arrowTimer > 0.0f)
                             {
@@ -850,7 +850,7 @@ namespace ZalteVio.Movies
                         _dragPointer = pointer;
                         // Forcing Down claims the pointer. Update later treats any other state as
                         // release.
-                        _dragPointer.State = InputPointerState.Down; // take control
+                        _dragPointer.State = ActionState.Down; // take control
                         return true;
                     }
                     return false;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using Rapid;
 using Rapid.IO;
-using Rapid.Math;
 using Rapid.Sprites;
 using Rapid.Unity;
 using Rapid.Unity.Localization;
@@ -324,7 +323,7 @@ namespace ZalteVio.Movies
 		{
 			_pointer = pointer;
 			// Marks the pointer as taken by this game.
-			_pointer.State = InputState.Invalid;
+			_pointer.State = ActionState.Invalid;
 			
 			return true;
 		}

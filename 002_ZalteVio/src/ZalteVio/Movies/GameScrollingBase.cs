@@ -4,10 +4,10 @@ using Rapid;
 using Rapid.Sprites;
 using Rapid.Unity;
 using Rapid.Input;
-using Rapid.AIEasing.Curves;
 using System.Collections.Generic;
 
 using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
 
 namespace ZalteVio.Movies
 {

@@ -2,12 +2,9 @@ using UnityEngine;
 
 using Rapid;
 using Rapid.Unity;
-using Rapid.Utilities;
-using Rapid.Math;
 using Rapid.Input;
 using Rapid.Sprites;
 using Rapid.Unity.Localization;
-using Rapid.Unity.Cameras;
 
 namespace ZalteVio.Movies
 {

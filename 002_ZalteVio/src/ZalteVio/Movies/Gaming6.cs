@@ -3,11 +3,9 @@ using System;
 using UnityEngine;
 
 using Rapid;
-using Rapid.Math;
 using Rapid.Unity;
 using Rapid.Input;
 using Rapid.Sprites;
-using Rapid.Unity.Du;
 
 namespace ZalteVio.Movies
 {

@@ -5,6 +5,7 @@ using Rapid.Unity.Gui;
 using Rapid.Unity.Localization;
 using Rapid.Xml;
 using Rapid.Input;
+using Rapid.Sprites;
 using System.Collections.Generic;
 
 namespace ZalteVio.Movies

@@ -167,7 +167,7 @@ namespace ZalteVio.Movies
 
                     var quad = QuadPool.GetObject<Rapid.Unity.PooledObject>().GetComponent<Rapid.Sprites.SpriteQuad>();
                     quad.SetSize(SubSize, SubSize);
-                    quad.Anchors = Rapid.Sprites.SpriteFlags.HorizontalCenter | Rapid.Sprites.SpriteFlags.Top;
+                    quad.Anchors = Rapid.Sprites.SpriteFlags.AnchorCenter | Rapid.Sprites.SpriteFlags.AnchorTop;
                     quad.transform.SetParent(CanvasRoot.transform, new Vector3(i.x * SubSize, i.y * SubSize, 0));
                     quad.SetActive(true);
                     quad.renderer.material.mainTexture = _canvas[i];

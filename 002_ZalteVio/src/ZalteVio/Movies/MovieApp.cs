@@ -290,6 +290,15 @@ namespace ZalteVio.Movies
 				PopupDialog.ShowPopup(LanguageDatabase.GetText("StoreRequiresInternet"), 4.5f, true);
 				return;
 			}
+			
+			if(_isRestoring)return;
+			
+			if(!PopupLoader.Instance.Active)
+				PopupLoader.Show(6f);
+			
+			_isRestoring = true;
+			_restoreTimer = 2f;
+			Store.RestorePurchases();
 		}
 		
 		public void BeginPurchase ()
@@ -564,7 +573,7 @@ namespace ZalteVio.Movies
 			
 			if(multicast)
 			{
-				pointer.State = InputPointer.StateType.Occupied;
+				pointer.State = ActionState.Occupied;
 			}
 			else
 			{
@@ -1062,6 +1071,11 @@ namespace ZalteVio.Movies
 		
 		private void PlayMovie (string source)
 		{
+			if(MovieLinker.Instance.IsPlaying)
+				return;
+			
+			OnPlayVideo();
+			MovieLinker.Instance.StreamMovie(source, false);
 		}
 		
 		

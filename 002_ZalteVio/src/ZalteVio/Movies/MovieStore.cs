@@ -1,6 +1,4 @@
 using Rapid;
-using Rapid.Serialization;
-using Rapid.Serialization.Binary;
 using Rapid.Sprites;
 using Rapid.Unity;
 using Rapid.Unity.Gui;

@@ -4,14 +4,13 @@ using System.Collections.Generic;
 using Rapid;
 using Rapid.Sprites;
 using Rapid.Unity;
-using Rapid.Unity.Audio;
 using Rapid.Unity.Behaviours;
 using Rapid.Unity.Gui;
 using Rapid.Unity.Localization;
 using UnityEngine;
 using LanguageDatabase = Rapid.Unity.Localization.LanguageDatabase;
 using Object = UnityEngine.Object;
-using Rapid.Unity.Particles;
+using Sprite = Rapid.Sprites.Sprite;
 
 namespace ZalteVio.Movies
 {

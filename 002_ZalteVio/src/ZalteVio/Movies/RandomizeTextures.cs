@@ -1,9 +1,6 @@
 using System;
-using RapidAI;
-using RapidAI.Fuzzy.ANFIS;
 using Rapid;
 using Rapid.Unity;
-using Rapid.RapidCS;
 using Rapid.Sprites;
 using Rapid.Input;
 using UnityEngine;

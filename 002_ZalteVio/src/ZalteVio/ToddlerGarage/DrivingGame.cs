@@ -5,9 +5,7 @@ using System.Linq;
 using System.Text;
 using ZalteVio.Movies;
 using Rapid;
-using Rapid.Audio;
 using Rapid.Input;
-using Rapid.Objects;
 using Rapid.Sprites;
 using Rapid.Unity;
 using Rapid.Unity.Behaviours;
@@ -209,7 +207,7 @@ namespace ZalteVio.ToddlerGarage
 				Ui.SetActive(true);
 				// _currentLevel is only set after LoadLevel, so the garage sprite has to be loaded
 				// after it.
-				GarageSprite.sprite = Resources.Load<Sprite>(_currentLevel.GarageHousePath);
+				GarageSprite.sprite = Resources.Load<UnityEngine.Sprite>(_currentLevel.GarageHousePath);
 				_currentLevel.Road.CurrentSpeed = 0f;
 				SetSpeed(0);
 				_openingState = 0;
@@ -279,7 +277,7 @@ namespace ZalteVio.ToddlerGarage
 			GarageSprite.transform.parent = null;
 			if (GarageSprite.sprite != null)
 			{
-				Sprite sprite = GarageSprite.sprite;
+				UnityEngine.Sprite sprite = GarageSprite.sprite;
 				GarageSprite.sprite = null;
 				Resources.UnloadAsset(sprite);
 			}
@@ -660,7 +658,7 @@ namespace ZalteVio.ToddlerGarage
 							TrophyRoot.SetActive(true);
 							TrophyAnimator.Play(0);
 							StringBuilder str = new StringBuilder();
-							StringTools.FormatTimeSpan(str, _runTimer, "00");
+							StringTools.FormatTimeSpan(str, _runTimer, "00", null, "00", null, "00", null, ':');
 							TimerText.text = str.ToString();
 						}
 					}

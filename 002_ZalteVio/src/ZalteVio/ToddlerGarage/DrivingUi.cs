@@ -11,7 +11,7 @@ using Rapid.Xml;
 
 namespace ZalteVio.ToddlerGarage
 {
-	public class DrivingUi : MonoExtended
+	public class DrivingUi : MonoExtended, IGuiEventReciever
 	{
 		public float LeverRotationSpeed = 10f;
 		public float SteeringWheelRadiusMin = 130f;
@@ -560,7 +560,7 @@ namespace ZalteVio.ToddlerGarage
 			if(WhiperRod != null && WhiperRod.Hit(worldPos))
 			{
 				_dragPointer = pointer;
-				pointer.State = InputPointerStateFlags.Captured;
+				pointer.State = ActionState.Captured;
 				_dragLever = WhiperRod;
 
 				// A step of 9999 moves the lever straight to the touch point instead of easing
@@ -572,7 +572,7 @@ namespace ZalteVio.ToddlerGarage
 			else if(BlinkerRod != null && BlinkerRod.Hit(worldPos))
 			{
 				_dragPointer = pointer;
-				pointer.State = InputPointerStateFlags.Captured;
+				pointer.State = ActionState.Captured;
 				_dragLever = BlinkerRod;
 
 				BlinkerRod.Drag(worldPos, 9999);
@@ -595,7 +595,7 @@ namespace ZalteVio.ToddlerGarage
 							dist >= SteeringWheelRadiusMin * SteeringWheelRadiusMin)
 						{
 							_dragPointer = pointer;
-							pointer.State = InputPointerStateFlags.Captured;
+							pointer.State = ActionState.Captured;
 							_dragSteering = true;
 							// Stores the offset between the wheel's rotation and the grab
 							// direction, so the wheel keeps its angle at the first touch instead
@@ -618,7 +618,7 @@ namespace ZalteVio.ToddlerGarage
 						if((worldPos - stickTest).SqrMagnitude() <= SteeringWheelStickWidth * SteeringWheelStickWidth)
 						{
 							_dragPointer = pointer;
-							pointer.State = InputPointerStateFlags.Captured;
+							pointer.State = ActionState.Captured;
 							_dragSteering = true;
 							_startDragRot = SteeringWheel.rotation * Quaternion.FromToRotation((worldPos - center).normalized, Vector3.up);
 

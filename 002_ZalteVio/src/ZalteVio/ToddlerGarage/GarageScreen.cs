@@ -250,7 +250,7 @@ namespace ZalteVio.ToddlerGarage
                         Debug.Log("Problem with sprite! " + collection.IconSprites[0]);
                     }
                         
-                    icx.Anchors = SpriteFlags.ParentCenter;
+                    icx.Anchors = SpriteFlags.AnchorCenter;
                     var cpx = icon.GetOrAddComponent<CarPart>();
                     CarPart defVariation = collection.Variations[0];
                     cpx.Id = defVariation.Id;
@@ -395,7 +395,7 @@ namespace ZalteVio.ToddlerGarage
                         Debug.Log("Problem with sprite! " + collection.IconSprites[0]);
                     }
 
-                    scx.Anchors = SpriteFlags.ParentCenter;
+                    scx.Anchors = SpriteFlags.AnchorCenter;
                     c = icon.GetOrAddComponent<CarPart>();
                     CarPart parVar = collection.Variations[i];
                     c.Id = parVar.Id;
@@ -643,7 +643,7 @@ namespace ZalteVio.ToddlerGarage
 
                 var icon = SpritePoolInterior.GetObject().GetComponent<Sprite>();
                 icon.SetType(_currentGarage.InteriorIcons[i]);
-                icon.OverwriteAnchorFlag(SpriteFlags.ParentCenter);
+                icon.OverwriteAnchorFlag(SpriteFlags.AnchorCenter);
                 icon.UpdateQuad();
 
                 icon.transform.SetParent(btn.transform, Vector3.zero);

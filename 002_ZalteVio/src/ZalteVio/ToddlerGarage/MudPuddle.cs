@@ -2,7 +2,6 @@ using UnityEngine;
 using Rapid.Unity;
 using Rapid;
 using Rapid.Sprites;
-using Rapid.Unity.TextAnimation;
 
 namespace ZalteVio.ToddlerGarage
 {

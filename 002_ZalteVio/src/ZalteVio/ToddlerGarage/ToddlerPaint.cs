@@ -4,6 +4,7 @@ using UnityEngine;
 using Rapid.Sprites;
 using Rapid.Collections;
 using Rapid.Input;
+using Rapid.Unity;
 
 namespace ZalteVio.ToddlerGarage
 {
@@ -306,7 +307,7 @@ namespace ZalteVio.ToddlerGarage
                     quad.Reserved = true;
 					var sprite = quad.GetComponent<Rapid.Sprites.SpriteQuad>();
                     sprite.SetSize(SubSize * this._pixelsToWorld, SubSize * this._pixelsToWorld);
-                    sprite.Anchors = SpriteFlags.Left | SpriteFlags.Top;
+                    sprite.Anchors = SpriteFlags.AnchorLeft | SpriteFlags.AnchorTop;
 					sprite.transform.SetParent(CanvasMin.transform, new Vector3(v.x * SubSize * this._pixelsToWorld, v.y * SubSize * this._pixelsToWorld));
                     sprite.Layer = layer;
 					quad.SetActive(true);

@@ -8,8 +8,6 @@ using Rapid.Unity;
 using Rapid.Unity.Behaviours;
 using Rapid.Unity.Gui;
 using Rapid.Unity.Localization;
-using Rapid.Unity.Values;
-using ZalteVio.Downloader;
 using UnityEngine;
 
 namespace ZalteVio.WelvoRia
@@ -292,6 +290,9 @@ namespace ZalteVio.WelvoRia
             {
                 PopupLoader.Show(6.0f);
             }
+
+            _isRestoring = true;
+            Store.RestorePurchases();
         }
 
         private IEnumerator RestoreRoutine(float delay)
@@ -302,6 +303,12 @@ namespace ZalteVio.WelvoRia
 
         void Update()
         {
+            // The store is idle again: a restore that brought nothing back ends here.
+            if (_isRestoring && !Store.InUse)
+            {
+                FailedStoreAction();
+            }
+
             if (_purchaseTimer > 0)
             {
                 if (Store.InUse)
@@ -450,7 +457,7 @@ namespace ZalteVio.WelvoRia
 
             if (r)
             {
-                pointer.State = InputState.Stationary; // Cancel to current frame state to not be snatched by the game input handler
+                pointer.State = ActionState.Stationary; // Cancel to current frame state to not be snatched by the game input handler
                 return true;
             }
 

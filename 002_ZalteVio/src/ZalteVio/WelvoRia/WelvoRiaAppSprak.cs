@@ -77,11 +77,10 @@ namespace ZalteVio.WelvoRia
         public Rapid.Unity.Behaviours.ColorTweener LoadFader;
 
         public GameObject[] Locks;
-        /// <summary>
-        /// Starts as true, so unless other code clears it, Start skips the restore attempt and
-        /// UpdatePurchased hides every lock.
-        /// </summary>
-        public static bool IsPurchased = true;
+        public static bool IsPurchased
+        {
+            get { return PlayerPrefs.HasKey(UnlockedPrefId) && PlayerPrefs.GetInt(UnlockedPrefId) > 1; }
+        }
 
         public TextMesh PurchasePriceText;
         public WelvoRiaStore Store;
@@ -344,6 +343,9 @@ namespace ZalteVio.WelvoRia
             {
                 PopupLoader.Show(6f);
             }
+
+            _isRestoring = true;
+            Store.RestorePurchases();
         }
 
         private System.Collections.IEnumerator RestoreRoutine(float delay)
@@ -357,6 +359,12 @@ namespace ZalteVio.WelvoRia
 
         void Update()
         {
+            // The store is idle again: a restore that brought nothing back ends here.
+            if (_isRestoring && !Store.InUse)
+            {
+                FailedStoreAction();
+            }
+
             // A value of -1 means no purchase is pending. Both exits restore the full hit mask so
             // the menu takes input again.
             if (_purchaseTimer > 0f)
@@ -528,7 +536,7 @@ namespace ZalteVio.WelvoRia
             bool canContinue = Control.AssignPointer(_pointers, UnityEngine.Application.isEditor);
             if (canContinue)
             {
-                pointer.State = InputPointer.PointerState.Locked;
+                pointer.State = ActionState.Locked;
                 return true;
             }
 

@@ -1,0 +1,1 @@
+public delegate void DialogYesNoResult(bool yes);

@@ -1,0 +1,9 @@
+namespace ZalteVio
+{
+    public enum AppUnlockType
+    {
+        InAppUnlock,
+        Light,
+        Full,
+    }
+}

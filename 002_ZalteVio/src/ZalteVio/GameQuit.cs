@@ -1,0 +1,4 @@
+namespace ZalteVio
+{
+    public delegate void GameQuit();
+}

@@ -1,0 +1,8 @@
+namespace ZalteVio.ToddlerGarage
+{
+    public enum SteeringWheelMode
+    {
+        Circle,
+        Stick,
+    }
+}

@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Rapid.Sprites;
+using Rapid.Unity;
+using Rapid.Unity.Behaviours;
+using Rapid.Unity.Gui;
+using UnityEngine;
+using Xunit;
+using ZalteVio;
+using ZalteVio.Movies;
+using Sprite = Rapid.Sprites.Sprite;
+
+namespace Game.Tests
+{
+    // A1 movie app (MovieApp, MovieStore on the billing stand-in, funpacks, parental lock) and A17 streaming
+    // (MovieLinker), on a scene built as the app's would be.
+    public class AppsMovieTests : IDisposable
+    {
+        const string Sku = "funpack_1";
+
+        readonly string _savedResources = Environment.GetEnvironmentVariable("UNITY_STANDIN_RESOURCES");
+        readonly MovieApp _app;
+        readonly MovieStore _store;
+        readonly ParentLockedPopup _lock;
+        readonly GameObject _storeLock;
+        readonly MovieInfo _movie;
+
+        public AppsMovieTests()
+        {
+            Engine.Reset();
+            GoogleIAB.Reset();
+            PlayerPrefs.DeleteAll();
+            SpriteDatabase.Current = new SpriteDatabase();
+            AppScene.FrameTime(0.05f);
+            AppScene.MakeLanguage();
+            AppScene.MakeSceneParts();
+            _lock = AppScene.MakeParentLock();
+
+            var storeGo = new GameObject("Store");
+            storeGo.SetActive(false);
+            _store = storeGo.AddComponent<MovieStore>();
+            _store.Skus = new[] { Sku };
+
+            var funpacks = new GameObject("Funpacks");
+            funpacks.SetActive(false);
+            var screen = funpacks.AddComponent<FunpackScreen>();
+            screen.Root = new GameObject("FunpackRoot");
+            screen.Funpacks = new[] { new Funpack { StoreId = "pack1", AndroidSkuId = Sku, MovieIds = new[] { "movie2" }, UnlockIds = new[] { "game2" } } };
+            funpacks.SetActive(true);
+
+            var startGo = new GameObject("StoreStart");
+            startGo.SetActive(false);
+            var start = startGo.AddComponent<StoreStartScreen>();
+            start.Store = _store;
+            _storeLock = new GameObject("Lock2");
+            start.Locks = new[] { _storeLock };
+            start.LockIds = new[] { "game2" };
+            start.AllLock = new GameObject("AllLock");
+            start.UnlockAllId = "all";
+
+            var root = new GameObject("MovieApp");
+            root.SetActive(false);
+            _app = root.AddComponent<MovieApp>();
+            _app.Store = _store;
+            _app.StoreStartScreen = start;
+            _app.Music = root.AddComponent<AudioSource>();
+            _app.StoreScreen = new GameObject("StoreScreen");
+            _app.MainAnimator = AppScene.MakeAnimator(new GameObject("Main"));
+            _app.SecondAnimator = AppScene.MakeAnimator(new GameObject("Second"));
+            _app.MainOptions = new GameObject("Options").AddComponent<ScrollList>();
+            _app.TopKuliss = new GameObject("Top").AddComponent<SpriteQuad>();
+            _app.BottomKuliss = new GameObject("Bottom").AddComponent<SpriteQuad>();
+            _app.ScrollPageLeft = new GameObject("Left").AddComponent<Sprite>();
+            _app.ScrollPageRight = new GameObject("Right").AddComponent<Sprite>();
+            _app.ScrollGamePageLeft = new GameObject("GameLeft").AddComponent<Sprite>();
+            _app.ScrollGamePageRight = new GameObject("GameRight").AddComponent<Sprite>();
+            root.SetActive(true);
+            // The menu's opening animation ends before a click counts.
+            Run(4);
+
+            _movie = new MovieInfo { Id = "movie2" };
+        }
+
+        public void Dispose()
+        {
+            GoogleIAB.Reset();
+            PlayerPrefs.DeleteAll();
+            SpriteDatabase.Current = null;
+            Engine.Reset();
+            AppScene.FrameTime(1f / 60f);
+            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
+        }
+
+        static void Run(int frames)
+        {
+            for (int i = 0; i < frames; i++) Engine.Step(0.05f);
+        }
+
+        static bool Online
+        {
+            get { return Application.internetReachability != NetworkReachability.NotReachable; }
+        }
+
+        [Fact]
+        public void LockedMovie_StaysLockedUntilAPaidPurchase()
+        {
+            _store.SetActive(true);
+            Run(2);
+            _movie.UpdateState();
+            Assert.True(_movie.Locked);
+            Assert.True(_storeLock.activeSelf);
+
+            _store.Purchase(Sku);
+            Run(2);
+            _movie.UpdateState();
+            Assert.True(_movie.Locked);
+            Assert.False(FunpackScreen.Instance.HasUnlockedAnyProduct);
+
+            GoogleIAB.PayPurchases = true;
+            _store.Purchase(Sku);
+            Run(2);
+            _movie.UpdateState();
+            Assert.False(_movie.Locked);
+            Assert.True(FunpackScreen.Instance.HasUnlockedAnyProduct);
+            // The store start screen opens the game the pack unlocks.
+            Assert.False(_storeLock.activeSelf);
+        }
+
+        // Bought on another install: the billing service owns it, this app heard nothing.
+        void BuyElsewhere()
+        {
+            _app.gameObject.SetActive(false);
+            GoogleIAB.PayPurchases = true;
+            GoogleIAB.purchaseProduct(Sku);
+            GoogleIAB.PayPurchases = false;
+            Run(1);
+            _app.gameObject.SetActive(true);
+        }
+
+        [Fact]
+        public void ReactivateButton_AfterTheParentCode_RestoresWhatTheStoreOwns()
+        {
+            BuyElsewhere();
+            _movie.UpdateState();
+            Assert.True(_movie.Locked);
+
+            _app.OnClick(new AppScene.Clickable("reactivate"), default(WorldPointer));
+            Assert.True(_lock.Active);
+            AppScene.EnterCode(_lock, AppScene.ShownDigits(_lock));
+            Run(4);
+            _movie.UpdateState();
+            // Without a network the button only says so.
+            Assert.Equal(Online, !_movie.Locked);
+        }
+
+        [Fact]
+        public void ReactivateButton_WithAWrongCode_RestoresNothing()
+        {
+            BuyElsewhere();
+
+            _app.OnClick(new AppScene.Clickable("reactivate"), default(WorldPointer));
+            string first = AppScene.ShownDigits(_lock)[0];
+            AppScene.EnterCode(_lock, new[] { ((int.Parse(first) + 1) % 9).ToString() });
+            Run(4);
+            _movie.UpdateState();
+            Assert.True(_movie.Locked);
+        }
+
+        [Fact]
+        public void VideoButton_Streams_AndIsDoneWhenTheFetchFails()
+        {
+            MovieLinker linker = MovieLinker.Instance;
+            // No server named in the setting: the link request fails (or there is no network).
+            linker.ServerUrl = string.Empty;
+            _app.OnClick(new AppScene.Clickable("video:trailer"), default(WorldPointer));
+            Run(1);
+            Assert.True(linker.IsPlaying);
+            for (int i = 0; i < 200 && linker.IsPlaying; i++)
+            {
+                Run(1);
+                System.Threading.Thread.Sleep(5);
+            }
+            Assert.False(linker.IsPlaying);
+            Assert.True(PopupDialog.ErrorInstance.Active);
+        }
+
+        [Fact]
+        public void LocalMovie_PlaysAndFreesTheLinker()
+        {
+            MovieLinker linker = MovieLinker.Instance;
+            linker.StreamMovie("movie2", true);
+            Run(1);
+            Assert.True(linker.IsPlaying);
+            Run(3);
+            Assert.False(linker.IsPlaying);
+        }
+    }
+}
