@@ -11,13 +11,67 @@ using UnityEngine;
 
 public static class Player
 {
-	// Root name -> the components created, one object each, in order; "Type(Field=Other)" sets a
-	// GameObject field to the object made for Other.
+	// Root name -> the components created, one object each, in order; "Type(Field=Other,...)" sets a field
+	// to the object made for Other (a GameObject, its transform or component of the field's type, or adds
+	// it to a list).
 	public static readonly Dictionary<string, string[]> Roots = new Dictionary<string, string[]>
 	{
 		{ "RapidRuntime", new[] { "Rapid.Unity.RapidRuntime" } },
 		{ "LanguageDatabase", new[] { "Rapid.Unity.RapidRuntime", "Rapid.Unity.Localization.LanguageDatabase" } },
+		{ "MovieApp", App("ZalteVio.Movies.MovieApp") },
+		{ "Game1", MiniGame("ZalteVio.Movies.Game1") },
+		{ "Game2", MiniGame("ZalteVio.Movies.Game2") },
+		{ "Game3", MiniGame("ZalteVio.Movies.Game3") },
+		{ "Game4", MiniGame("ZalteVio.Movies.Game4") },
+		{ "Game5", MiniGame("ZalteVio.Movies.Game5") },
+		{ "Game6", MiniGame("ZalteVio.Movies.Game6") },
+		{ "Game7", MiniGame("ZalteVio.Movies.Game7") },
+		{ "Game8", MiniGame("Game8") },
+		{ "Game9", MiniGame("ZalteVio.Movies.Game9") },
+		{ "Game10", MiniGame("ZalteVio.Movies.Game10") },
+		{ "Gaming1", MiniGame("Gaming1") },
+		{ "Gaming2", MiniGame("ZalteVio.Movies.Gaming2") },
+		{ "Gaming6", MiniGame("ZalteVio.Movies.Gaming6") },
+		{ "Gaming8", MiniGame("Gaming8") },
+		{ "Gaming1378", MiniGame("Gaming1378") },
+		{ "LabGame", MiniGame("ZalteVio.Movies.LabGame") },
+		{ "TDGame", MiniGame("ZalteVio.Movies.TDGame") },
+		{ "policeGaming", MiniGame("ZalteVio.Movies.policeGaming") },
+		{ "BookApp", App("ZalteVio.Books.BookApp") },
+		{ "IndiaGameApp", App("ZalteVio.BoardGames.IndiaGameApp") },
+		{ "FourInARow", new[] { "ZalteVio.FIARN.MainScreenAndChoosePlayer", "ZalteVio.FIARN.PlayArea" } },
+		{ "PoliceBoard", new[] { "ZalteVio.Police.Sounds", "ZalteVio.Police.MainScreenAndPlayerSelect", "ZalteVio.Police.Game" } },
+		{ "WheelRace", new[] { "MainScreenAndPlayerSelect", "GameState", "GameInfo" } },
+		{ "DiceRace", new[] { "DiceManager", "AIManager", "FortuneWheel" } },
+		{ "PoliceCarDice", new[] { "UIControllerScript", "AIAutometicTurnCheckTurn" } },
+		{ "SpinnerRace", new[] { "Game", "ToddlerFlyGame.MainScreenAndPlayerSelect" } },
+		{ "LuckyUnLucky", new[] { "LuckyUnLucky.Game", "LuckyUnLucky.MainScreenAndPlayerSelect" } },
+		{ "FireGame", new[] { "FireGame.Game", "FireGame.MainScreenAndPlayerSelect" } },
+		{ "NewFlyGame", new[] { "NewFlyGame.Game", "NewFlyGame.MainScreenAndPlayerSelect" } },
+		{ "HelicopterGame", new[] { "HelicopterGame", "HeliMovment", "MovmentScript(Heli=HeliMovment)", "UvScrollScript" } },
+		{ "CityBuild", new[] { "CityBuildScript", "CityButton", "MenuScript", "DragScript", "CitySliderScript", "CarAI" } },
+		{ "ToddlerGarageApp", App("ZalteVio.ToddlerGarage.ToddlerGarageApp") },
+		{ "HiddenObject", new[] { "GameScript", "ZalteVio.ToddlerGarage.MenuScript", "StarCheck" } },
+		{ "WelvoRiaApp", App("ZalteVio.WelvoRia.WelvoRiaApp") },
+		{ "WelvoRiaAppSprak", App("ZalteVio.WelvoRia.WelvoRiaAppSprak") },
+		{ "BeadBoard", App("ZalteVio.BeadBoard") },
+		{ "Streaming", new[] { "Rapid.Unity.RapidRuntime", "Rapid.Unity.Localization.LanguageDatabase", "MovieLinker", "FileStreamer",
+			"ZalteVio.MovieManagerScreen", "ZalteVio.DownloadScreen" } },
 	};
+
+	static string[] App(string app)
+	{
+		string name = app.Substring(app.LastIndexOf('.') + 1);
+		return new[] { "Rapid.Unity.RapidRuntime", "Rapid.Unity.Localization.LanguageDatabase", app, "ZalteVio.InputHub(AppHandle=" + name + ")" };
+	}
+
+	// A mini-game is hosted by the movie app, which initializes the games in its list.
+	static string[] MiniGame(string game)
+	{
+		string name = game.Substring(game.LastIndexOf('.') + 1);
+		return new[] { "Rapid.Unity.RapidRuntime", "Rapid.Unity.Localization.LanguageDatabase", "ZalteVio.Movies.MovieApp(Games=" + name + ")", game,
+			"ZalteVio.InputHub(AppHandle=MovieApp)" };
+	}
 
 	// What a scene holds for the framework's components beside the blank placeholders.
 	static readonly Dictionary<string, Action<Component>> Scene = new Dictionary<string, Action<Component>>
@@ -28,6 +82,8 @@ public static class Player
 				new Rapid.Unity.Localization.LanguageFileReference { ResourcePath = "Language/Text" } };
 			db.TextFiles = new TextAsset[0];
 			db.FallbackMappings = new Rapid.Unity.Localization.LanguageMapping[0]; } },
+		{ "UvScrollScript", c => c.gameObject.AddComponent<MeshRenderer>() },
+		{ "CarAI", c => c.gameObject.AddComponent<MeshRenderer>() },
 	};
 
 	public static int Main(string[] args)
@@ -82,7 +138,7 @@ public static class Player
 	public static void Load(string root)
 	{
 		Assembly game = Assembly.Load("Game");
-		var made = new List<KeyValuePair<string, GameObject>>();
+		var made = new List<Component>();
 		var sets = new List<KeyValuePair<Component, string[]>>();
 		foreach (string entry in Roots[root])
 		{
@@ -90,49 +146,80 @@ public static class Player
 			Type type = game.GetType(typeName) ?? game.GetTypes().First(t => t.Name == typeName);
 			GameObject go = new GameObject(type.Name);
 			go.SetActive(false);
-			Component component = go.AddComponent(type);
-			Action<Component> setup;
-			if (Scene.TryGetValue(type.Name, out setup))
-				setup(component);
-			FillReferences(component);
-			made.Add(new KeyValuePair<string, GameObject>(type.Name, go));
+			made.Add(go.AddComponent(type));
 			if (entry.Contains("("))
-				sets.Add(new KeyValuePair<Component, string[]>(component, entry.Split('(')[1].TrimEnd(')').Split('=')));
+				foreach (string set in entry.Split('(')[1].TrimEnd(')').Split(','))
+					sets.Add(new KeyValuePair<Component, string[]>(made[made.Count - 1], set.Split('=')));
 		}
 		foreach (var set in sets)
-			set.Key.GetType().GetField(set.Value[0]).SetValue(set.Key, made.First(m => m.Key == set.Value[1]).Value);
+		{
+			FieldInfo field = set.Key.GetType().GetField(set.Value[0]);
+			GameObject other = made.First(m => m.GetType().Name == set.Value[1]).gameObject;
+			if (field.FieldType == typeof(GameObject))
+				field.SetValue(set.Key, other);
+			else if (field.FieldType == typeof(Transform))
+				field.SetValue(set.Key, other.transform);
+			else if (typeof(IList).IsAssignableFrom(field.FieldType))
+				((IList)(field.GetValue(set.Key) ?? Blank(field.FieldType, field.Name, null))).Add(other.GetComponent(field.FieldType.GetGenericArguments()[0]));
+			else
+				field.SetValue(set.Key, other.GetComponent(field.FieldType));
+		}
+		var blanks = new List<GameObject>();
+		foreach (Component component in made)
+		{
+			Action<Component> setup;
+			if (Scene.TryGetValue(component.GetType().FullName, out setup) || Scene.TryGetValue(component.GetType().Name, out setup))
+				setup(component);
+			FillReferences(component, made, blanks, 2);
+		}
 		if (Camera.main == null)
 		{
 			Camera camera = new GameObject("Main Camera").AddComponent<Camera>();
 			camera.tag = "MainCamera";
 			camera.orthographic = true;
 		}
-		foreach (var m in made)
-			m.Value.SetActive(true);
+		foreach (GameObject go in blanks.Concat(made.Select(m => m.gameObject)))
+			go.SetActive(true);
 	}
 
-	// Serialized references the code reads get blank placeholder objects of the field's type.
-	public static void FillReferences(object owner)
+	// Serialized references the code reads get the scene's root component of the field's type, else blank
+	// placeholder objects of that type, whose own references are filled likewise to the given depth.
+	public static void FillReferences(object owner, List<Component> roots, List<GameObject> blanks, int depth)
 	{
 		for (Type t = owner.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
 		{
 			foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || field.GetValue(owner) != null)
+				if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || !IsEmpty(field.GetValue(owner)))
 					continue;
-				object blank = Blank(field.FieldType, field.Name);
-				if (blank != null)
-					field.SetValue(owner, blank);
+				object value = roots.FirstOrDefault(c => field.FieldType.IsInstanceOfType(c) && field.FieldType.Assembly == c.GetType().Assembly)
+					?? Blank(field.FieldType, field.Name, blanks);
+				if (value == null)
+					continue;
+				field.SetValue(owner, value);
+				if (value is Component && !roots.Contains((Component)value) && depth > 0)
+					FillReferences(value, roots, blanks, depth - 1);
 			}
 		}
 	}
 
-	static object Blank(Type type, string name)
+	static bool IsEmpty(object value)
+	{
+		return value == null || (value is UnityEngine.Object && (UnityEngine.Object)value == null);
+	}
+
+	// Placeholders are made inactive (listed in blanks) so that they wake once filled.
+	static object Blank(Type type, string name, List<GameObject> blanks)
 	{
 		if (type == typeof(GameObject))
 			return new GameObject(name);
 		if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
-			return new GameObject(name).AddComponent(type);
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			blanks.Add(go);
+			return go.AddComponent(type);
+		}
 		if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
 			return ScriptableObject.CreateInstance(type);
 		if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
@@ -144,15 +231,16 @@ public static class Player
 		return null;
 	}
 
-	// The apps' Resources folder, found from the program up to the repository root.
+	// The apps' Resources folder, found from the program or the working folder up to the repository root.
 	static string ShippedResources()
 	{
-		for (string dir = AppContext.BaseDirectory; dir != null; dir = System.IO.Path.GetDirectoryName(dir))
-		{
-			string res = System.IO.Path.Combine(dir, "002_ZalteVio", "Resources");
-			if (System.IO.Directory.Exists(res))
-				return res;
-		}
+		foreach (string start in new[] { AppContext.BaseDirectory, Environment.CurrentDirectory })
+			for (string dir = start; dir != null; dir = System.IO.Path.GetDirectoryName(dir))
+			{
+				string res = System.IO.Path.Combine(dir, "002_ZalteVio", "Resources");
+				if (System.IO.Directory.Exists(res))
+					return res;
+			}
 		return null;
 	}
 

@@ -1,13 +1,13 @@
 namespace Rapid
 {
     /// <summary>
-    /// How an animation or timer continues at its end. Off, Looping and Circular are the names some
+    /// How an animation or timer continues at its end. Once, Off, Looping and Circular are the names some
     /// callers use for None and Loop.
     /// </summary>
     public enum LoopMode
     {
         None,
-        Once,
+        Once = None,
         Loop,
         Reverse,
         PingPong,

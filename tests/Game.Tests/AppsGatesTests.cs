@@ -89,7 +89,14 @@ namespace Game.Tests
         // The framework's clock (RTime) moves by the engine stand-in's frame time; no runtime ticks it here.
         public static void FrameTime(float dt)
         {
+            if (RTime.Clock == null) new Clock(true, true);
             RTime.Delta = RTime.SmoothDelta = RTime.RealDelta = RTime.RealSmoothDelta = dt;
+        }
+
+        public static void StopTime()
+        {
+            RTime.Clock = null;
+            RTime.Delta = RTime.SmoothDelta = RTime.RealDelta = RTime.RealSmoothDelta = 1f / 60f;
         }
 
         // An animator with one short animation that leaves its object where it is.
@@ -168,7 +175,7 @@ namespace Game.Tests
             GoogleIAB.Reset();
             PlayerPrefs.DeleteAll();
             Engine.Reset();
-            AppScene.FrameTime(1f / 60f);
+            AppScene.StopTime();
             Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
         }
 

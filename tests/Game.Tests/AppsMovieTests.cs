@@ -88,7 +88,7 @@ namespace Game.Tests
             PlayerPrefs.DeleteAll();
             SpriteDatabase.Current = null;
             Engine.Reset();
-            AppScene.FrameTime(1f / 60f);
+            AppScene.StopTime();
             Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
         }
 
