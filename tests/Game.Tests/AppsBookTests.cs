@@ -37,9 +37,7 @@ namespace Game.Tests
             Directory.CreateDirectory(Path.Combine(_resources, "Story"));
             File.Copy(Path.Combine(AppScene.ShippedResources(), "Language", "Text.txt"), Path.Combine(_resources, "Language", "Text.txt"));
             File.WriteAllText(Path.Combine(_resources, "Story", "Text.txt"), "Cover # Page one # Page two");
-            File.WriteAllText(Path.Combine(_resources, "Story", "Cards.xml"),
-                "<SpriteSheet><Frames><Frame Id=\"car\" Flags=\"None\" Uvs=\"0 0 0.5 1\" Offset=\"-1 -1 1 1\"/><Frame Id=\"truck\" Flags=\"None\" Uvs=\"0.5 0 0.5 1\" Offset=\"-1 -1 1 1\"/></Frames>"
-                + "<Sprites><Sprite Name=\"car\"/><Sprite Name=\"truck\"/></Sprites></SpriteSheet>");
+            File.WriteAllText(Path.Combine(_resources, "Story", "Cards.xml"), CardsSheet);
             AppScene.MakeLanguage();
             Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _resources);
             new InputManager(false, -1, true);
@@ -148,8 +146,12 @@ namespace Game.Tests
             Assert.NotEqual(0f, v[10].z);
         }
 
-        // A memory board of two pairs; the cards come from a pool as in the book app's scene.
-        static MemoryGameBasic NewMemory()
+        public const string CardsSheet =
+            "<SpriteSheet><Frames><Frame Id=\"car\" Flags=\"None\" Uvs=\"0 0 0.5 1\" Offset=\"-1 -1 1 1\"/><Frame Id=\"truck\" Flags=\"None\" Uvs=\"0.5 0 0.5 1\" Offset=\"-1 -1 1 1\"/></Frames>"
+            + "<Sprites><Sprite Name=\"car\"/><Sprite Name=\"truck\"/></Sprites></SpriteSheet>";
+
+        // The card sprites and the memory cards' pool "Card", from a sprite sheet at Story/Cards.
+        public static void MakeCardPool()
         {
             ResourceDatabase.Current = new ResourceDatabase();
             PoolCollector.Current = new PoolCollector();
@@ -172,7 +174,12 @@ namespace Game.Tests
             prefab.SetActive(true);
             prefab.SetActive(false);
             PoolCollector.Current.Add(new Pool(prefab, 0, 4, false, false, false, "Generic", false, false), null);
+        }
 
+        // A memory board of two pairs; the cards come from a pool as in the book app's scene.
+        static MemoryGameBasic NewMemory()
+        {
+            MakeCardPool();
             var go = new GameObject("Memory");
             go.SetActive(false);
             var memory = go.AddComponent<MemoryGameBasic>();

@@ -5,6 +5,7 @@ using Rapid.Sprites;
 using Rapid.Unity;
 using Rapid.Unity.Behaviours;
 using Rapid.Unity.Gui;
+using Rapid.Unity.Localization;
 using UnityEngine;
 using Xunit;
 using ZalteVio;
@@ -183,6 +184,81 @@ namespace Game.Tests
             }
             Assert.False(linker.IsPlaying);
             Assert.True(PopupDialog.ErrorInstance.Active);
+        }
+
+        [Fact]
+        public void FileStreamer_DownloadsAMovieFromAServerOnThisMachine()
+        {
+            var body = new byte[20 * 1024];
+            new System.Random(7).NextBytes(body);
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            var served = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    var request = new byte[1024];
+                    stream.Read(request, 0, request.Length);
+                    byte[] head = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\n\r\n");
+                    stream.Write(head, 0, head.Length);
+                    stream.Write(body, 0, body.Length);
+                }
+            });
+            try
+            {
+                FileStreamer streamer = FileStreamer.Instance;
+                string error;
+                int size;
+                Assert.True(streamer.StartDownload("localhost", "/movies/movie2.mp4", "movie2_test.mp4", out error, out size, port));
+                Assert.Equal(body.Length, size);
+                for (int i = 0; i < 200 && streamer.enabled; i++)
+                {
+                    Run(1);
+                    System.Threading.Thread.Sleep(5);
+                }
+                Assert.True(streamer.DownloadCompleted);
+                string file = Path.Combine(Application.persistentDataPath, "movie2_test.mp4");
+                Assert.Equal(body, File.ReadAllBytes(file));
+                File.Delete(file);
+            }
+            finally
+            {
+                listener.Stop();
+                served.Wait(2000);
+            }
+        }
+
+        [Fact]
+        public void FileStreamer_RefusesAnAnswerTooSmallForAMovie()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            var served = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    stream.Read(new byte[1024], 0, 1024);
+                    byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 404 Not Found\r\nContent-Length: 9\r\n\r\nNot found");
+                    stream.Write(answer, 0, answer.Length);
+                }
+            });
+            try
+            {
+                string error;
+                int size;
+                Assert.False(FileStreamer.Instance.StartDownload("localhost", "/movies/none.mp4", "none_test.mp4", out error, out size, port));
+                Assert.Equal(LanguageDatabase.GetText("NoMovie"), error);
+                Assert.False(FileStreamer.Instance.DownloadCompleted);
+            }
+            finally
+            {
+                listener.Stop();
+                served.Wait(2000);
+            }
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace ZalteVio.BoardGames
     /// <summary>
     /// General information about this app
     /// </summary>
-    public class IndiaGameApp : MonoExtended, IGuiEventReciever
+    public class IndiaGameApp : MonoExtended, IPointerHandler, IGuiEventReciever
     {
         /// <summary>
         /// Set in Awake. Holds the last instance that woke, so a second copy in a scene replaces
