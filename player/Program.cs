@@ -84,7 +84,23 @@ public static class Player
 			db.FallbackMappings = new Rapid.Unity.Localization.LanguageMapping[0]; } },
 		{ "UvScrollScript", c => c.gameObject.AddComponent<MeshRenderer>() },
 		{ "CarAI", c => c.gameObject.AddComponent<MeshRenderer>() },
+		// The movie server's settings (the code adds "http://") and, with MOVIE set, a tap on that movie.
+		{ "MovieLinker", c => {
+			var linker = (MovieLinker)c;
+			linker.ServerUrl = (Environment.GetEnvironmentVariable("MOVIE_SERVER") ?? "").Replace("http://", "").TrimEnd('/');
+			linker.ServerMoviePath = Environment.GetEnvironmentVariable("MOVIE_PATH") ?? "/movies";
+			if (Environment.GetEnvironmentVariable("MOVIE") != null)
+				c.gameObject.AddComponent<MovieRequest>(); } },
 	};
+
+	// Stands in for a tap on the movie named by MOVIE: streams it once the scene has started.
+	class MovieRequest : MonoBehaviour
+	{
+		void Start()
+		{
+			MovieLinker.Instance.StreamMovie(Environment.GetEnvironmentVariable("MOVIE"));
+		}
+	}
 
 	public static int Main(string[] args)
 	{
@@ -100,8 +116,13 @@ public static class Player
 			Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", ShippedResources());
 		Screen.SetResolution(1024, 768, false);
 		Load(args[0]);
+		var clock = System.Diagnostics.Stopwatch.StartNew();
 		for (int frame = 0; frame < frames; frame++)
 		{
+			// Frames take real time, as the engine's do, so that answers from a network arrive in step.
+			int ahead = (int)(frame * 1000L / 60 - clock.ElapsedMilliseconds);
+			if (ahead > 0)
+				System.Threading.Thread.Sleep(ahead);
 			Vector3 tap;
 			bool down = taps.TryGetValue(frame, out tap);
 			if (down)
@@ -192,8 +213,9 @@ public static class Player
 			{
 				if ((!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) || field.IsInitOnly || !IsEmpty(field.GetValue(owner)))
 					continue;
+				// A link to another object of the owner's own kind (a forwarder, a next) is not filled with a blank.
 				object value = roots.FirstOrDefault(c => field.FieldType.IsInstanceOfType(c) && field.FieldType.Assembly == c.GetType().Assembly)
-					?? Blank(field.FieldType, field.Name, blanks);
+					?? (field.FieldType.IsInstanceOfType(owner) ? null : Blank(field.FieldType, field.Name, blanks));
 				if (value == null)
 					continue;
 				field.SetValue(owner, value);
@@ -213,6 +235,8 @@ public static class Player
 	{
 		if (type == typeof(GameObject))
 			return new GameObject(name);
+		if (type == typeof(Collider))
+			type = typeof(BoxCollider);
 		if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
 		{
 			GameObject go = new GameObject(name);

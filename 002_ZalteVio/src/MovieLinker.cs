@@ -308,7 +308,11 @@ public class MovieLinker : MonoExtended
 		ReturnString result = new ReturnString();
 		yield return StartCoroutine(GetRealUrlRoutine(video.Id, false, result));
 
-		if (result.Result == null) yield break;
+		if (result.Result == null)
+		{
+			onStart(video, true);
+			yield break;
+		}
 
 		var url = result.Result;
 

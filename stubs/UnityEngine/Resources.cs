@@ -10,6 +10,10 @@ namespace UnityEngine
 		// UNITY_STANDIN_RESOURCES if set, else <program folder>/Resources. Text-like files give TextAssets, images give Texture2Ds.
 		static readonly string[] s_ImageExtensions = { ".png", ".jpg", ".jpeg" };
 		static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
+		// Assets no file can hold (prefabs), handed in by a test under their Resources path.
+		static readonly Dictionary<string, Object> s_Given = new Dictionary<string, Object>();
+
+		public static void Add(string path, Object asset) { s_Given[path] = asset; }
 
 		static string Root
 		{
@@ -51,6 +55,8 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			Object given;
+			if (s_Given.TryGetValue(path, out given) && given && systemTypeInstance.IsInstanceOfType(given)) return given;
 			string full = Path.Combine(Root, path.Replace('\\', '/'));
 			string dir = Path.GetDirectoryName(full);
 			if (!Directory.Exists(dir)) return null;

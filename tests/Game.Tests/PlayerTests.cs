@@ -44,13 +44,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void App_StartsWithItsRuntimeLanguageAndInputHub()
+        public void App_StartsWithItsRuntimeLanguageAndInputHub_AndATapReachesItsButton()
         {
             string printed;
-            Assert.Equal(0, Run(out printed, "MovieApp", "20", "512,384@5"));
+            Assert.Equal(0, Run(out printed, "ToddlerGarageApp", "20", "512,384@5"));
             string active = ActiveObjects(printed);
-            foreach (string root in new[] { "RapidRuntime", "LanguageDatabase", "MovieApp", "InputHub", "Main Camera" })
+            foreach (string root in new[] { "RapidRuntime", "LanguageDatabase", "ToddlerGarageApp", "InputHub", "Main Camera" })
                 Assert.Contains("\n" + root + " (", "\n" + active);
+            // The tap goes InputHub -> app -> Control.AssignPointer -> the scene's CarButton, whose receiver the scene links.
+            Assert.Contains("[Error] Button CarButton has no reciever.", printed.Substring(0, printed.Length - active.Length));
         }
 
         [Fact]

@@ -438,7 +438,7 @@ public class MainScreenAndChoosePlayer : MonoBehaviour
 		else
 		{
 			Sounds.X = null;
-			Application.LoadLevel("IndaiScene");
+			Application.LoadLevel("IndiaScene");
 		}
 	}
 

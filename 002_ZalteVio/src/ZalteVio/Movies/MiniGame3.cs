@@ -548,8 +548,9 @@ namespace ZalteVio.Movies
                 var pixel = GetCanvasPixel(worldPosition);
                 _colorEval.Ref = _grid.Get(pixel);
                 // The fill area is cut to the screen height. For example, a 768-high screen gives
-                // 1024 - 256 = 768 rows; screens of 1024 or more use the full height.
-                _floodfill.SetFillArea(Rapid.Point2.Zero, new Rapid.Point2(CanvasWidth, CanvasHeight - Rapid.Mathr.Max(CanvasHeight - Screen.height, 0)));
+                // 1024 - 256 = 768 rows; screens of 1024 or more use the full height. The fill
+                // area's maximum is inclusive.
+                _floodfill.SetFillArea(Rapid.Point2.Zero, new Rapid.Point2(CanvasWidth, CanvasHeight - Rapid.Mathr.Max(CanvasHeight - Screen.height, 0)) - Rapid.Point2.One);
                 // If the start pixel is rejected, nothing is painted or uploaded.
                 if(!_floodfill.Initialize(pixel, false)) return;
 
