@@ -530,9 +530,9 @@ public class DiceManager : MonoBehaviour
 		bool is_ConditionOmit = false;
 		if (DiceValueToBemoved > 0) {
 
-			// Standing on 51 with steps still to go ends the game at once. is_ConditionOmit stops
-			// the step sound, the decrement and the next scheduled call.
-			if (CurrentPosition_Player_1 == 51) {
+			// Standing on 51 without bouncing back ends the game. is_ConditionOmit stops the step
+			// sound, the decrement and the next scheduled call.
+			if (CurrentPosition_Player_1 == 51 && !is_Player_1_InReverceState) {
 				is_ConditionOmit = true;
 				DiceValueToBemoved = 0;
 				processInputCam = MainCam;
@@ -598,7 +598,7 @@ public class DiceManager : MonoBehaviour
 	{
 		bool is_ConditionOmit = false;
 		if (DiceValueToBemoved > 0) {
-			if (CurrentPosition_Player_2 == 51) {
+			if (CurrentPosition_Player_2 == 51 && !is_Player_2_InReverceState) {
 				is_ConditionOmit = true;
 				DiceValueToBemoved = 0;
 				processInputCam = MainCam;

@@ -66,12 +66,12 @@ namespace Game.Tests
 			Assert.True(_dice.Ai_TurnManagerObject.activeSelf);
 		}
 
-		// Reaching square 51 ends the game at once, steps left or not.
+		// Landing exactly on square 51 wins; a roll past it bounces back for the steps left.
 		[Theory]
-		[InlineData(49, 4, 51)]
+		[InlineData(49, 4, 49)]
 		[InlineData(47, 4, 51)]
 		[InlineData(45, 4, 49)]
-		public void DiceManager_TheLastSquareWinsEvenWithStepsLeft(int from, int roll, int expected)
+		public void DiceManager_TheLastSquareWinsOnlyOnAnExactRoll(int from, int roll, int expected)
 		{
 			NewBoard();
 
@@ -81,7 +81,6 @@ namespace Game.Tests
 			Assert.Equal(expected, _dice.CurrentPosition_Player_1);
 			Assert.Equal(expected == 51, _dice.HumanPlayerWon);
 			Assert.Equal(expected == 51, _dice.Green_PlayerWinningObject.activeSelf);
-			Assert.Equal(expected == 51, _dice.is_Player_1_InReverceState);
 		}
 
 		[Theory]
