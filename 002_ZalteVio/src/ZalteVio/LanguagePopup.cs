@@ -123,9 +123,7 @@ public class LanguagePopup : MonoExtended, IGuiEventReciever {
             pos.x += cell_size.x;
             // Wraps to a new row once x reaches the right edge, the mirror of the left edge.
             if (pos.x >= -tlpos.x) {
-                // Restarting at tlpos.x drops the half-cell offset added before the loop, so later
-                // rows sit half a cell left of the first.
-                pos.x = tlpos.x;
+                pos.x = tlpos.x + cell_size.x * 0.5f;
                 pos.y -= cell_size.y;
             }
         }

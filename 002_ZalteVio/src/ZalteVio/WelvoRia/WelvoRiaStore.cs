@@ -22,7 +22,8 @@ namespace ZalteVio.WelvoRia
         protected override void PurchaseSucceededEvent(GooglePurchase purchase)
         {
             base.PurchaseSucceededEvent(purchase);
-            WelvoRiaApp.Instance.OnPurchased(purchase.productId, false);
+            if (WelvoRiaApp.Instance != null) WelvoRiaApp.Instance.OnPurchased(purchase.productId, false);
+            else WelvoRiaAppSprak.Instance.OnPurchased(purchase.productId, false);
         }
 
         protected override void RestoredProduct(GooglePurchase purchase)
@@ -30,7 +31,8 @@ namespace ZalteVio.WelvoRia
             base.RestoredProduct(purchase);
             // Passes true so the app can tell a restored product from a new purchase, which passes
             // false.
-            WelvoRiaApp.Instance.OnPurchased(purchase.productId, true);
+            if (WelvoRiaApp.Instance != null) WelvoRiaApp.Instance.OnPurchased(purchase.productId, true);
+            else WelvoRiaAppSprak.Instance.OnPurchased(purchase.productId, true);
         }
     }
 }
