@@ -73,12 +73,12 @@ namespace Game.Tests
             Assert.False(_log.ToString().Contains("[Exception]"), _log.ToString());
         }
 
-        static Vector2 Screen2(Vector3 world)
+        internal static Vector2 Screen2(Vector3 world)
         {
             return Camera.main.WorldToScreenPoint(world);
         }
 
-        static InputPointer Pointer(Vector3 world)
+        internal static InputPointer Pointer(Vector3 world)
         {
             var pointer = new InputPointer();
             pointer.Assign(Screen2(world));
@@ -96,14 +96,14 @@ namespace Game.Tests
             File.WriteAllBytes(file, tex.EncodeToPNG());
         }
 
-        static T Inactive<T>(string name) where T : Component
+        internal static T Inactive<T>(string name) where T : Component
         {
             var go = new GameObject(name);
             go.SetActive(false);
             return go.AddComponent<T>();
         }
 
-        static TextureResourced Textured(string name)
+        internal static TextureResourced Textured(string name)
         {
             var go = new GameObject(name);
             go.AddComponent<MeshRenderer>();
@@ -111,20 +111,20 @@ namespace Game.Tests
         }
 
         // A scene's particle effect: a legacy emitter whose particles can be counted.
-        static ParticleType Particles(string name)
+        internal static ParticleType Particles(string name)
         {
             var go = new GameObject(name);
             go.AddComponent<ParticleEmitter>();
             return new ParticleType(go.AddComponent<ParticleEmitterExtended>());
         }
 
-        static int Emitted(ParticleType particles)
+        internal static int Emitted(ParticleType particles)
         {
             return ((ParticleEmitterExtended)particles.GetEffect()).Emitter.particleCount;
         }
 
         // A pool of prefabs with component T; setup fills the prefab before it is woken.
-        static PoolReference Pool<T>(string id, Action<T> setup = null) where T : Component
+        internal static PoolReference Pool<T>(string id, Action<T> setup = null) where T : Component
         {
             var prefab = new GameObject(id);
             prefab.SetActive(false);
@@ -137,7 +137,7 @@ namespace Game.Tests
         }
 
         // As the movie app runs a game; Game6's LoadGame needs its sprite sheet package, so it is left out.
-        static void Start(MiniGame game, bool load = true)
+        internal static void Start(MiniGame game, bool load = true)
         {
             game.InitializeGame();
             if (load) game.LoadGame();
@@ -536,17 +536,17 @@ namespace Game.Tests
         }
         // ---- Game5 side-scrolling car ----
 
-        static T Prefab<T>(PoolReference pool) where T : PooledObject
+        internal static T Prefab<T>(PoolReference pool) where T : PooledObject
         {
             pool.Initialize();
             return (T)pool.AccessPrefab();
         }
 
-        Game5 MakeCarGame()
+        // The scrolling scenery (also Game7's), woken with the scene before the game loads.
+        internal static GameScrollingBase MakeScrolling(string resources)
         {
             foreach (string png in new[] { "sky", "road", "forest1", "forest2" })
-                File.WriteAllBytes(Path.Combine(_resources, png + (png.StartsWith("forest") ? ".bytes" : ".png")), new Texture2D(64, 64).EncodeToPNG());
-            // The scrolling scenery, woken with the scene before the game loads.
+                File.WriteAllBytes(Path.Combine(resources, png + (png.StartsWith("forest") ? ".bytes" : ".png")), new Texture2D(64, 64).EncodeToPNG());
             var scroll = Inactive<GameScrollingBase>("Scrolling");
             scroll.SkyBackground = Textured("Sky");
             scroll.SkyBackground.ResourcesPath = "sky";
@@ -560,10 +560,14 @@ namespace Game.Tests
             scroll.SpawnPosition = new Vector3(1200, 0, 0);
             scroll.ExtraScrolling = new GameObject("Extra").AddComponent<RepeatingUVQuad>();
             scroll.gameObject.SetActive(true);
-            Run(1);
+            Engine.Step(0.05f);
+            return scroll;
+        }
 
+        Game5 MakeCarGame()
+        {
             var game = Inactive<Game5>("Game5");
-            game.SharedBase = scroll;
+            game.SharedBase = MakeScrolling(_resources);
             game.StarPrefab = Prefab<Game5Pickup>(Pool<Game5Pickup>("Star"));
             game.TripleStarPrefab = Prefab<Game5Pickup>(Pool<Game5Pickup>("Triple", p => p.Pickup = Game5Pickup.PickupType.Triple));
             game.SuperStarPrefab = Prefab<Game5Pickup>(Pool<Game5Pickup>("Super", p => p.Pickup = Game5Pickup.PickupType.Super));
