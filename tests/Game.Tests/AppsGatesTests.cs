@@ -100,7 +100,9 @@ namespace Game.Tests
         }
 
         // An animator with one short animation that leaves its object where it is.
-        public static EaseAnimator2 MakeAnimator(GameObject go)
+        public static EaseAnimator2 MakeAnimator(GameObject go) { return MakeAnimator<EaseAnimator2>(go); }
+
+        public static T MakeAnimator<T>(GameObject go) where T : EaseAnimator2
         {
             var animation = new EaseAnimation2();
             typeof(EaseAnimation2).GetField("startKey", Flags).SetValue(animation, new EaseAnimationKeyframe2 { Scale = Vector2.one });
@@ -110,7 +112,7 @@ namespace Game.Tests
             collection.Animations = new List<EaseAnimation2> { animation };
             bool active = go.activeSelf;
             go.SetActive(false);
-            var animator = go.AddComponent<EaseAnimator2>();
+            var animator = go.AddComponent<T>();
             typeof(EaseAnimator2).GetField("_animations", Flags).SetValue(animator, collection);
             animator.UsePosition = false;
             go.SetActive(active);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Rapid.Unity.Gui;
 using UnityEngine;
 using Xunit;
 
@@ -15,6 +16,9 @@ namespace Game.Tests
         public PlayerTests()
         {
             Engine.Reset();
+            // The player starts as a fresh process would: no hit mask or selection left by earlier tests' screens.
+            Control.HitMask = -1;
+            Control.LastSelectedControl = null;
             PlayerPrefs.DeleteAll();
             Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", AppScene.ShippedResources());
         }
