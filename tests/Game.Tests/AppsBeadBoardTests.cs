@@ -15,6 +15,8 @@ using Sprite = Rapid.Sprites.Sprite;
 
 namespace Game.Tests
 {
+    using static TestScene;
+
     // A16 bead pegboard (BeadBoard, Bead, BeadIron, BeadsLevel) with the shipped colour list and level file.
     public class AppsBeadBoardTests : IDisposable
     {
@@ -126,19 +128,8 @@ namespace Game.Tests
 
         public void Dispose()
         {
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = null;
-            ResourceDatabase.Current = null;
-            PoolCollector.Current = null;
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
+            TestScene.End(_savedResources);
             Directory.Delete(_resources, true);
-        }
-
-        static void Run(int frames)
-        {
-            for (int i = 0; i < frames; i++) Engine.Step(0.05f);
         }
 
         List<Vector3> Pegs()

@@ -10,6 +10,8 @@ using ZalteVio.BoardGames;
 
 namespace Game.Tests
 {
+    using static TestScene;
+
     // A4 board-game hub (IndiaGameApp, BoardGamesStore on the billing stand-in): the free game opens, the
     // others load by scene name only once paid.
     public class AppsBoardGamesTests : IDisposable
@@ -21,11 +23,8 @@ namespace Game.Tests
 
         public AppsBoardGamesTests()
         {
-            Engine.Reset();
+            Begin();
             GoogleIAB.Reset();
-            PlayerPrefs.DeleteAll();
-            AppScene.FrameTime(0.05f);
-            SpriteDatabase.Current = new SpriteDatabase();
             ResourceDatabase.Current = new ResourceDatabase();
             PoolCollector.Current = new PoolCollector();
             AppScene.MakeLanguage();
@@ -62,18 +61,7 @@ namespace Game.Tests
         public void Dispose()
         {
             GoogleIAB.Reset();
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = null;
-            ResourceDatabase.Current = null;
-            PoolCollector.Current = null;
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
-        }
-
-        static void Run(int frames)
-        {
-            for (int i = 0; i < frames; i++) Engine.Step(0.05f);
+            TestScene.End(_savedResources);
         }
 
         static bool Online

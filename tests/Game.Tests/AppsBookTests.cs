@@ -15,6 +15,8 @@ using Sprite = Rapid.Sprites.Sprite;
 
 namespace Game.Tests
 {
+    using static TestScene;
+
     // A3 book app (002 ZalteVio/Books, MemoryGameBasic, PuzzleGame): the page-curl reader, the memory and
     // puzzle games, and the BookStore gate on the billing stand-in.
     public class AppsBookTests : IDisposable
@@ -26,47 +28,42 @@ namespace Game.Tests
 
         public AppsBookTests()
         {
-            Engine.Reset();
+            Begin();
             GoogleIAB.Reset();
-            PlayerPrefs.DeleteAll();
-            AppScene.FrameTime(0.05f);
-            SpriteDatabase.Current = new SpriteDatabase();
             // The shipped language file and a three-page story text, as Resources holds them.
-            _resources = Path.Combine(Path.GetTempPath(), "AppsBookTests" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(_resources, "Language"));
-            Directory.CreateDirectory(Path.Combine(_resources, "Story"));
+            _resources = CardsResources("AppsBookTests", "Language");
             File.Copy(Path.Combine(AppScene.ShippedResources(), "Language", "Text.txt"), Path.Combine(_resources, "Language", "Text.txt"));
             File.WriteAllText(Path.Combine(_resources, "Story", "Text.txt"), "Cover # Page one # Page two");
-            File.WriteAllText(Path.Combine(_resources, "Story", "Cards.xml"), CardsSheet);
             AppScene.MakeLanguage();
             Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _resources);
             new InputManager(false, -1, true);
+            SpriteCameras(MakeCamera(new Vector3(512, 384, -10)));
+        }
 
-            var cam = new GameObject("Camera");
-            cam.tag = "MainCamera";
-            var camera = cam.AddComponent<Camera>();
-            camera.orthographic = true;
-            camera.orthographicSize = 384;
-            cam.transform.position = new Vector3(512, 384, -10);
-            SpriteDatabase.Current.SetCameras(new List<SpriteCameraSetting> { new SpriteCameraSetting(1f, camera) }, new[] { camera });
+        // A Resources folder of the test's own holding the card sheet (Story/Cards.xml).
+        internal static string CardsResources(string name, params string[] folders)
+        {
+            string resources = NewResources(name, folders);
+            Directory.CreateDirectory(Path.Combine(resources, "Story"));
+            File.WriteAllText(Path.Combine(resources, "Story", "Cards.xml"), CardsSheet);
+            return resources;
+        }
+
+        // The app-wide scene parts over the card sheet and pool, the main camera showing the sprites.
+        internal static void CardsScene(string resources)
+        {
+            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", resources);
+            MakeCardPool();
+            AppScene.MakeSceneParts();
+            SpriteCameras(Camera.main);
         }
 
         public void Dispose()
         {
             GoogleIAB.Reset();
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = null;
             InputManager.Dispose();
-            PoolCollector.Current = null;
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
+            End(_savedResources);
             Directory.Delete(_resources, true);
-        }
-
-        static void Run(int frames)
-        {
-            for (int i = 0; i < frames; i++) Engine.Step(0.05f);
         }
 
         static MeshPaper NewPage(string name)

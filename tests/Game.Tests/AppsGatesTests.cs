@@ -15,6 +15,8 @@ using ZalteVio.Movies;
 
 namespace Game.Tests
 {
+    using static TestScene;
+
     // Parts of the apps' scenes, built as a loaded scene holds them.
     public static class AppScene
     {
@@ -175,15 +177,7 @@ namespace Game.Tests
         public void Dispose()
         {
             GoogleIAB.Reset();
-            PlayerPrefs.DeleteAll();
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
-        }
-
-        static void Run(int frames)
-        {
-            for (int i = 0; i < frames; i++) Engine.Step(0.05f);
+            End(_savedResources);
         }
 
         MovieStore MakeStore(params string[] skus)

@@ -11,6 +11,8 @@ using ZalteVio.Movies;
 
 namespace Game.Tests
 {
+    using static TestScene;
+
     // A2 movie app mini-games (MiniGame subclasses): Game9, the memory game with levels.
     public class AppsMiniGamesTests : IDisposable
     {
@@ -19,40 +21,17 @@ namespace Game.Tests
 
         public AppsMiniGamesTests()
         {
-            Engine.Reset();
-            PlayerPrefs.DeleteAll();
-            AppScene.FrameTime(0.05f);
-            SpriteDatabase.Current = new SpriteDatabase();
-            _resources = Path.Combine(Path.GetTempPath(), "AppsMiniGamesTests" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(_resources, "Story"));
-            File.WriteAllText(Path.Combine(_resources, "Story", "Cards.xml"), AppsBookTests.CardsSheet);
+            Begin();
+            _resources = AppsBookTests.CardsResources("AppsMiniGamesTests");
             AppScene.MakeLanguage();
             Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _resources);
-
-            var cam = new GameObject("Camera");
-            cam.tag = "MainCamera";
-            var camera = cam.AddComponent<Camera>();
-            camera.orthographic = true;
-            camera.orthographicSize = 384;
-            cam.transform.position = new Vector3(512, 384, -10);
-            SpriteDatabase.Current.SetCameras(new List<SpriteCameraSetting> { new SpriteCameraSetting(1f, camera) }, new[] { camera });
+            SpriteCameras(MakeCamera(new Vector3(512, 384, -10)));
         }
 
         public void Dispose()
         {
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = null;
-            ResourceDatabase.Current = null;
-            PoolCollector.Current = null;
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
+            TestScene.End(_savedResources);
             Directory.Delete(_resources, true);
-        }
-
-        static void Run(int frames)
-        {
-            for (int i = 0; i < frames; i++) Engine.Step(0.05f);
         }
 
         static void Tap(Game9 game, MemoryCard card)

@@ -15,6 +15,8 @@ using Sprite = Rapid.Sprites.Sprite;
 
 namespace Game.Tests
 {
+    using static TestScene;
+
     // A1 movie app screens (MoviesScreen, GamesScreen, PrizeScreen, LanguagePopup) and A15's second
     // WelvoRia app (WelvoRiaAppSprak), on scenes built as the apps' would be.
     public class AppsMoreTests : IDisposable
@@ -24,39 +26,20 @@ namespace Game.Tests
 
         public AppsMoreTests()
         {
-            Engine.Reset();
+            Begin();
             GoogleIAB.Reset();
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = new SpriteDatabase();
-            AppScene.FrameTime(0.05f);
             AppScene.MakeLanguage();
             // The sprites "car" and "truck", and the pool "Card", from a sheet of the test's own.
-            _resources = Path.Combine(Path.GetTempPath(), "AppsMoreTests" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(_resources, "Story"));
-            File.WriteAllText(Path.Combine(_resources, "Story", "Cards.xml"), AppsBookTests.CardsSheet);
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _resources);
-            AppsBookTests.MakeCardPool();
-            AppScene.MakeSceneParts();
-            SpriteDatabase.Current.SetCameras(new List<SpriteCameraSetting> { new SpriteCameraSetting(1f, Camera.main) }, new[] { Camera.main });
+            _resources = AppsBookTests.CardsResources("AppsMoreTests");
+            AppsBookTests.CardsScene(_resources);
         }
 
         public void Dispose()
         {
             GoogleIAB.Reset();
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = null;
-            ResourceDatabase.Current = null;
-            PoolCollector.Current = null;
             Control.HitMask = -1;
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
+            End(_savedResources);
             Directory.Delete(_resources, true);
-        }
-
-        static void Run(int frames)
-        {
-            for (int i = 0; i < frames; i++) Engine.Step(0.05f);
         }
 
         // A pool of blank prefabs with the given components, kept out of play as a prefab asset is.

@@ -14,6 +14,8 @@ using Sprite = Rapid.Sprites.Sprite;
 
 namespace Game.Tests
 {
+    using static TestScene;
+
     // A1 movie app (MovieApp, MovieStore on the billing stand-in, funpacks, parental lock) and A17 streaming
     // (MovieLinker), on a scene built as the app's would be.
     public class AppsMovieTests : IDisposable
@@ -29,11 +31,8 @@ namespace Game.Tests
 
         public AppsMovieTests()
         {
-            Engine.Reset();
+            Begin();
             GoogleIAB.Reset();
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = new SpriteDatabase();
-            AppScene.FrameTime(0.05f);
             AppScene.MakeLanguage();
             AppScene.MakeSceneParts();
             _lock = AppScene.MakeParentLock();
@@ -86,16 +85,7 @@ namespace Game.Tests
         public void Dispose()
         {
             GoogleIAB.Reset();
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = null;
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
-        }
-
-        static void Run(int frames)
-        {
-            for (int i = 0; i < frames; i++) Engine.Step(0.05f);
+            End(_savedResources);
         }
 
         static bool Online

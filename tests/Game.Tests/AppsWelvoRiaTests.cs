@@ -10,6 +10,8 @@ using ZalteVio.WelvoRia;
 
 namespace Game.Tests
 {
+    using static TestScene;
+
     // A15 WelvoRia app (002 WelvoRia/): locks, purchase and restore over the billing stand-in, which answers
     // unpaid unless the test pays.
     public class AppsWelvoRiaTests : IDisposable
@@ -82,11 +84,6 @@ namespace Game.Tests
             SpriteDatabase.Current = null;
             Rapid.Unity.Localization.LanguageDatabase.Current = null;
             Engine.Reset();
-        }
-
-        void Run(int frames)
-        {
-            for (int i = 0; i < frames; i++) Engine.Step(0.05f);
         }
 
         [Fact]

@@ -13,37 +13,28 @@ namespace Game.Tests
 	{
 		FireGame.Game NewFire()
 		{
-			FireGame.Sounds sounds = Add<FireGame.Sounds>("Sounds");
-			Furnish(sounds);
-			sounds.gameObject.SetActive(true);
-			FireGame.Game game = Add<FireGame.Game>("Game");
-			Furnish(game);
+			FireGame.Game game = Furnished<FireGame.Sounds, FireGame.Game>();
 			game.mainScript = Add<FireGame.MainScreenAndPlayerSelect>("Menu");
 			game.TrophieAssets = Many(2, i => Text("trophy" + i));
 			game.CardAssets = Many(6, i => Text("card" + i));
 			game.trophies = new Texture[2];
-			game.placeTrans = Many(52, i => Spot("square" + i, i, 0));
-			game.diceTex = Many<Texture>(6, i => new Texture2D(2, 2));
-			game.moveTypeOfCard = new bool[3];
-			game.randomCards = new Texture[3];
-			game.cols = new Collider[] { new GameObject("Dice").AddComponent<BoxCollider>() };
-			game.player1.AddComponent<MeshRenderer>();
-			game.player2.AddComponent<MeshRenderer>();
-			game.gameObject.SetActive(true);
-			return game;
+			return Lay(game);
 		}
 
 		NewFlyGame.Game NewFly()
 		{
-			NewFlyGame.Sounds sounds = Add<NewFlyGame.Sounds>("Sounds");
-			Furnish(sounds);
-			sounds.gameObject.SetActive(true);
-			NewFlyGame.Game game = Add<NewFlyGame.Game>("Game");
-			Furnish(game);
+			NewFlyGame.Game game = Furnished<NewFlyGame.Sounds, NewFlyGame.Game>();
 			game.mainCam = Cam;
 			game.mainScript = Add<NewFlyGame.MainScreenAndPlayerSelect>("Menu");
 			game.CardsAsset = Many(6, i => Text("card" + i));
 			game.trophies = Many(2, i => Text("trophy" + i));
+			return Lay(game);
+		}
+
+		// The board both races lay out alike (squares, dice faces, card slots, dice collider, players), then awake.
+		static T Lay<T>(T race)
+		{
+			dynamic game = race;
 			game.placeTrans = Many(52, i => Spot("square" + i, i, 0));
 			game.diceTex = Many<Texture>(6, i => new Texture2D(2, 2));
 			game.moveTypeOfCard = new bool[3];
@@ -52,7 +43,7 @@ namespace Game.Tests
 			game.player1.AddComponent<MeshRenderer>();
 			game.player2.AddComponent<MeshRenderer>();
 			game.gameObject.SetActive(true);
-			return game;
+			return race;
 		}
 
 		static int Steps(TextMesh text) { return int.Parse(Regex.Match(text.text, "[0-9]+").Value); }

@@ -52,6 +52,17 @@ namespace Game.Tests
 			return go.AddComponent<T>();
 		}
 
+		// A game beside its Sounds (awake); both furnished, the game still inactive.
+		protected static TGame Furnished<TSounds, TGame>() where TSounds : Component where TGame : Component
+		{
+			TSounds sounds = Add<TSounds>("Sounds");
+			Furnish(sounds);
+			sounds.gameObject.SetActive(true);
+			TGame game = Add<TGame>("Game");
+			Furnish(game);
+			return game;
+		}
+
 		protected static TextAsset Text(string name)
 		{
 			return (TextAsset)Activator.CreateInstance(typeof(TextAsset), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { name, new byte[0] }, null);
@@ -270,11 +281,7 @@ namespace Game.Tests
 
 		LuckyUnLucky.Game NewLucky()
 		{
-			LuckyUnLucky.Sounds sounds = Add<LuckyUnLucky.Sounds>("Sounds");
-			Furnish(sounds);
-			sounds.gameObject.SetActive(true);
-			LuckyUnLucky.Game game = Add<LuckyUnLucky.Game>("Game");
-			Furnish(game);
+			LuckyUnLucky.Game game = Furnished<LuckyUnLucky.Sounds, LuckyUnLucky.Game>();
 			game.mainScript = Add<LuckyUnLucky.MainScreenAndPlayerSelect>("Menu");
 			game.placeTrans = Many(52, i => Spot("square" + i, i, 0));
 			game.diceTex = Many<Texture>(6, i => new Texture2D(2, 2));

@@ -15,49 +15,32 @@ using Sprite = Rapid.Sprites.Sprite;
 
 namespace Game.Tests
 {
+    using static TestScene;
+
     // A14 toddler garage's driving game and star score screen, and A1 movie app's menu carousel, on scenes
     // built as the apps' would be.
     public class DrivingAndMenuTests : IDisposable
     {
         readonly string _savedResources = Environment.GetEnvironmentVariable("UNITY_STANDIN_RESOURCES");
-        readonly string _resources = Path.Combine(Path.GetTempPath(), "DrivingAndMenuTests" + Guid.NewGuid().ToString("N"));
+        readonly string _resources = AppsBookTests.CardsResources("DrivingAndMenuTests");
 
         public DrivingAndMenuTests()
         {
-            Engine.Reset();
+            Begin();
             GoogleIAB.Reset();
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = new SpriteDatabase();
-            AppScene.FrameTime(0.05f);
             AppScene.MakeLanguage();
             // The sprites "car" and "truck" (sheet "Cards") serve as the road's props.
-            Directory.CreateDirectory(Path.Combine(_resources, "Story"));
-            File.WriteAllText(Path.Combine(_resources, "Story", "Cards.xml"), AppsBookTests.CardsSheet);
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _resources);
-            AppsBookTests.MakeCardPool();
-            AppScene.MakeSceneParts();
+            AppsBookTests.CardsScene(_resources);
             Camera.main.transform.position = new Vector3(0, 0, -10);
-            SpriteDatabase.Current.SetCameras(new List<SpriteCameraSetting> { new SpriteCameraSetting(1f, Camera.main) }, new[] { Camera.main });
         }
 
         public void Dispose()
         {
             GoogleIAB.Reset();
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = null;
-            ResourceDatabase.Current = null;
-            PoolCollector.Current = null;
             CameraManager.Dispose();
             Control.HitMask = -1;
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
+            End(_savedResources);
             Directory.Delete(_resources, true);
-        }
-
-        static void Run(int frames)
-        {
-            for (int i = 0; i < frames; i++) Engine.Step(0.05f);
         }
 
         static Transform At(string name, Vector3 position, Transform parent = null)

@@ -23,29 +23,29 @@ namespace Game.Tests
 
         public MiniGamesATests()
         {
-            Engine.Reset();
-            Console.SetOut(_log);
+            _resources = StartScene("MiniGamesATests", _log);
+            MakeMovieHost();
+        }
+
+        // The scene start of the movie app's games: the test's log, seed, screen, databases and Resources folder.
+        internal static string StartScene(string name, TextWriter log)
+        {
+            TestScene.Begin();
+            Console.SetOut(log);
             UnityEngine.Random.seed = 7;
-            PlayerPrefs.DeleteAll();
-            AppScene.FrameTime(0.05f);
             Screen.SetResolution(1024, 768, false);
-            SpriteDatabase.Current = new SpriteDatabase();
             ResourceDatabase.Current = new ResourceDatabase();
             PoolCollector.Current = new PoolCollector();
-            _resources = Path.Combine(Path.GetTempPath(), "MiniGamesATests" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_resources);
+            string resources = TestScene.NewResources(name);
             AppScene.MakeLanguage();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _resources);
+            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", resources);
+            return resources;
+        }
 
-            var cam = new GameObject("Camera");
-            cam.tag = "MainCamera";
-            var camera = cam.AddComponent<Camera>();
-            camera.orthographic = true;
-            camera.orthographicSize = 384;
-            cam.transform.position = new Vector3(0, 0, -10);
-            SpriteDatabase.Current.SetCameras(new List<SpriteCameraSetting> { new SpriteCameraSetting(1f, camera) }, new[] { camera });
-
-            // The host app, as far as the games call it: its fader.
+        // The camera and the host app, as far as the games call it: its fader.
+        internal static void MakeMovieHost()
+        {
+            TestScene.SpriteCameras(TestScene.MakeCamera(new Vector3(0, 0, -10)));
             var app = new GameObject("MovieApp");
             app.SetActive(false);
             MovieApp.Instance = app.AddComponent<MovieApp>();
@@ -56,13 +56,7 @@ namespace Game.Tests
         {
             Console.SetOut(_savedOut);
             MovieApp.Instance = null;
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = null;
-            ResourceDatabase.Current = null;
-            PoolCollector.Current = null;
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
+            TestScene.End(_savedResources);
             Directory.Delete(_resources, true);
         }
 

@@ -12,6 +12,8 @@ using ZalteVio.Movies;
 
 namespace Game.Tests
 {
+    using static TestScene;
+
     // A2 movie app mini-games: Game7 cannon, Game10 fly game, Gaming1 spin, Gaming2 helicopter levels, Gaming6
     // picture puzzle, and the level wrappers LabGame, TDGame, policeGaming, each hosted as MovieApp hosts them.
     public class MiniGamesBTests : IDisposable
@@ -24,23 +26,13 @@ namespace Game.Tests
 
         public MiniGamesBTests()
         {
-            Engine.Reset();
-            PlayerPrefs.DeleteAll();
-            AppScene.FrameTime(0.05f);
-            SpriteDatabase.Current = new SpriteDatabase();
+            Begin();
             ResourceDatabase.Current = new ResourceDatabase();
             PoolCollector.Current = new PoolCollector();
             AppScene.MakeLanguage();
-            _resources = Path.Combine(Path.GetTempPath(), "MiniGamesBTests" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_resources);
+            _resources = NewResources("MiniGamesBTests");
             Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _resources);
-
-            var cam = new GameObject("Camera");
-            cam.tag = "MainCamera";
-            _cam = cam.AddComponent<Camera>();
-            _cam.orthographic = true;
-            _cam.orthographicSize = 384;
-            cam.transform.position = new Vector3(512, 384, -10);
+            _cam = MakeCamera(new Vector3(512, 384, -10));
             // Prefabs sit under an inactive holder, as assets they do not run; their copies do.
             _assets = new GameObject("Assets");
             _assets.SetActive(false);
@@ -73,21 +65,10 @@ namespace Game.Tests
 
         public void Dispose()
         {
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = null;
-            ResourceDatabase.Current = null;
-            PoolCollector.Current = null;
             MovieApp.Instance = null;
             Input.SetMouseButton(0, false);
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
+            End(_savedResources);
             Directory.Delete(_resources, true);
-        }
-
-        static void Run(int frames)
-        {
-            for (int i = 0; i < frames; i++) Engine.Step(0.05f);
         }
 
         // As MovieApp does: InitializeGame at its start, LoadGame and PostLoadGame on launch, then RunGame.

@@ -31,19 +31,7 @@ namespace Game.Tests
 
         public MiniGamesFireCannonTests()
         {
-            Engine.Reset();
-            Console.SetOut(_log);
-            UnityEngine.Random.seed = 7;
-            PlayerPrefs.DeleteAll();
-            AppScene.FrameTime(0.05f);
-            Screen.SetResolution(1024, 768, false);
-            SpriteDatabase.Current = new SpriteDatabase();
-            ResourceDatabase.Current = new ResourceDatabase();
-            PoolCollector.Current = new PoolCollector();
-            _resources = Path.Combine(Path.GetTempPath(), "MiniGamesFireCannonTests" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(_resources);
-            AppScene.MakeLanguage();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _resources);
+            _resources = StartScene("MiniGamesFireCannonTests", _log);
             foreach (string png in new[] { "sky", "road", "house" })
                 File.WriteAllBytes(Path.Combine(_resources, png + ".png"), new Texture2D(64, 64).EncodeToPNG());
             File.WriteAllText(Path.Combine(_resources, "Sheet.xml"), Sheet);
@@ -52,18 +40,7 @@ namespace Game.Tests
             atlas.MainTexture = new Texture2D(64, 32);
             atlas.Materials = new[] { new Material(Shader.Find("Diffuse")) };
             SpriteDatabase.Current.LoadAtlas(atlas);
-
-            var cam = new GameObject("Camera");
-            cam.tag = "MainCamera";
-            var camera = cam.AddComponent<Camera>();
-            camera.orthographic = true;
-            camera.orthographicSize = 384;
-            cam.transform.position = new Vector3(0, 0, -10);
-            SpriteDatabase.Current.SetCameras(new List<SpriteCameraSetting> { new SpriteCameraSetting(1f, camera) }, new[] { camera });
-            var app = new GameObject("MovieApp");
-            app.SetActive(false);
-            MovieApp.Instance = app.AddComponent<MovieApp>();
-            MovieApp.Instance.Fader = AppScene.MakeFade(new GameObject("FadeRoot"));
+            MakeMovieHost();
 
             _stage = Inactive<StageSequence>("Stage");
             _stage.TransitionHandle = new GameObject("Transition").transform;
@@ -91,13 +68,7 @@ namespace Game.Tests
             MovieApp.Instance = null;
             InputHub.Current = null;
             InputManager.Dispose();
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = null;
-            ResourceDatabase.Current = null;
-            PoolCollector.Current = null;
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
+            TestScene.End(_savedResources);
             Directory.Delete(_resources, true);
         }
 

@@ -34,18 +34,10 @@ namespace Game.Tests
 
         public StreamingTests()
         {
-            Engine.Reset();
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = new SpriteDatabase();
-            AppScene.FrameTime(0.05f);
+            TestScene.Begin();
             AppScene.MakeLanguage();
-            _resources = Path.Combine(Path.GetTempPath(), "StreamingTests" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(_resources, "Story"));
-            File.WriteAllText(Path.Combine(_resources, "Story", "Cards.xml"), AppsBookTests.CardsSheet);
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _resources);
-            AppsBookTests.MakeCardPool();
-            AppScene.MakeSceneParts();
-            SpriteDatabase.Current.SetCameras(new List<SpriteCameraSetting> { new SpriteCameraSetting(1f, Camera.main) }, new[] { Camera.main });
+            _resources = AppsBookTests.CardsResources("StreamingTests");
+            AppsBookTests.CardsScene(_resources);
             _linker = MovieLinker.Instance;
             _linker.ServerMoviePath = "/movies";
             foreach (MovieInfo m in _movies)
@@ -117,13 +109,7 @@ namespace Game.Tests
             Console.SetOut(_savedOut);
             foreach (MovieInfo m in _movies)
                 File.Delete(_linker.GetLocalPath(m.Id));
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = null;
-            ResourceDatabase.Current = null;
-            PoolCollector.Current = null;
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
+            TestScene.End(_savedResources);
             Directory.Delete(_resources, true);
         }
 

@@ -13,6 +13,8 @@ using GuiButton = Rapid.Unity.Gui.Button;
 
 namespace Game.Tests
 {
+    using static TestScene;
+
     // A14 toddler garage app: the content menu's games behind the purchase lock, and the hidden-object
     // game's menu button and star row.
     public class ToddlerMoreTests : IDisposable
@@ -21,26 +23,12 @@ namespace Game.Tests
 
         public ToddlerMoreTests()
         {
-            Engine.Reset();
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = new SpriteDatabase();
-            AppScene.FrameTime(0.05f);
+            Begin();
         }
 
         public void Dispose()
         {
-            PlayerPrefs.DeleteAll();
-            SpriteDatabase.Current = null;
-            ResourceDatabase.Current = null;
-            PoolCollector.Current = null;
-            Engine.Reset();
-            AppScene.StopTime();
-            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", _savedResources);
-        }
-
-        static void Run(int frames)
-        {
-            for (int i = 0; i < frames; i++) Engine.Step(0.05f);
+            TestScene.End(_savedResources);
         }
 
         // A game prefab's root, as the content menu finds it by its IGame.
