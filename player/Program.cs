@@ -244,6 +244,11 @@ public static class Player
 			blanks.Add(go);
 			return go.AddComponent(type);
 		}
+		// Missing art: a blank material or texture.
+		if (type == typeof(Material))
+			return new Material((Shader)null);
+		if (type == typeof(Texture) || type == typeof(Texture2D))
+			return new Texture2D(1, 1);
 		if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
 			return ScriptableObject.CreateInstance(type);
 		if (typeof(UnityEngine.Object).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)

@@ -16,6 +16,10 @@ namespace Game.Tests
         public PlayerTests()
         {
             Engine.Reset();
+            // Engine.Reset destroys the pooled tween controllers a fresh process would not have.
+            foreach (string field in new[] { "pool", "activeAnimationsTweens" })
+                ((System.Collections.Generic.List<PRIDALIN.TweenController>)typeof(PRIDALIN.Animation2D).GetField(field,
+                    System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
             // The player starts as a fresh process would: no hit mask or selection left by earlier tests' screens.
             Control.HitMask = -1;
             Control.LastSelectedControl = null;
@@ -60,14 +64,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Game_RunsItsFramesAndListsItsRoots()
+        public void Game_ShowsTheFirstTurn_ItsIndicatorSlidesIn()
         {
             string printed;
-            Assert.Equal(0, Run(out printed, "DiceRace", "30", "512,384@3;512,384@12"));
+            Assert.Equal(0, Run(out printed, "WheelRace", "140"));
             string active = ActiveObjects(printed);
-            Assert.StartsWith("--- active objects after 30 frames ---", active);
-            foreach (string root in new[] { "DiceManager", "AIManager", "FortuneWheel" })
+            Assert.StartsWith("--- active objects after 140 frames ---", active);
+            foreach (string root in new[] { "MainScreenAndPlayerSelect", "GameState", "GameInfo" })
                 Assert.Contains("\n" + root + " (", active);
+            // GameState.showTurn slides the turn indicator (on a blank material) from y 7 down to 0.
+            Assert.Contains("[Log] Showturn started:0", printed);
+            Assert.Matches(@"\nturnIndicator \(0\.0, [1-6]\.\d, 0\.0\)", active);
         }
 
         [Theory]
