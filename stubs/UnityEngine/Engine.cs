@@ -298,7 +298,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static T[] CastArray<T>(Component[] items)
+		internal static T[] CastArray<T>(Object[] items)
 		{
 			T[] r = new T[items.Length];
 			for (int i = 0; i < items.Length; i++) r[i] = (T)(object)items[i];
@@ -401,7 +401,6 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in _behaviours.ToArray())
 			{
 				if (mb._destroyed || !mb._started || !mb._onEnabled) continue;
-				if (Methods(mb.GetType(), name).Length == 0) continue;
 				Call(mb, name);
 			}
 		}
@@ -522,11 +521,6 @@ namespace UnityEngine
 			if (w is WaitForSeconds) return Time.time >= c._waitUntil;
 			IEngineWait ew = w as IEngineWait;
 			if (ew != null) return ew.IsDone;
-			if (w != null && !(w is YieldInstruction))
-			{
-				PropertyInfo p = w.GetType().GetProperty("isDone");
-				if (p != null && p.PropertyType == typeof(bool)) return (bool)p.GetValue(w, null);
-			}
 			return true;
 		}
 

@@ -122,6 +122,7 @@ namespace UnityEngine
 			{
 				foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
 				{
+					// Engine.Serialized leaves only serializable field types: arrays, lists, [Serializable] classes.
 					if (!Engine.Serialized(f) || f.IsInitOnly || f.GetValue(owner) != null)
 						continue;
 					Type ft = f.FieldType;
@@ -129,7 +130,7 @@ namespace UnityEngine
 						f.SetValue(owner, Array.CreateInstance(ft.GetElementType(), 0));
 					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
 						f.SetValue(owner, Activator.CreateInstance(ft));
-					else if (ft.IsClass && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && ft != typeof(string) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+					else if (ft.IsClass && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
 					{
 						object value = Activator.CreateInstance(ft);
 						f.SetValue(owner, value);
@@ -167,13 +168,7 @@ namespace UnityEngine
 			return r.ToArray();
 		}
 
-		public T[] GetComponents<T>() where T : Component
-		{
-			List<T> r = new List<T>();
-			foreach (Component c in _components)
-				if (!c._destroyed && c is T) r.Add((T)(object)c);
-			return r.ToArray();
-		}
+		public T[] GetComponents<T>() where T : Component { return Engine.CastArray<T>(GetComponents(typeof(T))); }
 
 		public Component GetComponentInChildren(Type type)
 		{

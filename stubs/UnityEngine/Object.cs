@@ -114,10 +114,7 @@ namespace UnityEngine
 
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
-			Object[] all = Engine.FindObjects(typeof(T), false);
-			T[] r = new T[all.Length];
-			for (int i = 0; i < all.Length; i++) r[i] = (T)all[i];
-			return r;
+			return Engine.CastArray<T>(Engine.FindObjects(typeof(T), false));
 		}
 	}
 }

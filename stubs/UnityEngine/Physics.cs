@@ -12,7 +12,7 @@ namespace UnityEngine
 		public static RaycastHit[] RaycastAll(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			List<RaycastHit> hits = new List<RaycastHit>();
-			foreach (Collider c in Engine.Colliders().ToArray())
+			foreach (Collider c in Engine.Colliders())
 			{
 				if (c._destroyed || !c.enabled || !c.gameObject.activeInHierarchy) continue;
 				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
