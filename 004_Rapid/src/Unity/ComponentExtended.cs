@@ -92,7 +92,7 @@ namespace Rapid.Unity
 		public Vector2 Position2
 		{
 			get { return CachedTransform.position; }
-			set { Vector3 p = CachedTransform.position; p.x = value.x; p.y = value.y; CachedTransform.position = p; }
+			set { CachedTransform.SetPosition(value); }
 		}
 
 		public Vector3 Position3
@@ -138,11 +138,6 @@ namespace Rapid.Unity
 				if (c != null) return c.bounds;
 				return new Bounds(Position3, Vector3.zero);
 			}
-		}
-
-		Renderer IBehaviour.renderer
-		{
-			get { return renderer; }
 		}
 
 		protected virtual void Awake()

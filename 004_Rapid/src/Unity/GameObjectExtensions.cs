@@ -99,7 +99,7 @@ namespace Rapid.Unity
 
 		public static bool LayerInMask(this GameObject go, int mask)
 		{
-			return (mask & (1 << go.layer)) != 0;
+			return mask.GetFlagAt(go.layer);
 		}
 	}
 }

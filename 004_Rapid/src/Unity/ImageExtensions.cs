@@ -114,9 +114,6 @@ namespace Rapid.Unity
         }
 
         /// <summary>
-        /// The texture's pixels as a grid, row by row from the bottom as GetPixels32 gives them.
-        /// </summary>
-        /// <summary>
         /// Sets every pixel to the colour (Apply uploads it).
         /// </summary>
         public static void Clear(this Texture2D texture, Color32 color)
@@ -126,6 +123,9 @@ namespace Rapid.Unity
             texture.SetPixels32(pixels);
         }
 
+        /// <summary>
+        /// The texture's pixels as a grid, row by row from the bottom as GetPixels32 gives them.
+        /// </summary>
         public static Rapid.Collections.IGrid2<Color32> ToMap(this Texture2D texture)
         {
             return Grid2.CreateGrid<Color32>(texture.GetSize(), texture.GetPixels32());

@@ -7,14 +7,14 @@ namespace Rapid.Unity
 	/// </summary>
 	public static class VMath
 	{
-		public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-		public static float Dot(Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
+		public static float Dot(Vector2 a, Vector2 b) { return Vector2.Dot(a, b); }
+		public static float Dot(Vector3 a, Vector3 b) { return Vector3.Dot(a, b); }
 
 		/// <summary>
 		/// The z of the 3D cross product; positive when b turns counter-clockwise from a.
 		/// </summary>
 		public static float Cross(Vector2 a, Vector2 b) { return a.x * b.y - a.y * b.x; }
-		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
+		public static Vector3 Cross(Vector3 a, Vector3 b) { return Vector3.Cross(a, b); }
 
 		/// <summary>
 		/// Unsigned angle in degrees.

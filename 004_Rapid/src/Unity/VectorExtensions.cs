@@ -7,18 +7,18 @@ namespace Rapid.Unity
 	/// </summary>
 	public static class VectorExtensions
 	{
-		public static float Dot(this Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
-		public static float Dot(this Vector3 a, Vector3 b) { return a.x * b.x + a.y * b.y + a.z * b.z; }
+		public static float Dot(this Vector2 a, Vector2 b) { return Vector2.Dot(a, b); }
+		public static float Dot(this Vector3 a, Vector3 b) { return Vector3.Dot(a, b); }
 
 		/// <summary>
 		/// The vector turned a quarter counter-clockwise.
 		/// </summary>
 		public static Vector2 PerpendicularLeft(this Vector2 v) { return new Vector2(-v.y, v.x); }
 
-		public static float SqrMagnitude(this Vector2 v) { return v.x * v.x + v.y * v.y; }
-		public static float SqrMagnitude(this Vector3 v) { return v.x * v.x + v.y * v.y + v.z * v.z; }
-		public static float Magnitude(this Vector2 v) { return Mathf.Sqrt(v.SqrMagnitude()); }
-		public static float Magnitude(this Vector3 v) { return Mathf.Sqrt(v.SqrMagnitude()); }
+		public static float SqrMagnitude(this Vector2 v) { return v.sqrMagnitude; }
+		public static float SqrMagnitude(this Vector3 v) { return v.sqrMagnitude; }
+		public static float Magnitude(this Vector2 v) { return v.magnitude; }
+		public static float Magnitude(this Vector3 v) { return v.magnitude; }
 
 		/// <summary>
 		/// 1 / length, or 0 for a zero vector.
