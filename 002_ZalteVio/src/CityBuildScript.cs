@@ -45,7 +45,7 @@ public class CityBuildScript : MonoBehaviour {
 	public int CarID;
 
 	public bool wantTobuild;
-	public bool Building;
+	public bool Building { get { return BuildObject != null; } }
 	public bool DeployCar;
 	public bool pawn;
 	public GameObject movingObject;
@@ -125,7 +125,6 @@ public class CityBuildScript : MonoBehaviour {
 			BuildObject = Instantiate(PrefabArray[CurrentID.Index]) as GameObject;
 			BuildObject.name = PrefabArray[CurrentID.Index].name;
 			BuildObject.transform.parent = transform;
-			Building = true;
 		}
 		if (Building) {
 			MoveTo(BuildObject, x - Mathf.RoundToInt((SizeX - 1) * 0.5f), y - Mathf.RoundToInt((SizeY - 1) * 0.5f));
@@ -151,7 +150,6 @@ public class CityBuildScript : MonoBehaviour {
 				Destroy(BuildObject);
 			}
 			BuildObject = null;
-			Building = false;
 			wantTobuild = false;
 		} else if (movingObject) {
 			// A building that does not fit where it is dropped goes back to where it was lifted.

@@ -29,10 +29,7 @@ public class obsticaleScript : MonoBehaviour
 	public void DOMovment()
 	{
 		transform.localPosition = new Vector3(transform.localPosition.x, StartHeigth, transform.localPosition.z);
-		for (int i = 0; i < transform.childCount; i++)
-		{
-			transform.GetChild(i).gameObject.SetActive(true);
-		}
+		SetChildrenActive(true);
 	}
 
 	/// <summary>
@@ -73,17 +70,19 @@ public class obsticaleScript : MonoBehaviour
 	public void ResetChildren()
 	{
 		ID = 0;
-		for (int i = 0; i < transform.childCount; i++)
-		{
-			transform.GetChild(i).gameObject.SetActive(true);
-		}
+		SetChildrenActive(true);
 	}
 
 	public void DisableChildren()
 	{
+		SetChildrenActive(false);
+	}
+
+	void SetChildrenActive(bool active)
+	{
 		for (int i = 0; i < transform.childCount; i++)
 		{
-			transform.GetChild(i).gameObject.SetActive(false);
+			transform.GetChild(i).gameObject.SetActive(active);
 		}
 	}
 }
