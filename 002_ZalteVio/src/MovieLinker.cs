@@ -323,6 +323,7 @@ public class MovieLinker : MonoExtended
 			{
 				Debug.LogWarning("Unable to find sub string in returned url..");
 			}
+			onStart(video, true);
 			yield break;
 		}
 
