@@ -18,12 +18,11 @@ namespace PRIDALIN
 
 		Vector3 from;
 		float elapsed;
-		bool running;
 
+		// Disabled until the delay ends, so Update only runs while the tween moves.
 		public void InitAnimation()
 		{
-			running = false;
-			enabled = true;
+			enabled = false;
 			if(Delay > 0)
 			{
 				Invoke("InitAnimationDelay", Delay);
@@ -39,16 +38,11 @@ namespace PRIDALIN
 		{
 			from = GetValue();
 			elapsed = 0;
-			running = true;
+			enabled = true;
 		}
 
 		void Update()
 		{
-			if(!running)
-			{
-				return;
-			}
-
 			elapsed += Time.deltaTime;
 			float t = elapsed / timeLength;
 			if(Repeat)
@@ -58,7 +52,6 @@ namespace PRIDALIN
 			else if(t >= 1)
 			{
 				SetValue(To);
-				running = false;
 				this.DeactivateAndAddToPool();
 				return;
 			}
