@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace Rapid
 {
@@ -37,21 +36,6 @@ namespace Rapid
         public static T[] GetCopy<T>(this T[] array)
         {
             return (T[])array.Clone();
-        }
-
-        /// <summary>
-        /// Binary search of count sorted elements from start. Returns -1 when item is not found;
-        /// a null comparer uses the default one.
-        /// </summary>
-        public static int BinarySearch<T>(this T[] array, int start, int count, T item, IComparer<T> comparer)
-        {
-            int index = Array.BinarySearch(array, start, count, item, comparer);
-            return index < 0 ? -1 : index;
-        }
-
-        public static int BinarySearch<T>(this T[] array, int count, T item)
-        {
-            return BinarySearch(array, 0, count, item, null);
         }
     }
 }

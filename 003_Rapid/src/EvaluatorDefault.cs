@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Rapid
 {
     /// <summary>
-    /// Simple evaluator for the default comparer.
+    /// Simple evaluator for the default comparer: it accepts values equal to default(T).
     /// </summary>
     public class EvaluatorDefault<T> : IEvaluator<T>
     {
@@ -18,7 +18,7 @@ namespace Rapid
 
         public bool Evaluate(T value)
         {
-            return DefaultComparer.Equals(value);
+            return DefaultComparer.Compare(value, default(T)) == 0;
         }
     }
 }

@@ -7,7 +7,7 @@ namespace Rapid {
 	public static class Mask {
 
 		public static int ToIndex(int flag) {
-			return flag;
+			return System.Numerics.BitOperations.TrailingZeroCount(flag);
 		}
 
 		/// <summary>
@@ -19,7 +19,7 @@ namespace Rapid {
 		}
 
 		public static long ToIndex(long flag) {
-			return flag;
+			return System.Numerics.BitOperations.TrailingZeroCount(flag);
 		}
 
 		public static long ToFlag64(int index) {

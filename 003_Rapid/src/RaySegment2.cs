@@ -159,7 +159,7 @@ namespace Rapid {
 		public RaySegment2(Point2 start, Point2 end) {
 			this.Origin = start;
 			var diff = end - start;
-			this.Distance = diff.AbsComponents;
+			this.Distance = Point2.Abs(diff).BiggestComponent;
 			this.Direction = diff.ToStepDirection();
 		}
 

@@ -1744,6 +1744,7 @@ namespace Rapid
 			bool negative = false;
 			bool didMove = false;
 			bool foundComma = false;
+			bool foundDigit = false;
 			double left = 0;
 			double right = 0;
 			double comma = 0.1;
@@ -1784,6 +1785,7 @@ namespace Rapid
 					break;
 				}
 				int val = StringTools.ToDigit(c);
+				foundDigit = true;
 				if(foundComma)
 				{
 					// Each fractional digit is weighted by a power of 0.1 built by repeated
@@ -1819,8 +1821,8 @@ namespace Rapid
 
 			var tmp = left + right;
 			value = negative ? -tmp : tmp;
-			// Always returns true, even when no digit was read, leaving value 0.
-			return true;
+			// False when no digit was read, leaving value 0.
+			return foundDigit;
 		}
 
 		/// <summary>

@@ -134,9 +134,9 @@ namespace Rapid
                 i %= flong.SinMod;
             }
 
-            // a is the angle in whole degrees as a raw count (degrees × 10 / 714 ≈ radians ×
-            // 57.3). It stays a raw count because the division keeps the scale of its operands.
-            flong a = i * new flong(10) / new flong(714);
+            // a is the angle in whole degrees as a raw count (raw × 10 / 714 ≈ radians × 57.3).
+            // It is worked out on the raw value, as fixed-point * and / would drop the low bits.
+            flong a = new flong(i.raw * 10 / 714);
             
             // These raw values are the quarter-turn boundaries. At them the tenths remainder j is
             // left at zero, so the exact table entry is used.
@@ -144,18 +144,18 @@ namespace Rapid
             {
                 // j is the leftover tenths of a degree (0 to 9), used to interpolate between
                 // neighbouring table entries.
-                j = i * new flong(100) / new flong(714) - a * new flong(10);
+                j = new flong(i.raw * 100 / 714 - a.raw * 10);
             }
 
             // The table covers only 0 to 90 degrees; the other quadrants are mirrored or negated
             // into it.
             if (a <= new flong(90))
                 return flong.SinLookup(a, j);
-            if (a <= new flong(180))
-                return flong.SinLookup(new flong(180) - a, j);
+            if (a < new flong(180))
+                return flong.SinLookup(new flong(180) - a, j.Inverse);
             if (a <= new flong(270))
                 return flong.SinLookup(a - new flong(180), j).Inverse;
-            return flong.SinLookup(new flong(360) - a, j).Inverse;
+            return flong.SinLookup(new flong(360) - a, j.Inverse).Inverse;
         }
 
         /// <summary>
@@ -164,6 +164,9 @@ namespace Rapid
         /// </summary>
         static flong SinLookup(flong i, flong j)
         {
+            // The mirrored quadrants pass the tenths negated, counting back from i: (80, -3) reads
+            // 79.7 degrees.
+            if (j < 0 && i > 0) { i -= new flong(1); j += new flong(10); }
             if (j > 0 && j < new flong(10) && i < new flong(90))
             {
                 return new flong(SIN_TABLE[i.raw]) + (new flong(SIN_TABLE[i.raw + 1]) - new flong(SIN_TABLE[i.raw])) / new flong(10) * j;
@@ -210,7 +213,7 @@ namespace Rapid
             if (F > One)
                 throw new ArithmeticException("Bad Asin Input:" + F.DoubleValue);
 
-            flong result = new flong(35) * F - new flong(146) * F + new flong(346) * F - new flong(877) * F + new flong(6433);
+            flong result = (((new flong(35) * F - new flong(146)) * F + new flong(346)) * F - new flong(877)) * F + new flong(6433);
             flong other = PiOver2 - Sqrt(One - F) * result;
             return isNegative ? other.Inverse : other;
         }
@@ -679,17 +682,17 @@ namespace Rapid
         /// <summary>
         /// Returns the fractional part of the fixed point
         /// </summary>
-        public flong Fraction => new flong(raw - (raw >> SHIFT_AMOUNT));
+        public flong Fraction => new flong(raw & MOD);
 
         /// <summary>
         /// Floors the value to the closest int
         /// </summary>
-        public static int FloorInt(flong val) => val < Zero ? val.IntValue - 1 : val.IntValue;
+        public static int FloorInt(flong val) => val.IntValue;
 
         /// <summary>
         /// Floors the raw value
         /// </summary>
-        public static flong Floor(flong val) => val < Zero ? new flong(val.raw - flong.ShiftOne) : FromWholeNumber(val.IntValue);
+        public static flong Floor(flong val) => FromWholeNumber(val.IntValue);
 
         /// <summary>
         /// The integer value of the fixed point, without the fractional part.
@@ -726,9 +729,10 @@ namespace Rapid
         public long PreDecimal => raw >> SHIFT_AMOUNT;
 
         /// <summary>
-        /// Fractional part of the fixed point.
+        /// Fractional part of the fixed point in thousandths, as the (preDecimal, postDecimal)
+        /// constructor takes it: 2.5 gives 500.
         /// </summary>
-        public int PostDecimal => Mathr.RoundInt((raw & SHIFT_AMOUNT_L) * ShiftDoubleK);
+        public int PostDecimal => Mathr.RoundInt((raw & MOD) / ShiftDoubleThou);
 
         /// <summary>
         /// Integral and fractional part of the fixed point.
@@ -736,7 +740,7 @@ namespace Rapid
         public void Parts(out long preDecimal, out int postDecimal)
         {
             preDecimal = raw >> SHIFT_AMOUNT;
-            postDecimal = Mathr.RoundInt((raw & SHIFT_AMOUNT_L) * ShiftDoubleK);
+            postDecimal = Mathr.RoundInt((raw & MOD) / ShiftDoubleThou);
         }
 
         public int CompareTo(flong other) => raw > other.raw ? 1 : (raw == other.raw ? 0 : -1);

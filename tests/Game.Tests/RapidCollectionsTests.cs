@@ -96,7 +96,8 @@ namespace Game.Tests
         {
             var grid = new Grid2<int>(4, 3);
             grid.Set(2, 0, 1); grid.Set(2, 1, 1); grid.Set(2, 2, 1);
-            var fill = new FloodFill2<int>(grid, new OpenCell());
+            // The default evaluator takes the cells holding default(int), 0.
+            var fill = new FloodFill2<int>(grid);
             Assert.True(fill.Initialize(new Point2(0, 0)));
             int steps = 0;
             while (fill.Step())
@@ -132,6 +133,40 @@ namespace Game.Tests
                 heap.Add(v);
             heap.Resort();
             Assert.Equal(new[] { 1, 4, 6, 7, 9 }, heap.PopAll().ToArray());
+        }
+
+        sealed class Job : IComparable<Job>
+        {
+            public int Key;
+            public int CompareTo(Job other) { return Key.CompareTo(other.Key); }
+        }
+
+        [Fact]
+        public void BinaryHeap_FindsRemovesAndUpdatesElements()
+        {
+            var heap = new BinaryHeap<int>();
+            foreach (var v in new[] { 5, 3, 8, 1, 9, 2 })
+                heap.Push(v);
+            Assert.True(heap.Contains(8));
+            Assert.Equal(-1, heap.IndexOf(4));
+            heap.Push(7);
+            Assert.True(heap.Remove(3));
+            Assert.Equal(9, heap.PopRemove(9));
+            Assert.Equal(new[] { 1, 2, 5, 7, 8 }, heap.PopAll().ToArray());
+
+            // Keys lowered in place are moved toward the front, the last element included.
+            var jobs = new BinaryHeap<Job>();
+            var a = new Job { Key = 4 };
+            var b = new Job { Key = 6 };
+            var c = new Job { Key = 8 };
+            jobs.Push(a); jobs.Push(b); jobs.Push(c);
+            c.Key = 1;
+            jobs.UpdateElement(c);
+            Assert.Same(c, jobs.Front);
+            b.Key = 0;
+            jobs.UpdateAt(jobs.IndexOf(b));
+            Assert.Same(b, jobs.Front);
+            Assert.Equal(new[] { 0, 1, 4 }, jobs.PopAll().Select(j => j.Key).ToArray());
         }
 
         [Fact]

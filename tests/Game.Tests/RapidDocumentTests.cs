@@ -57,6 +57,10 @@ namespace Game.Tests
             Assert.Equal("x", doc.Root[0]["b"].Value);
             Assert.Equal("text", doc.Root[1][0].ValueString);
             Assert.Equal(3, doc.Root.CountChildrenRecursive());
+
+            var scene = new XmlCollection("<!-- note --><Scene a=\"1\"/>").Root;
+            Assert.Equal("Scene", scene.Name);
+            Assert.Equal("1", scene["a"].Value);
         }
 
         [Fact]
@@ -116,6 +120,8 @@ namespace Game.Tests
             Assert.Throws<Exception>(() => new XmlGlobalsSheet(new XmlCollection("<G><a v=\"1\"/><a v=\"2\"/></G>").Root));
             Assert.Throws<Exception>(() => globals.LoadExternal(new XmlCollection("<G file=\"$none$\"/>").Root));
             Assert.Throws<Exception>(() => globals.LoadExternal(new XmlCollection("<G file=\"\"/>").Root));
+            // Without a file attribute the url one is used, which the loader does not support.
+            Assert.Throws<NotSupportedException>(() => globals.LoadExternal(new XmlCollection("<G url=\"http://host/g.xml\"/>").Root));
         }
 
         [Fact]
@@ -146,7 +152,24 @@ namespace Game.Tests
             Assert.Equal(1, root.ChildNodeCount);
         }
 
+        [Fact]
+        public void Sjson_ToStringLoadsBackEqual()
+        {
+            // Comma lists are read, and a number may end the input without a newline.
+            var doc = new SjsonCollection();
+            doc.LoadData("name = \"Ann\"\nspeed = -2.5\non = true\nnone = null\npos = 1, 2, 3\nlives = 22");
+            var text = doc.ToString();
+            Assert.Equal("name = \"Ann\"\nspeed = -2.5\non = true\nnone = null\npos = 1, 2, 3\nlives = 22\n", text.Replace("\r\n", "\n"));
+
+            var back = new SjsonCollection();
+            back.LoadData(text);
+            Assert.Equal(doc.Root.Values, back.Root.Values);
+            Assert.Equal(new double[] { 1, 2, 3 }, back.Root.Get("pos"));
+            Assert.Equal(22.0, back.Root.Get("lives"));
+        }
+
         [Theory]
+        [InlineData("a = -x\n", typeof(Exception))]
         [InlineData("list = [1, 2]\n", typeof(NotSupportedException))]
         [InlineData("1abc = 2\n", typeof(Exception))]
         [InlineData("name = \"open\n", typeof(Exception))]

@@ -17,18 +17,43 @@ namespace Game.Tests
             Assert.Equal(3.375, (a * b).DoubleValue);
             Assert.Equal(3.5, (flong.FromWholeNumber(7) / 2).DoubleValue);
             Assert.Equal(4.0, flong.Sqrt(16).DoubleValue, 3);
-            Assert.Equal(1.0, flong.Sin(flong.PiOver2).DoubleValue, 2);
-            // The table lookup works in whole degrees, so results are within a few hundredths.
-            Assert.InRange(flong.Cos(flong.PiOver2).DoubleValue, -0.06, 0.06);
-            Assert.InRange(flong.Atan2(flong.One, flong.One).DoubleValue, Math.PI / 4 - 0.01, Math.PI / 4 + 0.01);
+            Assert.Equal(1.0, flong.Sin(flong.PiOver2).DoubleValue);
+            Assert.Equal(1.0, flong.Cos(flong.Zero).DoubleValue);
+            // The table is interpolated between whole degrees, also in the mirrored quadrants.
+            Assert.Equal(Math.Sin(0.5), flong.Sin(flong.FromDouble(0.5)).DoubleValue, 0.005);
+            Assert.Equal(Math.Sin(0.55), flong.Sin(flong.FromDouble(0.55)).DoubleValue, 0.005);
+            Assert.Equal(Math.Cos(0.5), flong.Cos(flong.FromDouble(0.5)).DoubleValue, 0.005);
+            Assert.Equal(Math.Tan(0.5), flong.Tan(flong.FromDouble(0.5)).DoubleValue, 0.005);
+            Assert.Equal(0.0, flong.Cos(flong.PiOver2).DoubleValue, 0.005);
+            Assert.Equal(Math.Asin(0.5), flong.Asin(flong.Half).DoubleValue, 0.001);
+            Assert.Equal(Math.PI / 4, flong.Atan2(flong.One, flong.One).DoubleValue, 0.001);
 
             // fint shares flong's 12-bit scale, so raw values carry over unchanged.
             Assert.Equal(flong.Half.raw, fint.Half.raw);
             Assert.Equal(5, Point2.EuclideanDistanceFixed(new Point2(1, 1), new Point2(4, 5)).IntValue);
             Assert.Equal(5, new FVector2(3, 4).Magnitude.IntValue);
-            Assert.Equal(1.0, fint.Sin(new fint(flong.PiOver2.raw)).FloatValue, 2);
+            Assert.Equal(1.0, fint.Sin(new fint(flong.PiOver2.raw)).FloatValue);
+            Assert.Equal(Math.Cos(0.5), fint.Cos(new fint(flong.FromDouble(0.5).raw)).FloatValue, 0.005);
+            Assert.Equal(Math.PI / 4, fint.Atan2(fint.One, fint.One).FloatValue, 0.001);
             Assert.InRange(FVector2.Angle(FVector2.Right, FVector2.Up).FloatValue, Math.PI / 2 - 0.01, Math.PI / 2 + 0.01);
             Assert.Equal(7, (fint.FromWholeNumber(2) * 3 + fint.One).IntValue);
+        }
+
+        [Fact]
+        public void FixedPoint_FractionFloorAndParts()
+        {
+            Assert.Equal(0.5, flong.FromDouble(2.5).Fraction.DoubleValue);
+            Assert.Equal(0.75, flong.FromDouble(-2.25).Fraction.DoubleValue);
+            Assert.Equal(-1, flong.FloorInt(flong.FromDouble(-0.5)));
+            Assert.Equal(-2.0, flong.Floor(flong.FromWholeNumber(-2)).DoubleValue);
+            Assert.Equal(-3.0, flong.Floor(flong.FromDouble(-2.5)).DoubleValue);
+            // The fraction in thousandths, as the (preDecimal, postDecimal) constructor takes it.
+            Assert.Equal(500, flong.FromDouble(2.5).PostDecimal);
+            long pre;
+            int post;
+            new flong(3L, 250).Parts(out pre, out post);
+            Assert.Equal(3L, pre);
+            Assert.Equal(250, post);
         }
 
         [Fact]
@@ -122,6 +147,18 @@ namespace Game.Tests
             while (stepper.Step())
                 Assert.Equal(segment.GetPoint(++steps), stepper.Current);
             Assert.Equal(4, steps);
+        }
+
+        [Fact]
+        public void Grid_RaySegmentBetweenPointsAndMaskIndex()
+        {
+            // A diagonal step counts once: the ray to (3, 3) is three steps long.
+            var segment = new RaySegment2(new Point2(0, 0), new Point2(3, 3));
+            Assert.Equal(3, segment.Distance);
+            Assert.Equal(new Point2(3, 3), segment.End);
+
+            Assert.Equal(3, Mask.ToIndex(Mask.ToFlag(3)));
+            Assert.Equal(40L, Mask.ToIndex(Mask.ToFlag64(40)));
         }
 
         [Fact]

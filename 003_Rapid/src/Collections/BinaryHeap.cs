@@ -142,11 +142,11 @@ namespace Rapid.Collections
 
         public void UpdateElement(T element)
         {
-            for (int i = _count - 1, _i = 0; _i < i; ++_i)
+            for (int i = _count, _i = 0; _i < i; ++_i)
             {
                 if (_content[_i].Equals(element))
                 {
-                    SinkDown(_i + 1);
+                    SinkDown(_i);
                     break;
                 }
             }
@@ -154,7 +154,7 @@ namespace Rapid.Collections
 
         public void UpdateAt(int index)
         {
-            SinkDown(index + 1);
+            SinkDown(index);
         }
 
         public T Pop()
@@ -175,7 +175,7 @@ namespace Rapid.Collections
 
         public bool Remove(T item)
         {
-            int index = _content.BinarySearch(0, _count, item, null);
+            int index = IndexOf(item);
             if (index == -1)
                 return false;
             else
@@ -187,7 +187,7 @@ namespace Rapid.Collections
 
         public T PopRemove(T item)
         {
-            int index = _content.BinarySearch(0, _count, item, null);
+            int index = IndexOf(item);
             if (index == -1)
                 return default(T);
             else
@@ -200,7 +200,7 @@ namespace Rapid.Collections
 
         public int IndexOf(T item)
         {
-            return _content.BinarySearch(_count, item);
+            return Array.IndexOf(_content, item, 0, _count);
         }
 
         public bool Contains(T item)
@@ -255,18 +255,17 @@ namespace Rapid.Collections
         void RemoveAt(int index)
         {
             int lastIndex = _count - 1;
-            // Writes the last element over index, shifts the later slots left by one and clears
-            // the old last slot. Removing the last or only element just clears that slot.
+            // Writes the last element over index, clears the old last slot and sifts the moved
+            // element down or up. Removing the last or only element just clears that slot.
             if (lastIndex > 0 && index < lastIndex)
             {
                 _content[index] = _content[lastIndex];
-                for (int i = index + 1; i < lastIndex; ++i)
-                    _content[i] = _content[i + 1];
                 _content[lastIndex] = default(T);
                 --_count;
 
                 if (index < Count)
                     BubbleUp(index);
+                SinkDown(index);
             }
             else
             {

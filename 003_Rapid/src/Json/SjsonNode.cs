@@ -285,9 +285,8 @@ namespace Rapid.Json
                                 throw new Exception("Invalid number string  detected when parsing SJSON string: \n" + data + "At line " + StringTools.LineInfoAtIndex(data, i)+"\n");
                             }
 
-                            // Reading data[i] assumes the number does not end the input; a number
-                            // as the very last character would read past the end.
-                            c = data[i];
+                            // A number that ends the input is taken as ending its line.
+                            c = i < len ? data[i] : '\n';
                             // Only a space or comma after the first number starts a list attempt;
                             // otherwise a single double is stored.
                             if (c == ' ' || c == ',')
@@ -350,6 +349,7 @@ namespace Rapid.Json
                 switch (c)
                 {
                     case ' ':
+                    case ',':
                         break;
                     case '-':
                     case '.':
@@ -604,7 +604,8 @@ namespace Rapid.Json
         }
 
         /// <summary>
-        /// Only null is written here; other values add nothing after the key.
+        /// Writes the values the reader reads back: null, booleans, quoted strings, numbers in the
+        /// invariant culture and number lists separated by commas.
         /// </summary>
         private static void SerializeValue(object v, StringBuilder builder)
         {
@@ -612,6 +613,21 @@ namespace Rapid.Json
             {
                 builder.Append("null");
                 return;
+            }
+            if (v is bool)
+                builder.Append((bool)v ? "true" : "false");
+            else if (v is string)
+                builder.Append('"').Append((string)v).Append('"');
+            else if (v is double)
+                builder.Append(((double)v).ToString("0.###############", System.Globalization.CultureInfo.InvariantCulture));
+            else if (v is double[])
+            {
+                var list = (double[])v;
+                for (int i = 0; i < list.Length; ++i)
+                {
+                    if (i > 0) builder.Append(", ");
+                    SerializeValue(list[i], builder);
+                }
             }
         }
     }

@@ -324,8 +324,8 @@ namespace Rapid.Xml
 
         private void ReadComment(ref string xml_data)
         {
-            // Advances to the next '/', then the outer loop moves on by one character.
-            while (xml_data[_itter] != XmlCollection.TagBreakFlag)
+            // Advances to the '>' that closes "-->", then the outer loop moves on by one character.
+            while (xml_data[_itter] != XmlCollection.TagEndFlag || xml_data[_itter - 1] != XmlCollection.CommentFlag || xml_data[_itter - 2] != XmlCollection.CommentFlag)
             {
                 _itter++;
             }

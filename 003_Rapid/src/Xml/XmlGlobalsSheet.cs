@@ -112,8 +112,8 @@ namespace Rapid.Xml
         /// </summary>
         public void LoadExternal(XmlNode node)
         {
-            XmlAttribute file = node.GetAttribute(XmlAttributeFile);
-            if (!file.IsEmpty)
+            XmlAttribute file;
+            if (node.TryGetAttribute(XmlAttributeFile, out file) && !file.IsEmpty)
             {
                 NodeFromFile(node, ResolveString(file.Value));
             }
