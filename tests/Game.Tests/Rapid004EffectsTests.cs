@@ -111,6 +111,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Pool_ChecksTheLastLeasedSlotToo()
+        {
+            foreach (int cap in new[] { 0, 3 })
+            {
+                Pool pool = NewPool(cap, 3);
+                IPooled[] leased = { pool.SpawnGet(Vector3.zero), pool.SpawnGet(Vector3.zero), pool.SpawnGet(Vector3.zero) };
+                if (cap > 0) Assert.Null(pool.GetObject(Vector3.zero));
+                leased[2].DeSpawn();
+                Assert.Same(leased[2], pool.SpawnGet(Vector3.zero));
+                Assert.Equal(3, pool.Instances);
+            }
+        }
+
+        [Fact]
         public void Pool_DelayedSpawnActivatesAfterTheDelay()
         {
             Pool pool = NewPool(0, 0);
@@ -243,6 +257,18 @@ namespace Game.Tests
             Assert.True(variation.Get(0).IsFree);
             Assert.Same(variation.Get(0), variation.Get());
             Assert.Same(variation.Get(1), variation.Get());
+        }
+
+        [Fact]
+        public void AudioVariation_ReusesTheLastPlayedVoiceOnceItStops()
+        {
+            NewCollector();
+            AudioVariation variation = NewVariation(3, 3, false);
+            variation.Play();
+            variation.Play();
+            variation.Play();
+            variation.Get(2).Stop();
+            Assert.Same(variation.Get(2), variation.Get());
         }
 
         [Fact]

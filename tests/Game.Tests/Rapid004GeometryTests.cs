@@ -216,5 +216,14 @@ namespace Game.Tests
             finally { File.Delete(path); }
             Assert.Null(ImageExtensions.TryLoadTexture(path));
         }
+
+        [Fact]
+        public void ImageExtensions_FileThatIsNotAnImageLoadsAsNull()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "rapid004-" + Guid.NewGuid().ToString("N") + ".png");
+            File.WriteAllText(path, "not an image");
+            try { Assert.Null(ImageExtensions.TryLoadTexture(path)); }
+            finally { File.Delete(path); }
+        }
     }
 }

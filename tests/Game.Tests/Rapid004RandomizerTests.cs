@@ -39,6 +39,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RandomizerBalanced_ChancesAtOrBelowZeroStayOutOfTheTotal()
+        {
+            var rolls = new FixedRolls();
+            var randomizer = new RandomizerBalanced(3, rolls);
+            // Chances 3, 3, -1 total 6; a chance below zero adds nothing blocked, unblocked or altered.
+            randomizer.SetChance(2, -1);
+            randomizer.SetBlocked(2, true);
+            rolls.Rolls.Enqueue(5);
+            Assert.Equal(1, randomizer.GetRandomIndex());
+
+            // Now 4, 0, -1: total 4.
+            randomizer.SetBlocked(2, false);
+            randomizer.AlterOdds(1, -1);
+            randomizer.SetChance(2, -3);
+            rolls.Rolls.Enqueue(3);
+            Assert.Equal(0, randomizer.GetRandomIndex());
+            Assert.Equal(new[] { "0..5", "0..3" }, rolls.Calls);
+        }
+
+        [Fact]
         public void RandomizerBalanced_KeepsDrawsEven()
         {
             UnityRandomizer.Current.Seed = 1234;
@@ -91,6 +111,18 @@ namespace Game.Tests
             lottery.Reset(2);
             Assert.Equal(2, lottery.Remaining);
             Assert.Equal(new[] { 0, 1 }, new[] { lottery.GetRandomIndex(), lottery.GetRandomIndex() }.OrderBy(i => i));
+        }
+
+        [Fact]
+        public void RandomizerLottery_DrawsThroughItsNumberGenerator()
+        {
+            var rolls = new FixedRolls();
+            var lottery = new RandomizerLottery<string>(new List<string> { "a", "b", "c", "d", "e" }, rolls);
+            lottery.Reset();
+            rolls.Rolls.Enqueue(2);
+            rolls.Rolls.Enqueue(3);
+            Assert.Equal(new[] { "c", "e" }, new[] { lottery.GetRandom(), lottery.GetRandom() });
+            Assert.Equal(new[] { "0..4", "0..3" }, rolls.Calls);
         }
 
         [Theory]

@@ -330,6 +330,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void InputMap_SavedWithGamepadInputsLoadsBackWithoutTheDevice()
+        {
+            var manager = Drive(new InputManager(true, 1, false));
+            InputDevice pad = manager.GetDevice(ControllerId.Gamepad1);
+            var map = new InputMap(null, 0, "Pad", "", new[] { "Fire" });
+            map[0].Add(pad.Keys[0]);
+            map[0].Add(pad.Axes[1]);
+            map.SavePlayerPrefs();
+
+            var loaded = new InputMap(null, 0, "Pad", "", new[] { "Fire" });
+            loaded.LoadPlayerPrefs();
+            Assert.Equal(new IInput[] { pad.Keys[0], pad.Axes[1] }, loaded["Fire"].Inputs);
+        }
+
+        [Fact]
         public void InputMap_FromXmlRejectsUnknownOrMissingActions()
         {
             var manager = Drive(new InputManager(true, 0, false));

@@ -81,21 +81,20 @@ namespace Rapid.Collections {
             if (blocked == _blockedList[index]) return;
 
             _blockedList[index] = blocked;
-            var chance = _chances[index];
+            var chance = Mathr.Max(_chances[index], 0);
             // Blocking removes the index's weight from the pool without losing its stored chance.
             _totalChance += blocked ? -chance : chance;
         }
 
         public void SetChance(int index, int level) {
-            var dif = level - _chances[index];
+            var dif = Mathr.Max(level, 0) - Mathr.Max(_chances[index], 0);
             _chances[index] = level;
 
             if (!_blockedList[index]) _totalChance += dif;
         }
 
         public void AlterOdds(int index, int amount) {
-            _chances[index] = _chances[index] + amount;
-            if (!_blockedList[index]) _totalChance += amount;
+            SetChance(index, _chances[index] + amount);
         }
 
         public void DrawIndex(int i) {

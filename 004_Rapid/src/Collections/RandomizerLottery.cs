@@ -45,8 +45,8 @@ namespace Rapid.Collections {
 
             if (count <= 0) throw new Exception("Index list is empty.");
 
-            // Unity's int range excludes the upper bound, so every remaining slot can be chosen.
-            var id = UnityEngine.Random.Range(0, count);
+            // The generator's int range includes its upper bound, so count - 1 is the last slot.
+            var id = NumberGenerator.Range(0, count - 1);
             var idx = _list[id];
 
             // Removal is what stops repeats; once empty, further draws throw until Reset.

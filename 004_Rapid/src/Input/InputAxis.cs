@@ -141,7 +141,7 @@ namespace Rapid.Input
 	  public override Xml.XmlNode ToXml()
 	  {
 		  return new Xml.XmlNode("Axis",
-			  new Xml.XmlAttribute("Inputs", Name));
+			  new Xml.XmlAttribute("Inputs", Id));
 	  }
   }
 }

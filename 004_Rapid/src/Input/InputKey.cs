@@ -85,7 +85,7 @@ namespace Rapid.Input
 
 		public override XmlNode ToXml()
 		{
-			return new XmlNode("Key", new XmlAttribute("Inputs", Name));
+			return new XmlNode("Key", new XmlAttribute("Inputs", Id));
 		}
 	}
 }

@@ -499,8 +499,8 @@ namespace Rapid.Unity
 				return null;
 
 			// The search is round-robin: it starts one past the last slot handed out, wraps to
-			// zero, and stops on coming back to that slot or after x checks. With 4 voices and a
-			// last slot of 1, it checks slots 2, 3 and 0.
+			// zero, and stops after x checks. With 4 voices and a last slot of 1, it checks slots
+			// 2, 3, 0 and 1.
 			if (_lastIndex > size)
 				_lastIndex = size;
 
@@ -510,7 +510,7 @@ namespace Rapid.Unity
 
 			AudioEffect a = null;
 
-			while (index != _lastIndex && cx < x)
+			while (cx < x)
 			{
 				if (index >= size) index = 0;
 				a = _handles[index];

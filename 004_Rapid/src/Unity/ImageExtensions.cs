@@ -732,7 +732,7 @@ namespace Rapid.Unity
                 using (FileStream fs = new FileStream(file.FullName, System.IO.FileMode.Open))
                 {
                     byte[] bytes = new byte[fs.Length];
-                    while (fs.Read(bytes, 0, (int)fs.Length) > 0) { }
+                    for (int read, offset = 0; (read = fs.Read(bytes, offset, bytes.Length - offset)) > 0; offset += read) { }
                     fs.Close();
 
                     // The 2x2 size is only a placeholder, because LoadImage replaces the size and
@@ -746,7 +746,7 @@ namespace Rapid.Unity
                     // The name is set before decoding, and it keeps the extension only when
                     // stripExtension is false.
                     tex.name = stripExtension ? Path.GetFileNameWithoutExtension(file.Name) : file.Name;
-                    tex.LoadImage(bytes);
+                    if (!tex.LoadImage(bytes)) return null;
                     bytes = null;
                     return tex;
                 }

@@ -535,7 +535,7 @@ namespace Rapid.Unity
 			int tries = 0;
 			// Starts one past the last leased slot and wraps to 0, so consecutive leases rotate
 			// through the list instead of always reusing the front entries.
-			for (int i = _lastIndex + 1; i != _lastIndex && tries < limit; ++i)
+			for (int i = _lastIndex + 1; tries < limit; ++i)
 			{
 				// The wrap check and the following emptiness check differ: with zero handles the
 				// first sets i to 0 and the second exits the loop.
