@@ -115,6 +115,7 @@ public class UIControllerScript : MonoBehaviour
     public GameObject[] FireWorkParticle;
 
     public GameObject hintIndicastorObject_Around_Dice;
+    public AIAutometicTurnCheckTurn AIAutometicTurnCheckTurnObject;
 
 
     void Awake() {
@@ -2411,8 +2412,11 @@ public class UIControllerScript : MonoBehaviour
 
     void checkForUpperLeftCornerCarToBedisplayed()
     {
+        AIAutometicTurnCheckTurnObject.gameObject.SetActive(false);
+        AIAutometicTurnCheckTurnObject.gameObject.SetActive(true);
     }
 	void checkForUpperLeftCornerCarToBedisplayed_DuringCardMove (){
+        AIAutometicTurnCheckTurnObject.gameObject.SetActive(false);
     }
 
     void playStepSoundatEveryPlayerMove()

@@ -119,7 +119,7 @@ namespace Rapid.Unity.Gui
 		/// <summary>
 		/// Gets the real position of the content, used to reposition elements.
 		/// </summary>
-		public float RealPosition { get { return ScrollPosition + GetPos(_boundsMin) + Offset; } }
+		public float RealPosition { get { return ScrollPosition + GetPos(_min) + Offset; } }
 		
 		/// <summary>
 		/// Get absolute velocity

@@ -103,18 +103,20 @@ namespace Game.Tests
         public void Hard_NeverPlaysUnderTheOpponentsWinningCell()
         {
             _board.diffMode = FIAR.difficulty.hard;
-            // Player 1 holds row 1 from column 0 to 2; (1,3) would win for player 1, so (0,3) must stay empty.
-            Drop(0, 2);
-            Drop(1, 1);
-            Drop(2, 2);
-            foreach (int c in new[] { 0, 1, 2 }) Drop(c, 1);
-            Assert.Equal(2, _board.stateMatrix[1, 3].priorityP1);
+            // Player 1 holds row 1 from column 3 to 5, so (1,2) and (1,6) would win for player 1: (0,2) and (0,6),
+            // next to each other among the candidates, must both stay empty, though (0,6) would give player 2 three.
+            Drop(3, 1);
+            Drop(4, 2);
+            Drop(5, 2);
+            foreach (int c in new[] { 3, 4, 5 }) Drop(c, 1);
+            Assert.Equal(2, _board.stateMatrix[1, 2].priorityP1);
+            Assert.Equal(2, _board.stateMatrix[1, 6].priorityP1);
 
             for (int seed = 0; seed < 20; seed++)
             {
                 UnityEngine.Random.seed = seed;
                 Node move = _board.decision(2);
-                Assert.False(move.row == 0 && move.col == 3, "seed " + seed);
+                Assert.False(move.row == 0 && (move.col == 2 || move.col == 6), "seed " + seed + ": " + move.col);
             }
         }
     }

@@ -75,6 +75,10 @@ namespace Game.Tests
             _app.ScrollPageRight = new GameObject("Right").AddComponent<Sprite>();
             _app.ScrollGamePageLeft = new GameObject("GameLeft").AddComponent<Sprite>();
             _app.ScrollGamePageRight = new GameObject("GameRight").AddComponent<Sprite>();
+            PoolCollector.Current = new PoolCollector();
+            _app.GamesScreen = MiniGamesATests.Inactive<GamesScreen>("Games");
+            _app.GamesScreen.Games = new ZalteVio.Movies.GameInfo[0];
+            _app.GamesScreen.LockIconPool = MiniGamesATests.Pool<PooledObject>("LockIcon");
             root.SetActive(true);
             // The menu's opening animation ends before a click counts.
             Run(4);
@@ -143,6 +147,9 @@ namespace Game.Tests
             _movie.UpdateState();
             // Without a network the button only says so.
             Assert.Equal(Online, !_movie.Locked);
+            // Once the restore is done, the store page opens the game the pack unlocks.
+            Run(40);
+            Assert.Equal(Online, !_storeLock.activeSelf);
         }
 
         [Fact]

@@ -154,6 +154,42 @@ namespace Game.Tests
             Assert.False((bool)typeof(WelvoRiaApp).GetField("_isRestoring", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(_app));
         }
 
+        // Bought on another install: "reactivate" restores it, and the locks and the paid movie open at once.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ReactivateButton_WithAPurchaseOwned_Unlocks(bool sprak)
+        {
+            IGuiEventReciever app = _app;
+            if (sprak)
+            {
+                _app.gameObject.SetActive(false);
+                WelvoRiaApp.Instance = null;
+                var root = new GameObject("WelvoRiaSprak");
+                root.SetActive(false);
+                var other = root.AddComponent<WelvoRiaAppSprak>();
+                other.BgQuad = _app.BgQuad;
+                other.TopKuliss = _app.TopKuliss;
+                other.BottomKuliss = _app.BottomKuliss;
+                other.Music = _app.Music;
+                other.Locks = _app.Locks;
+                other.Movies = _app.Movies;
+                other.Store = _app.Store;
+                root.SetActive(true);
+                app = other;
+            }
+            GoogleIAB.PayPurchases = true;
+            GoogleIAB.purchaseProduct(Sku);
+            GoogleIAB.PayPurchases = false;
+            Run(2);
+
+            app.OnClick(new Clickable("reactivate"), default(WorldPointer));
+            Run(4);
+            Assert.True(WelvoRiaApp.IsPurchased);
+            Assert.False(_lock.activeSelf);
+            Assert.False(_paid.Locked);
+        }
+
         [Fact]
         public void ALockedMovie_DoesNotPlayWhileUnpaid()
         {

@@ -30,6 +30,17 @@ namespace Game.Tests
 			_ui.goodCardsPositions = Many(3, i => Spot("good" + i, i, 0));
 			_ui.player_1_GameObject = new GameObject("Paulie");
 			_ui.player_2_GameObject = new GameObject("Harry");
+			// The scene's end-of-turn object, its dice animation being the board's dice.
+			AIAutometicTurnCheckTurn turnEnd = Add<AIAutometicTurnCheckTurn>("TurnEnd");
+			Furnish(turnEnd);
+			turnEnd.UIDiceRollingObject = _ui;
+			turnEnd.MainCamera = turnEnd.zoomingCamera = Cam;
+			turnEnd.BackButtonDisable.AddComponent<BoxCollider>();
+			turnEnd.DiceAnimationObject = _ui.DiceIndicatorObject;
+			turnEnd.DiceAnimationSourcePosition = _ui.DiceIndicatorObject_Source_Position;
+			turnEnd.DiceAnimationDestinationPosition = _ui.DiceIndicatorObject_Destination_Position;
+			_ui.AIAutometicTurnCheckTurnObject = turnEnd;
+			turnEnd.gameObject.SetActive(true);
 			_ui.gameObject.SetActive(true);
 			Engine.Step(0.05f);
 		}
@@ -68,6 +79,50 @@ namespace Game.Tests
 			Assert.Equal(29 + roll, _ui.player_1_CurrentPosition_Counter);
 			Assert.Equal(0, _ui.turn_Counter_Player_1);
 			Assert.Equal(1, _ui.turn_Counter_Player_2);
+		}
+
+		// Taps only: the menu, the car, the dice. Each turn's end re-runs the end-of-turn sequence, which
+		// brings the dice back and, against the computer, rolls for it.
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void UIController_TheTurnGoesToTheOtherCarAndComesBack(bool twoPlayers)
+		{
+			NewBoard();
+			UnityEngine.Random.seed = 7;
+			_ui.diceAnimationRate = 0.05f;
+			Cam.transform.position = _ui.MainCameraAtPlayerSelectioScreenPosition.position = _ui.MainCameraAtPlayAreaScreenPosition.position = new Vector3(0, 0, -20);
+			Camera second = _ui.SecondaryCamera;
+			second.orthographic = true;
+			second.orthographicSize = 5;
+			second.transform.position = Cam.transform.position;
+			_ui.DiceIndicatorObject.name = "Button_Character_RollDices";
+			_ui.BadCardColliderForPlayer_2 = _ui.GoodCardColliderForPlayer_2 = Many(3, i => new GameObject("card" + i, typeof(BoxCollider)));
+			_ui.PlayerEmotionAt_UpperLeftCorner = _ui.GoodCardMAterials;
+			_ui.PlayerTurnIndicatorObject.AddComponent<MeshRenderer>();
+			_ui.DiceIndicatorObject_Source_Position.position = new Vector3(0, -9, 0);
+			_ui.DiceIndicatorObject_Destination_Position.position = new Vector3(0, -3, 0);
+			Spot(twoPlayers ? "Button_DoublePlayerGame" : "Button_SinglePlayerGame", -3, 0).gameObject.AddComponent<BoxCollider>();
+			Spot("Button_Character_Paulie", 3, 0).gameObject.AddComponent<BoxCollider>();
+			Spot("Button_Character__Harry", 3, 3).gameObject.AddComponent<BoxCollider>();
+
+			Tap(Cam, new Vector3(-3, 0, 0));
+			Run(1.5f);
+			Tap(Cam, new Vector3(3, 0, 0));
+			if (twoPlayers) Tap(Cam, new Vector3(3, 3, 0));
+			Run(7f);
+			int[] seen = new int[3];
+			for (int turn = 0; turn < 3; turn++)
+			{
+				if (twoPlayers || turn != 1)
+				{
+					RunUntil(() => _ui.DiceIndicatorObject.collider.enabled && _ui.DiceIndicatorObject.transform.position.y == -3, 15f);
+					Tap(second, new Vector3(0, -3, 0));
+				}
+				RunUntil(() => _ui.turn_Counter_Player_1 == turn % 2, 20f);
+				seen[turn] = turn % 2 == 0 ? _ui.player_1_CurrentPosition_Counter : _ui.player_2_CurrentPosition_Counter;
+			}
+			Assert.Equal(new[] { 6, 3, 10 }, seen);
 		}
 
 		[Theory]

@@ -160,6 +160,23 @@ namespace Game.Tests
             Assert.Equal(sticks, dropping.transform.parent == game.CameraTransform);
         }
 
+        // A dashboard rod (Lever) dragged up and right turns to 45 degrees, then stops seeking and disables itself.
+        [Fact]
+        public void Lever_TurnsToTheDraggedAngle_ThenDisablesItself()
+        {
+            var lever = MiniGamesATests.Inactive<Lever>("Rod");
+            lever.Tweener = new SimpleTween();
+            lever.AutoPlayOnEnable = false;
+            lever.LeverHandle = At("Handle", Vector3.zero, lever.transform);
+            lever.gameObject.SetActive(true);
+
+            lever.Drag(new Vector2(1, 1), 10);
+            Run(40);
+
+            Assert.Equal(315f, lever.LeverHandle.localEulerAngles.z, 0);
+            Assert.False(lever.enabled);
+        }
+
         // ---- A14 star score screen ----
 
         [Fact]

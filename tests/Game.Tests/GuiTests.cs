@@ -123,6 +123,40 @@ namespace Game.Tests
             Assert.Null(pointer.AssignedObject);
         }
 
+        // Under a panel at y 1 the list moves in the panel's space: a drag and a scroll of one item move it as at the origin.
+        [Fact]
+        public void ScrollList_UnderAPanelAtY1_ScrollsInThePanelsSpace()
+        {
+            var panel = new GameObject("Panel");
+            panel.transform.position = new Vector3(0f, 1f, 0f);
+            var list = new GameObject("List").AddComponent<ScrollList>();
+            list.transform.parent = panel.transform;
+            list.Snap = true;
+            list.ScrollBack = 10f;
+            for (int i = 0; i < 4; i++)
+            {
+                var item = new GameObject("Item" + i);
+                item.AddComponent<BoxCollider>();
+                list.Add(item.AddComponent<Control>());
+            }
+            Engine.Step();
+
+            var pointer = new InputPointer();
+            MoveTo(pointer, 0f, 2.1f);
+            Assert.True(Tap(pointer, 0f, 2.1f));
+            MoveTo(pointer, 0f, 1.85f);
+            Engine.Step();
+            Assert.Equal(0.75f, list.transform.position.y, 3);
+            // Held still at one item down, then let go.
+            MoveTo(pointer, 0f, 1.1f);
+            for (int frame = 0; frame < 4; frame++) Engine.Step();
+            pointer.State = ActionState.Start;
+            Engine.Run(120);
+
+            Assert.Equal(0f, list.transform.position.y, 3);
+            Assert.Equal(1, list.SnappedIndex);
+        }
+
         [Fact]
         public void TextInput_KeepsTypedTextWhileSelected_AndSubmitsIt()
         {

@@ -171,9 +171,9 @@ namespace ZalteVio {
         protected override void Update() {
             if (_seekingTarget) {
                 UpdateRotation();
-                // Stops seeking, and disables the component, once the dot product of the current
-                // and target rotations drops below 0.001.
-                if (Quaternion.Dot(LeverHandle.localRotation, _targetRot) < 0.001f) {
+                // Stops seeking, and disables the component, once the current and target
+                // rotations are equal (|dot| near 1).
+                if (Mathf.Abs(Quaternion.Dot(LeverHandle.localRotation, _targetRot)) > 0.999999f) {
                     _seekingTarget = false;
                     enabled = false;
                 }

@@ -335,7 +335,7 @@ namespace ZalteVio.FIARN
             {
 
             
-                for (int i = 0; i < al.Count; i++)
+                for (int i = al.Count - 1; i >= 0; i--)
                 {
                     n =(al[i]) as Node;
                     if (player == 1)

@@ -429,6 +429,7 @@ namespace ZalteVio.Movies
 					PopupDialog.ShowPopup(LanguageDatabase.GetText("RestoredPurchases") + "\n" + StringTools.ToString(_restoredPurchases,'\n'), 3f, false);
 					_restoredPurchases.Clear();
 					GamesScreen.OnEnable();
+					StoreStartScreen.OnEnable();
 				}
 				else if(_restoreTimer < -4f)
 				{

@@ -255,6 +255,7 @@ namespace ZalteVio.WelvoRia
             {
                 _isRestoring = false;
                 PopupLoader.Hide();
+                UpdatePurchased();
                 return;
             }
 

@@ -301,12 +301,12 @@ namespace ZalteVio.WelvoRia
             // well.
             PlayerPrefs.SetInt(UnlockedPrefId, 2);
 
-            // A restore result only clears the loader. It shows no popup and skips
-            // UpdatePurchased.
+            // A restore result clears the loader and updates the locks. It shows no popup.
             if (_isRestoring)
             {
                 _isRestoring = false;
                 PopupLoader.Hide();
+                UpdatePurchased();
                 return;
             }
 
