@@ -230,6 +230,12 @@ public static class Player
 		return value == null || (value is UnityEngine.Object && (UnityEngine.Object)value == null);
 	}
 
+	// What a blank component stands on in a scene: a fade tints the quad on its object.
+	static readonly Dictionary<Type, Type> Beneath = new Dictionary<Type, Type>
+	{
+		{ typeof(Rapid.Unity.Behaviours.ColorTweener), typeof(Rapid.Sprites.SpriteQuad) },
+	};
+
 	// Placeholders are made inactive (listed in blanks) so that they wake once filled.
 	static object Blank(Type type, string name, List<GameObject> blanks)
 	{
@@ -242,6 +248,8 @@ public static class Player
 			GameObject go = new GameObject(name);
 			go.SetActive(false);
 			blanks.Add(go);
+			foreach (var under in Beneath.Where(b => b.Key.IsAssignableFrom(type)))
+				go.AddComponent(under.Value);
 			return go.AddComponent(type);
 		}
 		// Missing art: a blank material or texture.

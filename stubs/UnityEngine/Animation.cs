@@ -10,7 +10,6 @@ namespace UnityEngine
 		List<string> _queue = new List<string>();
 
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 
 		public AnimationState this[string name]

@@ -41,9 +41,12 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; }
 		public static bool runInBackground { get; set; }
 
+		// Stand-in only: a test sets the reachability it plays (Engine.Reset clears it); unset, the machine's network decides.
+		public static NetworkReachability? Reachability;
+
 		public static NetworkReachability internetReachability
 		{
-			get { return NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
+			get { return Reachability ?? (NetworkInterface.GetIsNetworkAvailable() ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable); }
 		}
 
 		public static SystemLanguage systemLanguage

@@ -81,9 +81,6 @@ namespace UnityEngine
 			Object.Destroy(go, clip == null ? 0f : clip.length);
 		}
 
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
-
 		public void Stop()
 		{
 			_playing = false;

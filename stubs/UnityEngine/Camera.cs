@@ -14,8 +14,6 @@ namespace UnityEngine
 		public float farClipPlane { get; set; } = 1000f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public RenderTexture targetTexture { get; set; }
 		public TransparencySortMode transparencySortMode { get; set; }
@@ -58,7 +56,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int pixelWidth { get { return (int)pixelRect.width; } }
 		public int pixelHeight { get { return (int)pixelRect.height; } }
 
 		public float aspect
@@ -119,8 +116,6 @@ namespace UnityEngine
 
 		public Ray ScreenPointToRay(Vector3 position) { return ViewportPointToRay(ScreenToViewportPoint(position)); }
 	}
-
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	public enum TransparencySortMode { Default = 0, Perspective = 1, Orthographic = 2 }
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
 			public MonoBehaviour Target;
 			public string Method;
 			public float Time;
-			public float Rate;
 		}
 
 		public static string RequestedLevel { get; set; }
@@ -93,15 +92,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			GUI.Reset();
-		}
-
-		// For the player when it loads the requested level: every root object not kept by DontDestroyOnLoad goes.
-		public static void UnloadScene()
-		{
-			foreach (GameObject go in _gameObjects.ToArray())
-				if (!go._destroyed && go._transform._parent == null && !go._dontDestroyOnLoad) DestroyGameObject(go);
-			RequestedLevel = null;
-			Time.LevelLoaded();
+			Application.Reachability = null;
 		}
 
 		public static void Quit()
@@ -555,19 +546,14 @@ namespace UnityEngine
 
 		// Invoke timers
 
-		internal static void AddInvoke(MonoBehaviour target, string method, float time, float rate)
+		internal static void AddInvoke(MonoBehaviour target, string method, float time)
 		{
-			_invokes.Add(new InvokeEntry { Target = target, Method = method, Time = Time.time + time, Rate = rate });
+			_invokes.Add(new InvokeEntry { Target = target, Method = method, Time = Time.time + time });
 		}
 
 		internal static void CancelInvoke(MonoBehaviour target, string method)
 		{
 			_invokes.RemoveAll(e => e.Target == target && (method == null || e.Method == method));
-		}
-
-		internal static bool IsInvoking(MonoBehaviour target, string method)
-		{
-			return _invokes.Exists(e => e.Target == target && (method == null || e.Method == method));
 		}
 
 		static void RunInvokes()
@@ -581,8 +567,7 @@ namespace UnityEngine
 					_invokes.Remove(e);
 					continue;
 				}
-				if (e.Rate > 0f) e.Time += e.Rate;
-				else _invokes.Remove(e);
+				_invokes.Remove(e);
 				if (!Call(e.Target, e.Method)) Debug.LogError("Trying to Invoke method: " + e.Target.GetType().Name + "." + e.Method + " couldn't be called.");
 			}
 		}

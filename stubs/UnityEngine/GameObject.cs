@@ -54,18 +54,6 @@ namespace UnityEngine
 			Engine.RefreshActive(this);
 		}
 
-		public void SetActiveRecursively(bool state)
-		{
-			SetFlagRecursive(this, state);
-			Engine.RefreshActive(this);
-		}
-
-		static void SetFlagRecursive(GameObject go, bool state)
-		{
-			go._activeSelf = state;
-			foreach (Transform c in go._transform._children) SetFlagRecursive(c.gameObject, state);
-		}
-
 		public int layer
 		{
 			get { return _layer; }
@@ -209,19 +197,6 @@ namespace UnityEngine
 			return Engine.CastArray<T>(GetComponentsInChildren(typeof(T), includeInactive));
 		}
 
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = _transform; t != null; t = t._parent)
-			{
-				if (!t.gameObject.activeInHierarchy) continue;
-				Component c = t.gameObject.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-
-		public T GetComponentInParent<T>() where T : Component { return (T)(object)GetComponentInParent(typeof(T)); }
-
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
@@ -231,38 +206,6 @@ namespace UnityEngine
 			bool got = Engine.SendMessageTo(this, methodName, value);
 			if (!got && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool got = false;
-			for (Transform t = _transform; t != null; t = t._parent)
-				got |= Engine.SendMessageTo(t.gameObject, methodName, value);
-			if (!got && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool got = Broadcast(this, methodName, parameter);
-			if (!got && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		static bool Broadcast(GameObject go, string methodName, object parameter)
-		{
-			if (!go.activeInHierarchy) return false;
-			bool got = Engine.SendMessageTo(go, methodName, parameter);
-			foreach (Transform t in go._transform._children.ToArray()) got |= Broadcast(t.gameObject, methodName, parameter);
-			return got;
 		}
 
 		public static GameObject Find(string name)
@@ -284,23 +227,6 @@ namespace UnityEngine
 				if (ok) return go;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.SceneObjects())
-				if (go.activeInHierarchy && go._tag == tag) return go;
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> r = new List<GameObject>();
-			foreach (GameObject go in Engine.SceneObjects())
-				if (go.activeInHierarchy && go._tag == tag) r.Add(go);
-			return r.ToArray();
 		}
 
 		public static GameObject CreatePrimitive(PrimitiveType type)

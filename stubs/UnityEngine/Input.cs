@@ -35,8 +35,6 @@ namespace UnityEngine
 
 		public static void SetInputString(string text) { _pendingText += text; }
 
-		public static void SetJoystickNames(params string[] names) { _joystickNames = names ?? new string[0]; }
-
 		internal static void BeginFrame()
 		{
 			_down.Clear();
@@ -98,8 +96,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(string name) { return _down.Contains(KeyFromName(name)); }
 		public static bool GetKeyUp(string name) { return _up.Contains(KeyFromName(name)); }
 
-		public static bool anyKey { get { return _held.Count > 0; } }
-		public static bool anyKeyDown { get { return _down.Count > 0; } }
 		public static string inputString { get { return _text; } }
 
 		static KeyCode KeyFromName(string name)

@@ -24,7 +24,6 @@ namespace UnityEngine
 		}
 
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; } = 2000;
 
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
@@ -74,7 +73,6 @@ namespace UnityEngine
 		public void CopyPropertiesFromMaterial(Material mat)
 		{
 			shader = mat.shader;
-			renderQueue = mat.renderQueue;
 			_colors = new Dictionary<string, Color>(mat._colors);
 			_floats = new Dictionary<string, float>(mat._floats);
 			_textures = new Dictionary<string, Texture>(mat._textures);

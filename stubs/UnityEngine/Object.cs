@@ -10,7 +10,6 @@ namespace UnityEngine
 		internal int _instanceId = ++_nextId;
 		internal bool _destroyed;
 		internal bool _destroyQueued;
-		internal bool _dontDestroyOnLoad;
 		string _name = "";
 
 		public virtual string name
@@ -53,7 +52,6 @@ namespace UnityEngine
 			Object c = (Object)MemberwiseClone();
 			c._instanceId = ++_nextId;
 			c._destroyQueued = false;
-			c._dontDestroyOnLoad = false;
 			return c;
 		}
 
@@ -76,14 +74,9 @@ namespace UnityEngine
 			obj.DestroyNow();
 		}
 
+		// No level is loaded in the stand-in (the player only reports Engine.RequestedLevel): nothing to keep.
 		public static void DontDestroyOnLoad(Object target)
 		{
-			if (!Alive(target)) return;
-			GameObject go = target as GameObject;
-			Component c = target as Component;
-			if (c != null) go = c.gameObject;
-			if (go != null) go.transform.root.gameObject._dontDestroyOnLoad = true;
-			else target._dontDestroyOnLoad = true;
 		}
 
 		public static Object Instantiate(Object original)

@@ -65,7 +65,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
 		public PhysicMaterial sharedMaterial { get; set; }
 		public PhysicMaterial material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 
@@ -207,8 +206,6 @@ namespace UnityEngine
 	{
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
-		public Collider thisCollider { get; set; }
-		public Collider otherCollider { get; set; }
 	}
 
 	public struct JointMotor

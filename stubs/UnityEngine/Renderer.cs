@@ -11,7 +11,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool castShadows { get; set; } = true;
 		public bool receiveShadows { get; set; } = true;
-		public int sortingOrder { get; set; }
 
 		public Material sharedMaterial
 		{
@@ -32,12 +31,6 @@ namespace UnityEngine
 				return _shared;
 			}
 			set { _shared = value; _instanced = true; }
-		}
-
-		public Material[] sharedMaterials
-		{
-			get { return _shared == null ? new Material[0] : new[] { _shared }; }
-			set { sharedMaterial = value != null && value.Length > 0 ? value[0] : null; }
 		}
 
 		public Material[] materials

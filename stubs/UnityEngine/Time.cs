@@ -3,18 +3,15 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		static float _deltaTime, _unscaledDeltaTime, _time, _fixedTime, _realtime, _levelLoadTime;
+		static float _deltaTime, _time, _fixedTime, _realtime;
 		static int _frameCount;
 		static bool _inFixed;
 		static float _timeScale = 1f;
 		static float _fixedDeltaTime = 0.02f;
 
 		public static float deltaTime { get { return _inFixed ? _fixedDeltaTime : _deltaTime; } }
-		public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
-		public static float smoothDeltaTime { get { return _deltaTime; } }
 		public static float time { get { return _inFixed ? _fixedTime : _time; } }
 		public static float fixedTime { get { return _fixedTime; } }
-		public static float timeSinceLevelLoad { get { return time - _levelLoadTime; } }
 		public static float realtimeSinceStartup { get { return _realtime; } }
 		public static int frameCount { get { return _frameCount; } }
 
@@ -33,7 +30,6 @@ namespace UnityEngine
 		internal static void BeginFrame(float dt)
 		{
 			_frameCount++;
-			_unscaledDeltaTime = dt;
 			_realtime += dt;
 			_deltaTime = dt * _timeScale;
 			_time += _deltaTime;
@@ -47,11 +43,9 @@ namespace UnityEngine
 
 		internal static void EndFixed() { _inFixed = false; }
 
-		internal static void LevelLoaded() { _levelLoadTime = _time; }
-
 		internal static void Reset()
 		{
-			_deltaTime = _unscaledDeltaTime = _time = _fixedTime = _realtime = _levelLoadTime = 0f;
+			_deltaTime = _time = _fixedTime = _realtime = 0f;
 			_frameCount = 0;
 			_inFixed = false;
 			_timeScale = 1f;

@@ -25,6 +25,8 @@ namespace Game.Tests
         {
             Begin();
             GoogleIAB.Reset();
+            // The store needs a network: the test plays one on any machine.
+            Application.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             ResourceDatabase.Current = new ResourceDatabase();
             PoolCollector.Current = new PoolCollector();
             AppScene.MakeLanguage();
@@ -62,11 +64,6 @@ namespace Game.Tests
         {
             GoogleIAB.Reset();
             TestScene.End(_savedResources);
-        }
-
-        static bool Online
-        {
-            get { return Application.internetReachability != NetworkReachability.NotReachable; }
         }
 
         void Click(string name)
@@ -110,11 +107,6 @@ namespace Game.Tests
             _app.Store.SetActive(true);
             Run(2);
             Click("purchase");
-            if (!Online)
-            {
-                Assert.False(ParentLockedPopup.Instance.Active);
-                return;
-            }
             PassParentLock();
             Run(4);
             Assert.False(IndiaGameApp.IsPurchased);
@@ -143,7 +135,7 @@ namespace Game.Tests
             Click("reactivate");
             PassParentLock();
             Run(6);
-            Assert.Equal(Online, IndiaGameApp.IsPurchased);
+            Assert.True(IndiaGameApp.IsPurchased);
         }
     }
 }

@@ -305,6 +305,8 @@ namespace Game.Tests
         // The book app's menu with its store, parental lock and popups.
         BookApp NewApp()
         {
+            // The store needs a network: the test plays one on any machine.
+            Application.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             AppScene.MakeSceneParts();
             AppScene.MakeParentLock();
             var root = new GameObject("BookApp");
@@ -325,11 +327,6 @@ namespace Game.Tests
             root.SetActive(true);
             Run(4);
             return app;
-        }
-
-        static bool Online
-        {
-            get { return Application.internetReachability != NetworkReachability.NotReachable; }
         }
 
         void Click(BookApp app, string name)
@@ -355,11 +352,6 @@ namespace Game.Tests
             Assert.Equal(LanguageDatabase.GetText("LockedItemsNeedsPurchase"), PopupDialog.ErrorInstance.Text.text);
 
             Click(app, "purchase");
-            if (!Online)
-            {
-                Assert.False(ParentLockedPopup.Instance.Active);
-                return;
-            }
             PassParentLock();
             Run(4);
             Assert.False(BookApp.IsPurchased);
@@ -388,7 +380,7 @@ namespace Game.Tests
             Click(app, "reactivate");
             PassParentLock();
             Run(6);
-            Assert.Equal(Online, BookApp.IsPurchased);
+            Assert.True(BookApp.IsPurchased);
         }
     }
 }

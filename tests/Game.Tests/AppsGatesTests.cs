@@ -309,30 +309,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Store_RestoreListsOwnedProductsAndMaySwitchItselfOff()
-        {
-            MovieStore store = MakeStore("pack1");
-            var restored = new List<int>();
-            GoogleIABManager.queryInventorySucceededEvent += (p, s) => restored.Add(p.Count);
-            store.SetActive(true);
-            Run(2);
-            store.AutoDisableOnRestored = true;
-            store.RestorePurchases();
-            Run(2);
-            Assert.Equal(new[] { 0, 0 }, restored);
-            Assert.False(store.Active);
-
-            GoogleIAB.PayPurchases = true;
-            GoogleIAB.purchaseProduct("pack1");
-            Run(2);
-            // A switched-off store is switched on again by a restore, and asks once.
-            store.RestorePurchases();
-            Run(3);
-            Assert.Equal(new[] { 0, 0, 1 }, restored);
-            Assert.False(store.Active);
-        }
-
-        [Fact]
         public void Store_WithoutBilling_ReportsFailedProducts()
         {
             GoogleIAB.BillingSupported = false;

@@ -33,6 +33,8 @@ namespace Game.Tests
         {
             Begin();
             GoogleIAB.Reset();
+            // The store needs a network: the test plays one on any machine.
+            Application.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             AppScene.MakeLanguage();
             AppScene.MakeSceneParts();
             _lock = AppScene.MakeParentLock();
@@ -88,11 +90,6 @@ namespace Game.Tests
             End(_savedResources);
         }
 
-        static bool Online
-        {
-            get { return Application.internetReachability != NetworkReachability.NotReachable; }
-        }
-
         [Fact]
         public void LockedMovie_StaysLockedUntilAPaidPurchase()
         {
@@ -141,8 +138,7 @@ namespace Game.Tests
             AppScene.EnterCode(_lock, AppScene.ShownDigits(_lock));
             Run(4);
             _movie.UpdateState();
-            // Without a network the button only says so.
-            Assert.Equal(Online, !_movie.Locked);
+            Assert.False(_movie.Locked);
         }
 
         [Fact]

@@ -34,6 +34,8 @@ namespace Game.Tests
         {
             Engine.Reset();
             GoogleIAB.Reset();
+            // The store needs a network: the test plays one on any machine.
+            Application.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             PlayerPrefs.DeleteAll();
             SpriteDatabase.Current = new SpriteDatabase();
 
@@ -139,12 +141,6 @@ namespace Game.Tests
         {
             _app.OnClick(new Clickable("reactivate"), default(WorldPointer));
             Run(4);
-            if (Application.internetReachability == NetworkReachability.NotReachable)
-            {
-                // Without a network the button only tells so; the store is left alone.
-                Assert.False(_app.Store.HasRecievedProducts);
-                return;
-            }
             // The store was switched on, asked for the owned products, found none and switched off again.
             Assert.True(_app.Store.HasRecievedProducts);
             Assert.False(_app.Store.Active);

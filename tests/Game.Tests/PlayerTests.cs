@@ -77,6 +77,17 @@ namespace Game.Tests
             Assert.Matches(@"\nturnIndicator \(0\.0, [1-6]\.\d, 0\.0\)", active);
         }
 
+        [Fact]
+        public void AppFades_TintTheBlankQuadTheyStandOn()
+        {
+            string printed;
+            Assert.Equal(0, Run(out printed, "MovieApp", "10"));
+            // A blank fade stands on a blank quad, as a scene's does: no NullReferenceException every frame.
+            Assert.DoesNotContain("ColorTweener", printed);
+            var fader = UnityEngine.Object.FindObjectOfType<ZalteVio.Movies.MovieApp>().Fader;
+            Assert.Equal(fader.CurrentColor, fader.GetComponent<Rapid.Sprites.SpriteQuad>().Tint);
+        }
+
         [Theory]
         [InlineData("NoSuchRoot")]
         [InlineData("")]

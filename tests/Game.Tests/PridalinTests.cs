@@ -315,7 +315,7 @@ namespace Game.Tests
 		[Fact]
 		public void PlayerPrefsX_EncodesBase64ButDoesNotDecodeHiddenStrings()
 		{
-			Assert.Equal(Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("music")), PlayerPrefsX.EncodeTo64("music"));
+			Assert.Equal("bXVzaWM=", PlayerPrefsX.EncodeTo64("music"));
 			Assert.Throws<NotSupportedException>(() => PlayerPrefsX.DecodeFrom64(PlayerPrefsX.EncodeTo64("music")));
 		}
 
