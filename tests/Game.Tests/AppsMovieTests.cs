@@ -33,6 +33,8 @@ namespace Game.Tests
         {
             Begin();
             GoogleIAB.Reset();
+            // The store needs a network: the test plays one on any machine.
+            Application.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             AppScene.MakeLanguage();
             AppScene.MakeSceneParts();
             _lock = AppScene.MakeParentLock();
@@ -92,11 +94,6 @@ namespace Game.Tests
             End(_savedResources);
         }
 
-        static bool Online
-        {
-            get { return Application.internetReachability != NetworkReachability.NotReachable; }
-        }
-
         [Fact]
         public void LockedMovie_StaysLockedUntilAPaidPurchase()
         {
@@ -145,11 +142,10 @@ namespace Game.Tests
             AppScene.EnterCode(_lock, AppScene.ShownDigits(_lock));
             Run(4);
             _movie.UpdateState();
-            // Without a network the button only says so.
-            Assert.Equal(Online, !_movie.Locked);
+            Assert.False(_movie.Locked);
             // Once the restore is done, the store page opens the game the pack unlocks.
             Run(40);
-            Assert.Equal(Online, !_storeLock.activeSelf);
+            Assert.False(_storeLock.activeSelf);
         }
 
         [Fact]
