@@ -330,12 +330,12 @@ namespace ZalteVio.FIARN
             }
 
             // On hard, a cell is dropped if playing it would let the opponent win in the cell
-            // directly above, unless the cell wins for this player itself.
+            // directly above, unless the cell wins for this player itself; one candidate always stays.
             if (al.Count > 1&&diffMode==difficulty.hard)
             {
 
             
-                for (int i = al.Count - 1; i >= 0; i--)
+                for (int i = al.Count - 1; i >= 0 && al.Count > 1; i--)
                 {
                     n =(al[i]) as Node;
                     if (player == 1)
