@@ -230,12 +230,6 @@ public static class Player
 		return value == null || (value is UnityEngine.Object && (UnityEngine.Object)value == null);
 	}
 
-	// What a blank component stands on in a scene: a fade tints the quad on its object.
-	static readonly Dictionary<Type, Type> Beneath = new Dictionary<Type, Type>
-	{
-		{ typeof(Rapid.Unity.Behaviours.ColorTweener), typeof(Rapid.Sprites.SpriteQuad) },
-	};
-
 	// Placeholders are made inactive (listed in blanks) so that they wake once filled.
 	static object Blank(Type type, string name, List<GameObject> blanks)
 	{
@@ -248,8 +242,8 @@ public static class Player
 			GameObject go = new GameObject(name);
 			go.SetActive(false);
 			blanks.Add(go);
-			foreach (var under in Beneath.Where(b => b.Key.IsAssignableFrom(type)))
-				go.AddComponent(under.Value);
+			// A blank fade stands on a blank quad, as a scene's fade tints the quad on its object.
+			if (typeof(Rapid.Unity.Behaviours.ColorTweener).IsAssignableFrom(type)) go.AddComponent<Rapid.Sprites.SpriteQuad>();
 			return go.AddComponent(type);
 		}
 		// Missing art: a blank material or texture.
