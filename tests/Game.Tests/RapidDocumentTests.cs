@@ -168,6 +168,30 @@ namespace Game.Tests
             Assert.Equal(22.0, back.Root.Get("lives"));
         }
 
+        [Fact]
+        public void Sjson_ChildNodesLoadBackAfterToString()
+        {
+            // A one-line child keeps its values and its end; a node with a grandchild node is laid out.
+            var doc = new SjsonCollection();
+            doc.LoadData("name = \"Dino\"\nboss = {\n\thp = 50\n\tangry = true\n\tweak = \"tail\"\n}\nafter = 7\non = false\n");
+            var back = new SjsonCollection();
+            back.LoadData(doc.ToString());
+            var boss = back.Root.GetNode("boss");
+            Assert.Equal(new object[] { 50.0, true, "tail" }, boss.Values.Values);
+            Assert.Equal(new object[] { "Dino", boss, 7.0, false }, back.Root.Values.Values);
+
+            doc.LoadData("a = {\n\tx = {\n\t\tv = 1\n\t}\n\tz = 2\n}\nq = 3\ng = {\n\tm = {\n\t\tn = {\n\t\t\tk = null\n\t\t}\n\t}\n}\n");
+            Assert.Equal(SjsonNodeLayout.Default, doc.Root.GetNode("g").Layout);
+            Assert.Equal(SjsonNodeLayout.Packed, doc.Root.GetNode("g").GetNode("m").Layout);
+            back.LoadData(doc.ToString());
+            var a = back.Root.GetNode("a");
+            Assert.Equal(1.0, a.GetNode("x").Get("v"));
+            Assert.Equal(new object[] { a.GetNode("x"), 2.0 }, a.Values.Values);
+            Assert.Equal(3.0, back.Root.Get("q"));
+            Assert.Null(back.Root.GetNode("g").GetNode("m").GetNode("n").Get("k"));
+            Assert.Equal(3, back.Root.Count);
+        }
+
         [Theory]
         [InlineData("a = -x\n", typeof(Exception))]
         [InlineData("list = [1, 2]\n", typeof(NotSupportedException))]

@@ -137,6 +137,7 @@ namespace Rapid.Json
 
                 string key = builder.ToString();
                 builder.Length = 0;
+                ++keyValCount;
                 // Moves past the whitespace or '=' that ended the key.
                 ++i;
 
@@ -190,20 +191,27 @@ namespace Rapid.Json
                     default:
                         {
                             // Words other than numbers, strings or nodes are matched without
-                            // regard to case; the rest of the line is then skipped.
+                            // regard to case; i steps past a known word, while an unknown one
+                            // skips the rest of its line.
                             if (StringTools.MatchAnyCase(data, i, "false"))
                             {
                                 node.Values.Add(key, false);
+                                i += 5;
                             }
                             else if (StringTools.MatchAnyCase(data, i, "true"))
                             {
                                 node.Values.Add(key, true);
+                                i += 4;
                             }
                             else if (StringTools.MatchAnyCase(data, i, "null"))
                             {
                                 node.Values.Add(key, null);
+                                i += 4;
                             }
-                            ReadValueCollection(ref data, ref i, builder, node);
+                            else
+                            {
+                                ReadValueCollection(ref data, ref i, builder, node);
+                            }
                             break;
                         }
 
@@ -580,8 +588,7 @@ namespace Rapid.Json
                         nodeval.ToString(tabs + 1, builder);
                         builder.Append('\t', tabs);
                         builder.Append('}');
-                        if (layout)
-                            builder.AppendLine();
+                        builder.AppendLine();
                     }
                     else
                     {
@@ -590,6 +597,7 @@ namespace Rapid.Json
                         nodeval.ToString(tabs + 1, builder);
                         builder.Append(' ');
                         builder.Append('}');
+                        builder.Append(' ');
                     }
                 }
                 else
