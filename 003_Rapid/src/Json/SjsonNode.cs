@@ -588,7 +588,6 @@ namespace Rapid.Json
                         nodeval.ToString(tabs + 1, builder);
                         builder.Append('\t', tabs);
                         builder.Append('}');
-                        builder.AppendLine();
                     }
                     else
                     {
@@ -597,17 +596,18 @@ namespace Rapid.Json
                         nodeval.ToString(tabs + 1, builder);
                         builder.Append(' ');
                         builder.Append('}');
-                        builder.Append(' ');
                     }
                 }
                 else
                 {
                     SerializeValue(val, builder);
-                    if (printLayout)
-                        builder.AppendLine();
-                    else
-                        builder.Append(' ');
                 }
+
+                // Every value, a child node's '}' too, is followed by the layout's separator.
+                if (printLayout)
+                    builder.AppendLine();
+                else
+                    builder.Append(' ');
             }
         }
 
