@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Security.Cryptography;
+using System.Globalization;
 
 namespace PRIDALIN
 {
@@ -31,9 +32,9 @@ namespace PRIDALIN
             for(int i = 0; i < keys.Length; i++)
             {
                 // Each key ends with '$', so splitting leaves an empty last entry that DecodeCurve
-                // skips. Floats are written with the current culture and parsed the same way, so a
-                // comma decimal separator would break the field split.
-                AnimationCurveString += keys[i].inTangent + "," + keys[i].outTangent + "," + keys[i].tangentMode + "," + keys[i].time + "," + keys[i].value + "$";
+                // skips. Floats are written and parsed with the invariant culture, so the decimal
+                // separator never clashes with the field split.
+                AnimationCurveString += keys[i].inTangent.ToString(CultureInfo.InvariantCulture) + "," + keys[i].outTangent.ToString(CultureInfo.InvariantCulture) + "," + keys[i].tangentMode.ToString(CultureInfo.InvariantCulture) + "," + keys[i].time.ToString(CultureInfo.InvariantCulture) + "," + keys[i].value.ToString(CultureInfo.InvariantCulture) + "$";
             }
             return AnimationCurveString;
         }
@@ -46,8 +47,8 @@ namespace PRIDALIN
             {
                 string[] vals = keys[i].Split(new char[] { ',' });
                 Keyframe key = new Keyframe() {
-                    inTangent=float.Parse(vals[0]),outTangent=float.Parse(vals[1]),tangentMode=int.Parse(vals[2]),
-                    time=float.Parse(vals[3]),value=float.Parse(vals[4])
+                    inTangent=float.Parse(vals[0], CultureInfo.InvariantCulture),outTangent=float.Parse(vals[1], CultureInfo.InvariantCulture),tangentMode=int.Parse(vals[2], CultureInfo.InvariantCulture),
+                    time=float.Parse(vals[3], CultureInfo.InvariantCulture),value=float.Parse(vals[4], CultureInfo.InvariantCulture)
                 };
                 animCurve.AddKey(key);
             }
