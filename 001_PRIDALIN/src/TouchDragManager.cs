@@ -117,6 +117,7 @@ namespace PRIDALIN
 
             // Starts a normal drag as if pressed now; the next release ends it.
             LocalZPosition = currentListenerTransform.position.z;
+            TargetOfObjectIfAlwaysDrag = currentListenerTransform.position;
             LastMousePosition = Input.mousePosition;
             lastFrameShakeTimeStarted=Time.time;
         }
