@@ -79,8 +79,8 @@ namespace PRIDALIN
 			}
 
 			var q = transform.eulerAngles ;
-			// Any nonzero z rotation swaps width and height, as for a 90 degree turn.
-			if(q.z!=0)
+			// A z rotation nearest to a 90 or 270 degree turn swaps width and height.
+			if(Mathf.RoundToInt(q.z / 90f) % 2 == 1)
 			{
 				float tmp = quadRect.width ;
 				quadRect.width = quadRect.height ;
