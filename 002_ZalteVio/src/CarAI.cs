@@ -599,7 +599,7 @@ public class CarAI : MonoBehaviour
                                                                             j = BuildingScript.PrefabArray.Length;
                                                                         }
                                                                     }
-                                                                    if(go2 == 32 || go2 == 35 || go2 == 36 || go2 == 37 || go2 == 70 || go2 == 40 || go2 == 30)
+                                                                    if(go2 == 31 || go2 == 35 || go2 == 36 || go2 == 37 || go2 == 70 || go2 == 40 || go2 == 30)
                                                                     {
                                                                         go = true;
                                                                     }
@@ -782,12 +782,14 @@ public class CarAI : MonoBehaviour
                     }
                     else
                     {
-                        // Off-grid direction. Only WantedSpace is restored here, and the cell
-                        // coordinates are untouched on this path.
+                        // Off-grid direction. When none remain, the target and cell go back to
+                        // the fallback, as on the other paths.
                         randomlist.Remove(ran);
                         if(randomlist.Count == 0)
                         {
                             WantedSpace = OldSpace;
+                            CurrentPositionX = OldX;
+                            CurrentPositionY = OldY;
                             break;
                         }
                     }
