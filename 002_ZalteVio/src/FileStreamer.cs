@@ -106,6 +106,7 @@ public class FileStreamer : MonoExtended
         try
         {
             _networkStream = new NetworkStream(_client);
+            _networkStream.ReadTimeout = (int)(MaxTimeout * 1000);
         }
         catch
         {
@@ -131,21 +132,31 @@ public class FileStreamer : MonoExtended
 
         string chr;
 
-        do
+        try
         {
-            chr = string.Empty;
-            var bc = reader.ReadChar();
-
-            while (bc != '\r')
+            do
             {
-                chr += bc;
-                bc = reader.ReadChar();
-            }
+                chr = string.Empty;
+                var bc = reader.ReadChar();
 
-            reader.ReadChar();
+                while (bc != '\r')
+                {
+                    chr += bc;
+                    bc = reader.ReadChar();
+                }
 
-            responseString += chr + "\r\n";
-        } while (chr.Length > 0);
+                reader.ReadChar();
+
+                responseString += chr + "\r\n";
+            } while (chr.Length > 0);
+        }
+        catch
+        {
+            error = LanguageDatabase.GetText("NoServer");
+            _networkStream.Close();
+            _client.Close();
+            return false;
+        }
 
 
         if (Debug.isDebugBuild)
@@ -155,7 +166,14 @@ public class FileStreamer : MonoExtended
 
         var response = sizeRegex.Match(responseString);
 
-        _contentLength = uint.Parse(response.Value);
+        if (!response.Success || !uint.TryParse(response.Value, out _contentLength))
+        {
+            UnityEngine.Debug.LogWarning("Failed http request " + target);
+            error = LanguageDatabase.GetText("NoMovie");
+            _networkStream.Close();
+            _client.Close();
+            return false;
+        }
         fileSize = (int)_contentLength;
         if (_contentLength <= 10 * 1024)
         {
