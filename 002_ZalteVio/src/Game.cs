@@ -586,6 +586,9 @@ public class Game : MonoBehaviour
 	}
 	public void stopEverything(){
 		StopAllCoroutines();
+		CancelInvoke("MoveCompleteEvent");
+		spinning = false;
+		timer = 0;
 		// currentPlayerTrans depends on turn, so only the token whose turn it is has its running
 		// animation removed.
 		PRIDALIN.Animation2D.StopAndRemoveAllAnimations(currentPlayerTrans);
