@@ -1359,7 +1359,10 @@ public class Game8 : MiniGame, IGuiEventReciever
         {
             case "go":
 
-                Go();
+                if (_state == State.Building)
+                {
+                    Go();
+                }
 
                 break;
                 
