@@ -164,7 +164,7 @@ public class Gaming1378 : MiniGame, IGuiEventReciever
         GoalSound.Initialize();
         BuildSound.Initialize();
         BuildFailSound.Initialize();
-        PlayerPrefs.SetInt("FireLevelCleared", 10);
+        PlayerPrefs.SetInt("FireLevelCleared", PlayerPrefs.GetInt("FireLevelCleared"));
     }
 
     public override void ResetGame()
