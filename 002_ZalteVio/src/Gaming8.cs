@@ -26,8 +26,8 @@ public class Gaming8 : ZalteVio.Movies.MiniGame
 	public override void InitializeGame()
 	{
 
-		// The stored clear count is forced to 11 before it is read here.
-		PlayerPrefs.SetInt("SnakeLevelCleared", 11);
+		// The stored clear count falls back to the field's starting value before it is read here.
+		PlayerPrefs.SetInt("SnakeLevelCleared", PlayerPrefs.GetInt("SnakeLevelCleared", LevelsCLeared));
 		LevelsCLeared = PlayerPrefs.GetInt("SnakeLevelCleared");
 
 		
