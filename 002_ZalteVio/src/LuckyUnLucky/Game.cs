@@ -786,9 +786,10 @@ namespace LuckyUnLucky {
 
         public void stopEverything()
         {
-            // Stops any pending chains of moves, spins and turns before leaving the game. Invokes
-            // already scheduled with Invoke are not stopped by this.
+            // Stops any pending chains of moves, spins and turns before leaving the game. A
+            // scheduled shortcut follow-up is cancelled too; other Invokes are not stopped by this.
             StopAllCoroutines();
+            CancelInvoke("MoveCompleteEvent");
 
             Animation2D.StopAndRemoveAllAnimations(currentPlayerTrans);            
 
