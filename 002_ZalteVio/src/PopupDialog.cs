@@ -59,6 +59,10 @@ public class PopupDialog : MonoExtended {
             _bgQuad.Size2 = _size;
         }
 
+        // While the layout wait is pending, the timer belongs to the previous popup.
+        if (_locked)
+            return;
+
         // A negative timer means the close animation is running, so deactivate once it ends.
         if (_timer < 0f) {
             if (!Animator.IsPlaying) {
