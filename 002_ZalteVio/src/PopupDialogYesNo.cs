@@ -97,13 +97,15 @@ public class PopupDialogYesNo : MonoExtended, IGuiEventReciever {
         Fade.Out();
         Animator.Play(0, true, 0f);
         // The callback is cleared so a later click cannot run it again; a click with no callback
-        // set will throw.
+        // set is ignored.
         _onResult = null;
     }
 
     #region IGuiEventReciever events
 
     public void OnClick(IGuiClickable sender, WorldPointer pointer) {
+        if (_onResult == null)
+            return;
         switch (sender.Name) {
             case "yes":
                 _onResult(true);
