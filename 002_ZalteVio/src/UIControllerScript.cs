@@ -1548,7 +1548,7 @@ public class UIControllerScript : MonoBehaviour
 
                 break;
             case 2:
-                if (Is_Game_in_SinglePlayerMode)
+                if (Is_Game_in_SinglePlayerMode && turn_Counter_Player_1 > turn_Counter_Player_2)
                 {
                     DiceIndicatorObject.collider.enabled = true;
                 }
@@ -1643,7 +1643,7 @@ public class UIControllerScript : MonoBehaviour
 
                 break;
             case 2:
-                if (Is_Game_in_SinglePlayerMode)
+                if (Is_Game_in_SinglePlayerMode && turn_Counter_Player_1 > turn_Counter_Player_2)
                 {
                     DiceIndicatorObject.collider.enabled = true;
                 }
@@ -2064,7 +2064,7 @@ public class UIControllerScript : MonoBehaviour
     {
         if (player_1_CurrentPosition_Counter == player_2_CurrentPosition_Counter)
         {
-            if (player_1_CurrentPosition_Counter <= 40 && player_1_CurrentPosition_Counter >= 1)
+            if (player_1_CurrentPosition_Counter <= 39 && player_1_CurrentPosition_Counter >= 1)
             {
                 Animation2D.DoAnimate(player_1_GameObject.transform, SetpPositionTransform[player_1_CurrentPosition_Counter + 41].localPosition, Animation2D.AnimationMode.Move, false, 0, MovementAnimationCurve, 0.40f, new Vector3(1.0f, 1.0f, 1.0f));
                 player_1_CurrentPosition_Counter = player_1_CurrentPosition_Counter + 41;
