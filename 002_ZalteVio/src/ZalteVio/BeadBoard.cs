@@ -281,6 +281,7 @@ namespace ZalteVio
             }
 
             UiRoot.SetActive(true);
+            HintsRoot.gameObject.SetActive(true);
             foreach(var item in SplashAnimators)
             {
                 item.Play(0, false, 0);
@@ -794,13 +795,14 @@ namespace ZalteVio
                                 var dif = dragPos;
                                 if (index >= 0)
                                 {
-                                    // A drop within SnapDist of a filled peg copies only the
-                                    // sprite onto that bead and removes the dragged one. The peg's
-                                    // BeadType stays the same, and ColorCount reads it.
+                                    // A drop within SnapDist of a filled peg copies the sprite
+                                    // and BeadType onto that bead and removes the dragged one.
+                                    // ColorCount reads the peg's BeadType.
                                     if ((_worldPositions[index] - dif).SqrMagnitude() < SnapDist * SnapDist)
                                     {
                                         if (_beads[index] != null)
                                         {
+                                            _beads[index].BeadType = _dragBead.BeadType;
                                             _beads[index].Sprite.SetType(_dragBead.Sprite.SpriteType);
                                             _dragBead.DeSpawn();
                                         }
@@ -898,7 +900,7 @@ namespace ZalteVio
             }
 
             int index = FindClosest(wpos);
-            if (index < 0)
+            if (index < 0 || _state != State.Board)
             {
                 return false;
             }
