@@ -330,6 +330,7 @@ namespace ZalteVio.Books
             PageMeshA.TurnAmount = 0f;
             PageMeshB.TurnAmount = 0f;
             _turnTimer = 0f;
+            _state = State.WaitForInput;
 
             //Queue page moves
             if (_queuePageTurns != 0)
