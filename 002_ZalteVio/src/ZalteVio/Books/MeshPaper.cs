@@ -83,6 +83,8 @@ namespace ZalteVio.Books
 
 		MeshFilter _meshFilter; 
 
+		Mesh _createdMesh;
+
 		public void UpdateMesh()
 		{
 			_meshFilter = gameObject.GetOrAddComponent<MeshFilter>();
@@ -98,6 +100,11 @@ namespace ZalteVio.Books
 			}
 			else
 			{
+				if (_createdMesh != null)
+				{
+					Destroy(_createdMesh);
+				}
+				_createdMesh = mesh;
 				_meshFilter.mesh = mesh;
 			}
 		}
