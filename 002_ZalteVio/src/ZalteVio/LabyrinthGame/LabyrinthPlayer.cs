@@ -104,7 +104,7 @@ namespace ZalteVio.LabyrinthGame
                     HoldingPlayer = true;
                 }
             }
-            else if (Input.touches[0].phase == TouchPhase.Ended)
+            else if (Input.touches[0].phase == TouchPhase.Ended || Input.touches[0].phase == TouchPhase.Canceled)
             {
                 HoldingPlayer = false;
             }
