@@ -304,9 +304,12 @@ namespace ZalteVio
 			AutoPlayScreen.SetActive(true);
 			Rapid.Unity.Gui.Control.HitMask = Mask.SetFlagAt(0, LayerMask.NameToLayer("GuiLayer2"), true);
 			_state = State.StartAutoPlay;
-			// The result is not checked; if nothing is playable, the index lines below go out of
-			// range.
-			MoveAutoPlayIndex(1);
+			// If nothing is playable, the screen is closed again at once.
+			if (!MoveAutoPlayIndex(1))
+			{
+				CloseAutoPlay();
+				return;
+			}
 			UpdateNextMovieLabel(_movieCollection.MovieData[_autoPlayIndex].Id);
 			_countDown = Mathr.CeilInt(AutoPlayInterval);
 			CountDown.text = _countDown.ToString();
