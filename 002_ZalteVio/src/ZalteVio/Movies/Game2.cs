@@ -221,10 +221,9 @@ namespace ZalteVio.Movies
 
                                         CatchSound.Play();
 
-                                        // This can run more than once in a frame if several
-                                        // butterflies are caught together, calling Win again and
-                                        // raising the level each time.
-                                        if (Score >= NextScore)
+                                        // Win moves the state on, so further catches in the same
+                                        // frame do not call it again.
+                                        if (_state == State.Running && Score >= NextScore)
                                         {
                                             Win();
                                         }
