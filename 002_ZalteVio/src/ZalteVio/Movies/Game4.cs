@@ -382,9 +382,9 @@ namespace ZalteVio.Movies
 					if (Spawning) {
 						_fireTimer += RTime.Delta;
 						if (_fireTimer > _spawnIntervall) {
-							// Subtracts the start interval, not the current one, so later levels
-							// keep some leftover time and spawn sooner.
-							_fireTimer -= StartSpawnIntervall;
+							// Subtracts the current interval, so later levels, with a shorter
+							// interval, spawn sooner.
+							_fireTimer -= _spawnIntervall;
 							// Stops spawning when every window already has a fire, but a random
 							// spot can still fall on a window that is burning.
 							if (_fires.Count >= CurrentLevel.WindowPositions.Count) {
