@@ -606,14 +606,14 @@ namespace Game.Tests
             }
             Assert.True(stars > 0);
             Assert.True(Emitted(game.StarParticles) > 0);
-            // A rock was hit: the first hit takes the spare life (a sixth hit ends the run), the
-            // next one an icon.
+            // A rock was hit: each hit takes an icon (a sixth hit ends the run).
             Assert.NotEmpty(ActiveIn(game.Minus1));
-            Assert.True(game.Lives.TrueForAll(l => l.activeSelf));
-            for (int frame = 0; frame < 600 && game.Lives[4].activeSelf; frame++)
-                Run(1);
             Assert.False(game.Lives[4].activeSelf);
             Assert.True(game.Lives[3].activeSelf);
+            for (int frame = 0; frame < 600 && game.Lives[3].activeSelf; frame++)
+                Run(1);
+            Assert.False(game.Lives[3].activeSelf);
+            Assert.True(game.Lives[2].activeSelf);
         }
     }
 }

@@ -715,7 +715,7 @@ namespace ZalteVio.Movies
             int activeLives = Life - _hits;
 
             for (int i = 0; i < Lives.Count; i++)
-                Lives[i].SetActive(i <= activeLives);
+                Lives[i].SetActive(i < activeLives);
         }
 
         void SetSpeed(float speed)
