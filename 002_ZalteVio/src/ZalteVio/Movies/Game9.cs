@@ -80,6 +80,7 @@ namespace ZalteVio.Movies
             
 			Items.SetActive(true);
             _levelIndex = 0;
+            _level = 0;
             Board.MaxPairs = Levels[_levelIndex];
             Board.Width = Widths[_levelIndex];
 			_score = 0;
