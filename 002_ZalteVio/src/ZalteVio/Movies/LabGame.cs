@@ -64,9 +64,10 @@ namespace ZalteVio.Movies
 
 		public override void InitializeGame()
 		{
-            // The stored progress is overwritten with 1 before it is read, so every initialization
-            // starts from the first level.
-            PlayerPrefs.SetInt("LabLevelCleared", 1);
+            // The stored progress defaults to 1 when none has been saved yet, so a first
+            // initialization starts from the first level.
+            if (!PlayerPrefs.HasKey("LabLevelCleared"))
+                PlayerPrefs.SetInt("LabLevelCleared", 1);
             LevelsCLeared = PlayerPrefs.GetInt("LabLevelCleared");
             GameScript.UpdateLevel(LevelsCLeared);
 
@@ -329,7 +330,7 @@ namespace ZalteVio.Movies
                     {
                         // The trophy only shows when the finished run was the last unlocked level,
                         // i.e. the first full completion.
-                        if (LevelsCLeared == Level - 1)
+                        if (LevelsCLeared == Level)
                         {
                             StageTrophy.Instance.Show(this, 2);
                             // Writes 14 so the stored progress stays past the last level
