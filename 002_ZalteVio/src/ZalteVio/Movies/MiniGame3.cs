@@ -293,6 +293,10 @@ namespace ZalteVio.Movies
             {
                 NextBtn.Opacity = 60;
             }
+            else
+            {
+                NextBtn.Opacity = 255;
+            }
             PrevBtn.Opacity = 255;
         }
 
@@ -330,6 +334,7 @@ namespace ZalteVio.Movies
             for (int i = 0; i < _canvas.Capacity; i++)
             {
                 _canvas[i].Clear(color);
+                _canvas[i].Apply(false);
                 _canvasGrids[i].Fill(color);
             }
             _grid.Fill(color);
@@ -546,6 +551,7 @@ namespace ZalteVio.Movies
             if (_currentSet < 0) //Free mode
             {
                 var pixel = GetCanvasPixel(worldPosition);
+                if (pixel.x < 0 || pixel.y < 0 || pixel.x >= CanvasWidth || pixel.y >= CanvasHeight) return;
                 _colorEval.Ref = _grid.Get(pixel);
                 // The fill area is cut to the screen height. For example, a 768-high screen gives
                 // 1024 - 256 = 768 rows; screens of 1024 or more use the full height. The fill
