@@ -239,6 +239,8 @@ namespace ZalteVio.Movies
                     // also reclaims badges. It sits 8 units in from the top-right corner, just in
                     // front of the icon.
                     IPooled btn = MovieIconPool.GetObject();
+                    btn.GetComponent<Button>().EventReciver = this;
+                    btn.GetComponent<MovieTag>().Data = mtag;
                     btn.transform.SetParent(o.transform, new Vector3(s.Width * 0.5f - 8, s.Height * 0.5f - 8, -0.1f));
                     Sprite c = btn.GetComponent<Sprite>();
                     c.SetType(btnType);
@@ -257,7 +259,8 @@ namespace ZalteVio.Movies
                         // After the bottom row fills, move to the next page; Pages must hold
                         // enough pages for every ordered movie.
                         p++;
-                        page = Pages[p];
+                        if (i + 1 < ordered.Count)
+                            page = Pages[p];
                     }
                 }
             }
