@@ -735,6 +735,8 @@ public class Game : MonoBehaviour {
     {
 
         StopAllCoroutines();
+        spinning = false;
+        timer = 0f;
         Animation2D.StopAndRemoveAllAnimations(currentPlayerTrans);
 
         Sounds.X.source.Stop();
