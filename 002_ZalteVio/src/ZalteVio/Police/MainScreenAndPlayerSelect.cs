@@ -150,7 +150,9 @@ public class MainScreenAndPlayerSelect : MonoBehaviour {
     {
         PlayAudioClipParent3D(Sounds.X.click, Camera.main, 1f);
         // Cancels a pending computer pick or gotoBoard so leaving does not start a match.
-        CancelInvoke();
+        CancelInvoke("Action_Red_TouchDown");
+        CancelInvoke("Action_Green_TouchDown");
+        CancelInvoke("gotoBoard");
 		gotoMainScreen();
 	}
 
