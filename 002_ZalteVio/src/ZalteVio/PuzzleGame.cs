@@ -236,6 +236,7 @@ namespace ZalteVio
 			for (int i = 0; i < PieceHolders.Length; i++)
 			{
 				SpriteQuad piece = PieceHolders[i];
+				if (!piece.Active) continue;
 
 				if ((piece.Position2 - target).SqrMagnitude() <= HitRadius * HitRadius)
 				{
