@@ -81,7 +81,7 @@ namespace ZalteVio.ToddlerGarage
 
         /// <summary>
         /// Takes a pooled copy for car index and places it. extraIndex -1 uses the prefab's own
-        /// position; 0 uses Variations[0]'s position; n &gt; 0 uses
+        /// position; 0 uses Variations[index]'s position; n &gt; 0 uses
         /// ExtraVariations[index].Variations[n-1].
         /// </summary>
         public CarPart GetPart(int index, int extraIndex, UnityEngine.Transform root)
@@ -102,9 +102,9 @@ namespace ZalteVio.ToddlerGarage
             else
             {
                 var extra = ExtraVariations[index];
-                // Position 0 reads Variations[0], not Variations[index], whatever car is
-                // requested.
-                var var = extraIndex == 0 ? Variations[0] : extra.Variations[extraIndex - 1];
+                // Position 0 reads Variations[index], the template of the requested
+                // car.
+                var var = extraIndex == 0 ? Variations[index] : extra.Variations[extraIndex - 1];
                 t.position = var.gameObject.GetComponent<UnityEngine.Transform>().position;
                 carPart.PositionIndex = extraIndex;
                 // Drop permission follows the placement template, not the pooled copy.
