@@ -39,19 +39,19 @@ namespace ZalteVio.ToddlerGarage
 
 		public void Init()
 		{
-			// Radius must be non-zero. Init must run again after Radius or TargetSpeed changes,
+			// Radius must be non-zero. Init must run again after Radius changes,
 			// because _rotSpeed is cached here.
 			InverseRadius = 1 / Radius;
-			// Example: speed 1.8 with radius 10 gives -10.3 degrees per unit of _currentSpeed.
-			_rotSpeed = -(_targetSpeed * Mathf.Rad2Deg * InverseRadius);
+			// Example: radius 10 gives -5.73 degrees per unit of _currentSpeed.
+			_rotSpeed = -(Mathf.Rad2Deg * InverseRadius);
 		}
 
 		private void Update()
 		{
 			Mathr.SeekLinear(ref _currentSpeed, _targetSpeed, Acceleration * RTime.SmoothDelta);
 
-			// _rotSpeed already contains the target speed, so the turn rate grows with the square
-			// of speed once _currentSpeed reaches its target.
+			// _rotSpeed converts linear speed to degrees, so the turn rate is proportional to
+			// _currentSpeed.
 			transform.Rotate(_rotSpeed * _currentSpeed * RTime.SmoothDelta, 0, 0);
 		}
 
