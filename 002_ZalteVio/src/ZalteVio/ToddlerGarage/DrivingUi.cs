@@ -719,6 +719,7 @@ namespace ZalteVio.ToddlerGarage
 				case "sirenbutton":
 					ButtonSound.Play();
 					SpecialAudio.Play();
+					_sirenOn = !_sirenOn;
 					if (SirenOn != null)
 						SirenOn.SetActive(_sirenOn);
 					break;
