@@ -83,9 +83,9 @@ public class GameScript : MonoExtended
                                                     BackButton.GetComponent<SpriteRenderer>().bounds.size.y* 0.55f,
                                                      HelpButton.transform.position.z);
 
-        // Loads level 1's characters and spots before ResetGame picks a random level, so the first
-        // portrait always comes from the level 1 list; every array indexed here needs at least
-        // AllCharactherList.Length entries.
+        // Loads level 1's characters and spots before ResetGame picks a random level, and the
+        // portrait is set again from the loaded level after ResetGame; every array indexed here
+        // needs at least AllCharactherList.Length entries.
         for (int i = 0; i < AllCharactherList.Length; i++)
         {
             AllCharactherList[i] = SearchListLevel1[i];
@@ -148,6 +148,7 @@ public class GameScript : MonoExtended
         // Must run after the lists above are filled, because ChangeLevel reassigns them and clears
         // the found markers.
         ResetGame();
+        Portriat.GetComponent<SpriteRenderer>().sprite = AllCharactherList[ID];
     }
     public bool NigthMode = false;
     public GameObject DarkBG;
