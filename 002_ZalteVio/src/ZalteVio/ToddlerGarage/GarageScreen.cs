@@ -222,9 +222,9 @@ namespace ZalteVio.ToddlerGarage
             for (int i = 0; i < parts.Count; i++)
             {
                 CarPartCollection collection = parts[i];
-                // Checks the icon list against the collection's position i in the garage, unlike
-                // ShowPartsTab, which checks it against the variation index.
-                bool hasSprites = i < collection.IconSprites.Count;
+                // The button shows the default variation, so any icon sprite in the collection
+                // means its first sprite is used.
+                bool hasSprites = collection.IconSprites.Count > 0;
                 IPooled icon = hasSprites ? SpritePool.GetObject() : collection.VariationPools[0].GetObject();
 
                 var btn = GetButton();
