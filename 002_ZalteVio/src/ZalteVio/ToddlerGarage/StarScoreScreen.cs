@@ -78,8 +78,8 @@ namespace ZalteVio.ToddlerGarage {
 			_counter++;
 			StarPool.Spawn(StartAnchor.position);
 			StartSound.Play ();
-			// Spawning stops once the requested count is reached; with a count of 0 the first star
-			// still spawns before this check.
+			// Spawning stops once the requested count is reached; a count of 0 never reaches
+			// this method.
 			if (_counter >= AddStarCount) {
 				_state = State.Wait;
 			}
@@ -98,7 +98,10 @@ namespace ZalteVio.ToddlerGarage {
 			case State.Count:
 				// Interval between stars is 2 / AddStarCount seconds, e.g. 4 stars spawn every 0.5
 				// seconds, so any count takes about two seconds in total.
-				if (_spawnTimer > (1.0f / AddStarCount) * 2) {
+				if (AddStarCount == 0) {
+					_spawnTimer = 0;
+					_state = State.Wait;
+				} else if (_spawnTimer > (1.0f / AddStarCount) * 2) {
 					SpawnStar ();
 				}
 			break;
