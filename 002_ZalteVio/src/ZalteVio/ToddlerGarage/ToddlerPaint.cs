@@ -270,7 +270,7 @@ namespace ZalteVio.ToddlerGarage
             this._canvasPixelSize = (this._canvasBounds.Size * this._worldToPixels).Point();
             // Width is capped at 1024 and then raised to a power of two, so 300 becomes 512 and
             // 700 becomes 1024. CanvasHeight is not recomputed here and keeps its field value.
-            this.CanvasWidth = Rapid.Mathr.Min(Rapid.Mathr.RoundInt(this._canvasSize.x * this._pixelsToWorld), 1024);
+            this.CanvasWidth = Rapid.Mathr.Min(Rapid.Mathr.RoundInt(this._canvasSize.x * this._worldToPixels), 1024);
             this.CanvasWidth = (Rapid.Mathr.IsPowerOfTwo(this.CanvasWidth) ? this.CanvasWidth : Rapid.Mathr.NextPowerOfTwo(this.CanvasWidth));
 
 			// The canvas is split into SubSize tiles so a stroke only re-uploads the tiles it
