@@ -27,6 +27,9 @@ namespace Rapid {
 				// Stopped follows the scale on every assignment, using Mathr.IsZero rather than an
 				// exact comparison.
 				Stopped = Mathr.IsZero(TimeScale);
+				if( IsGlobal ) {
+					RTime.Scale = _timeScale;
+				}
 			}
 		}
 		public DateTime StartupTime {
