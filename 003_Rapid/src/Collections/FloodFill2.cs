@@ -150,6 +150,7 @@ namespace Rapid.Collections
 				// steps back onto the leftmost fillable cell of this run.
 				while(curX >= _min.x && CanFill(curX, p.y)) { curX--; }
 				curX++;
+				int startX = curX;
 
 				//detect any regions on the edges of the screen
 				bool spanTop = false;
@@ -203,6 +204,21 @@ namespace Rapid.Collections
 
 					curX++;
 				} //End While
+
+				// Seed the cells that touch the ends of the filled run only by a corner
+				if(_diagonals && curX > startX)
+				{
+					if(p.y > _min.y)
+					{
+						if(startX > _min.x) TryPush(startX - 1, p.y - 1);
+						if(curX <= _max.x) TryPush(curX, p.y - 1);
+					}
+					if(p.y < _max.y)
+					{
+						if(startX > _min.x) TryPush(startX - 1, p.y + 1);
+						if(curX <= _max.x) TryPush(curX, p.y + 1);
+					}
+				}
 			} //End While (Pop)
 
 			return tilesFilled;
