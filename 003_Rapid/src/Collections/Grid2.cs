@@ -659,7 +659,7 @@ namespace Rapid.Collections
 
 			for (int i = 0; i < _capacity; i++)
 			{
-				if (_array[i].Equals(element))
+				if (EqualityComparer<T>.Default.Equals(_array[i], element))
 				{
 					position = FromIndex(i);
 					return true;
@@ -671,13 +671,13 @@ namespace Rapid.Collections
 		public void ForceMinSize(Point2 size)
 		{
 			if (_width < size.x || _height < size.y)
-				Resize(size);
+				Resize(Math.Max(_width, size.x), Math.Max(_height, size.y));
 		}
 
 		public void ForceMinSize(int width, int height)
 		{
 			if (_width < width || _height < height)
-				Resize(width, height);
+				Resize(Math.Max(_width, width), Math.Max(_height, height));
 		}
 
 		/// <summary>
@@ -978,7 +978,7 @@ namespace Rapid.Collections
 				position.x = 0;
 				while (position.x < Width)
 				{
-					if (!Get(position).Equals(other.Get(position)))
+					if (!EqualityComparer<T>.Default.Equals(Get(position), other.Get(position)))
 						return false;
 					++position.x;
 				}
