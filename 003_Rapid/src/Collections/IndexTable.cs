@@ -263,9 +263,12 @@ namespace Rapid.Collections
 
         public void CopyTo(T[] array, int arrayIndex)
         {
-            // Copies all Capacity slots, free ones included, so the target needs Capacity room
+            // Copies only the reserved slots, in slot order, so the target needs Count room
             // after arrayIndex.
-            Elements.CopyTo(array, arrayIndex);
+            int j = arrayIndex;
+            for (int i = 0; i < Elements.Length; i++)
+                if (!_indexes.Contains(i))
+                    array[j++] = Elements[i];
         }
         #endregion
 
