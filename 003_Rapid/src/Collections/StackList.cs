@@ -190,7 +190,7 @@ namespace Rapid.Collections
 
         public bool Remove(T item)
         {
-            int index = _list.IndexOf(item);
+            int index = Array.IndexOf(_list, item, 0, _count);
             if (index >= 0)
             {
                 Pop(index);
@@ -226,8 +226,8 @@ namespace Rapid.Collections
 
         public void CopyTo(T[] array, int arrayIndex)
         {
-            // Copies the whole backing array, Capacity elements, not just Count.
-            _list.CopyTo(array, arrayIndex);
+            // Copies only the first Count elements of the backing array.
+            Array.Copy(_list, 0, array, arrayIndex, _count);
         }
         #endregion
 
