@@ -48,6 +48,7 @@ namespace Rapid {
 				segments[0] = new RaySegment2(Point2.Zero, Point2.Zero, 1);
 				segmentCount++;
 			}
+			if (toSize == 0) return segmentCount;
 			while (at != end) {
 
 				at.StepTo(nextStep);
@@ -112,6 +113,7 @@ namespace Rapid {
 			if (fromSize == 0) {
 				segments.Add(new RaySegment2(Point2.Zero, Point2.Zero, 1));
 			}
+			if (toSize == 0) return;
 			while (at != end) {
 
 				at.StepTo(nextStep);
