@@ -135,7 +135,7 @@ namespace Rapid {
 			// Drift collects the gap between the raw input and the smoothed value. The share
 			// folded into _smoothed is then taken back out, so it is applied only once.
 			_deltaDrift += val - _smoothed;
-			float driftAdjusted = DriftBlend.Lerp(_smoothed, _deltaDrift);
+			float driftAdjusted = DriftBlend.Lerp(_smoothed, _smoothed + _deltaDrift);
 			_deltaDrift -= driftAdjusted - _smoothed;
 			_smoothed = driftAdjusted;
 		}
