@@ -200,13 +200,12 @@ namespace Rapid
 
 		public static bool ContainsAnyCase(this string str, string search, int searchStartIndex)
 		{
-			if(search.Length > str.Length)
+			if(search.Length - searchStartIndex > str.Length)
 				return false;
 
-			var end = str.Length - search.Length + 1;
-			// Only the part of search from searchStartIndex is matched, but the fit check above
-			// uses the whole length of search, so near the end of str a fitting tail can be
-			// missed.
+			var end = str.Length - (search.Length - searchStartIndex) + 1;
+			// Only the part of search from searchStartIndex is matched, so the fit checks use
+			// the length of that tail.
 			var first = search[searchStartIndex];
 
 			for(int i = 0; i < end; ++i)
@@ -358,9 +357,9 @@ namespace Rapid
 			var matchEnd = match.Length;
 			var appendSkip = Mathr.Max(matchEnd - 1, 0);
 			var closed = str.Length;
-			// i < end means a match must end before the last character, so a match that would end
-			// exactly at the end of str is not replaced.
-			var end = closed - matchEnd;
+			// i < end means a match must fit within str, so a match that ends exactly at the end
+			// of str is also replaced.
+			var end = closed - matchEnd + 1;
 			for(int i = 0; i < closed; ++i)
 			{
 				bool replace = false;
@@ -538,16 +537,15 @@ namespace Rapid
 		/// </summary>
 		public static bool Match(this string str, int startIndex, string search, int startSearch, int endSearch)
 		{
-			// Compares search from startIndex in str, capped by endSearch. The same i indexes both
-			// strings, so this is not the same as the two-index overload.
+			// Compares search from startSearch against str from startIndex, capped by endSearch.
 			int diff = str.Length - startIndex;
 			var end = Mathr.Min(search.Length, endSearch);
-			if(end > diff)
+			if(end - startSearch > diff)
 				return false;
 
-			for(int i = startIndex; i < end; ++i)
+			for(int i = startSearch; i < end; ++i)
 			{
-				if(str[startIndex + i]!=search[i])
+				if(str[startIndex + i - startSearch]!=search[i])
 					return false;
 			}
 			return true;
@@ -640,10 +638,10 @@ namespace Rapid
 			if(direction == 0)
 				return -1;
 
-			// The loop stops while index is still below this limit, so a match that would end
-			// exactly at the end of text is not found.
+			// The loop runs while index is at most this limit, so a match that ends exactly at
+			// the end of text is found too.
 			int textLength = text.Length - search.Length;
-			while(index >= 0 && index <  textLength)
+			while(index >= 0 && index <= textLength)
 			{
 				bool match = true;
 				for(int j = 0; j < search.Length; ++j)
@@ -1013,9 +1011,9 @@ namespace Rapid
 				char c = str[i];
 				if(searchChars[0] == c)
 				{
-					// Match advances i while characters agree, so after a partial match i has
-					// already moved past characters that are not appended.
-					if(Match(str, ref i, searchChars))
+					// Match leaves i in place, so after a partial match the characters are still
+					// read one by one below.
+					if(Match(str, i, searchChars))
 					{
 						i = i + (searchChars.Length - 1);
 						return true;
@@ -1075,7 +1073,8 @@ namespace Rapid
 				char c = Char.ToLower(str[i]);
 				if(searchChars[0] == c)
 				{
-					if(MatchLowerCase(str, ref i, searchChars))
+					int j = i;
+					if(MatchLowerCase(str, ref j, searchChars))
 					{
 						i = i + (searchChars.Length - 1);
 						return true;
@@ -1359,7 +1358,7 @@ namespace Rapid
 					consecutive = false;
 					// The first character of a word is upper-cased, so a leading lowercase letter
 					// gets a capital.
-					result.Append(repetitions == 0 ? Char.ToUpper(c) : c);
+					result.Append(repetitions == 0 && (i == 0 || !Char.IsUpper(str[i - 1])) ? Char.ToUpper(c) : c);
 					repetitions++;
 				}
 			}
@@ -1460,13 +1459,12 @@ namespace Rapid
 				if(lineWidth >= wrapWidth)
 				{
 					++rows;
-					// lastWordIndex is an index into text but is written into result; the two line
-					// up only when result was empty, startIndex is 0 and no breaks were added yet.
+					// lastWordIndex is the position of the last space in result.
 					if(lastWordIndex > 0)
 					{
 						// After breaking at the space, the new line already holds the characters
 						// after it, so its width becomes their count.
-						lineWidth = i - lastWordIndex;
+						lineWidth = result.Length - lastWordIndex;
 						result[lastWordIndex] = '\n';
 					}
 					else
@@ -1481,7 +1479,7 @@ namespace Rapid
 
 				result.Append(c);
 				if(c == ' ')
-					lastWordIndex = i;
+					lastWordIndex = result.Length - 1;
 			}
 			// Counts only wrap breaks, not the line breaks already in the text.
 			return rows;
@@ -1617,7 +1615,9 @@ namespace Rapid
 						return;
 					// A line with less indentation keeps its first non-white character; a space in
 					// that position is dropped.
-					if(!Char.IsWhiteSpace(str[pos]))
+					if(str[pos] == '\n' || str[pos] == '\r')
+						--pos;
+					else if(!Char.IsWhiteSpace(str[pos]))
 						builder.Append(str[pos]);
 					continue;
 				}
@@ -1835,9 +1835,9 @@ namespace Rapid
 			var absBytes = Mathr.Abs(bytes);
 			if(absBytes >= n1t)
 			{
-				// This tier masks with the unit instead of taking the remainder, so its extra
-				// digit follows a different rule from the tiers below.
-				long dec = (bytes & n1t) / n1g;
+				// This tier takes the remainder and divides it by a hundred gigabytes, the same
+				// ratio to the unit as the kilobyte tier.
+				long dec = (bytes % n1t) / (n1g * n100);
 				return (bytes / n1t) + (dec != 0 ? "." + dec: string.Empty) + " t ~";
 			}
 			if(absBytes >= n1g)
@@ -1917,7 +1917,7 @@ namespace Rapid
 					// "01:30.00".
 					minutes = Mathr.Max(Mathr.FloorInt(seconds / 60f), 1);
 				}
-				if(minutes > 0)
+				if(minutes > 0 || seconds >= 3600)
 				{
 					// The separator before minutes is only needed when hours were written first. A
 					// zero char means no separator.
@@ -1928,8 +1928,7 @@ namespace Rapid
 						str.Append(minutesPost);
 				}
 				// Whole seconds that are exactly zero are left out, so 3600 seconds prints only
-				// "01" for the hour with the default format, and the minutes part is skipped as
-				// well.
+				// "01:00" for the hour and minutes with the default format.
 				seconds %= 60;
 				if(seconds > 0)
 				{
