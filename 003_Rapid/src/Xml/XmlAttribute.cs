@@ -180,6 +180,7 @@ namespace Rapid.Xml
 														else if( val as string != null )					{ Values.Add( val ); }
 														else if( val is Point2 )							{ ValuePoint2 = (Point2)val; }
 														else if( val is Point3 )							{ ValuePoint3 = (Point3)val; }
+														else if( val is Point4 )							{ ValuePoint4 = (Point4)val; }
 														else if( val is PointRect2 )						{ ValuePointRect2 = (PointRect2)val; }
 														else if( BuiltInTypes.IsNumericBuiltIn( val ) )		{ Values.Add( val ); }
 														else if( val as Enum != null )						{ Values.Add( val.ToString() ); }
