@@ -450,9 +450,9 @@ namespace Rapid.Xml
 
                 if (child.Name == name)
                 {
-                    attr = child.GetAttribute(attribute);
+                    attr = child.TryGetAttribute(attribute);
 
-                    if (!attr.IsEmpty &&
+                    if (attr != null && !attr.IsEmpty &&
                         attr.TryGetValue(0) == attributeValue)
                     {
                         node = child;
@@ -769,7 +769,7 @@ namespace Rapid.Xml
             if (isDeclarator)
                 builder.Append('?');
 
-            builder.Append(Name);
+            builder.Append(isDeclarator ? Name.Substring(1) : Name);
 
             // Marks where the current line began, so wrapping measures only the text written since
             // the last break.
@@ -827,7 +827,7 @@ namespace Rapid.Xml
                 builder.Append('?');
 
             //If attribute-only node (like <base author="ABC" /> elements are used)
-            if (HasChildren || HasValue)
+            if (isDeclarator || HasChildren || HasValue)
                 builder.Append('>');
             else
                 builder.Append("/>");
