@@ -135,7 +135,7 @@ namespace Rapid.Input
         else if (rawValue < -1f + minimumRecievingDelta)
           Offset = 1f;
         else
-          Offset = rawValue;
+          Offset = -rawValue;
       }
     }
 	  public override Xml.XmlNode ToXml()
