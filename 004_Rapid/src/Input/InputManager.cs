@@ -528,7 +528,7 @@ namespace Rapid.Input
             {
                 InputDevice aDevice;
                 IInput      aKey;
-                for (int c = 0; c < _devices.Count; c++)
+                for (int c = 0; _devices != null && c < _devices.Count; c++)
                 {
                     aDevice = _devices[c];
                     if (aDevice == null) continue;
@@ -647,7 +647,7 @@ namespace Rapid.Input
         {
             InputDevice aDevice;
             IInput      aKey;
-            for (int c = 0; c < _devices.Count; c++)
+            for (int c = 0; _devices != null && c < _devices.Count; c++)
             {
                 aDevice = _devices[c];
                 if (aDevice == null) continue;
