@@ -64,7 +64,10 @@ namespace Rapid {
 			// Worked example: a = (0,0) and b = (3,4) give a return value of 5 and a direction of
 			// (0.6, 0.8).
 			float dist = Mathr.Sqrt( _direction.sqrMagnitude );
-			_direction *= 1.0f / dist;
+			if( dist > 0.0f )
+				_direction *= 1.0f / dist;
+			else
+				_direction = Vector2.up;
 			
 			return dist;
 		}
