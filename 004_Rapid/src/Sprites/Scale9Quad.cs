@@ -45,6 +45,7 @@ namespace Rapid.Sprites
 				Renderer r = renderer;
 				if(r != null && r.sharedMaterial != null) r.sharedMaterial = _grid.Material;
 				UpdateMesh();
+				UpdateUvs();
 			}
 		}
 
