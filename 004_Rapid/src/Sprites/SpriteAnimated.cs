@@ -878,6 +878,9 @@ namespace Rapid.Sprites
 				_loopMode				= _queuedAnim.LoopType;
 				_animationSpeedScale	= _queuedAnim.SpeedScale;
 				_animationDirection		= _queuedAnim.Direction;
+				// PlayAnim started at the front; reverse playback starts again from the end.
+				if ( !_animationDirection)
+					Rewind( _loops, _loopMode);
 
 				_hasQueued				= false;
 			}
