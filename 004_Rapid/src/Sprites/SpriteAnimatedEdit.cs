@@ -145,7 +145,7 @@ namespace Rapid.Sprites
 			att.Values.Clear();
 			att.Add( SpriteTypeId);
 
-			// Saved as PlayOnAwake but read back from AutoPlay in FromXml.
+			// Saved as PlayOnAwake and read back from PlayOnAwake in FromXml.
 			node.CreateAttribute( "PlayOnAwake", _autoPlay);
 
 			return node;
@@ -155,7 +155,7 @@ namespace Rapid.Sprites
 		{
 			base.FromXml( node);
 
-			_autoPlay = node.TryGetAttributeInt( "AutoPlay", -1);
+			_autoPlay = node.TryGetAttributeInt( "PlayOnAwake", node.TryGetAttributeInt( "AutoPlay", -1));
 		}
 	}
 }
