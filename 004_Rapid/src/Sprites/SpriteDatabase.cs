@@ -136,13 +136,13 @@ namespace Rapid.Sprites
 				{
 					if(!c.cullingMask.GetFlagAt(j)) continue; //is camera rendering layer j?
 					
-					_cameraLayerLookup[j] = setting;
+					if(setting != null) _cameraLayerLookup[j] = setting;
 
 					CameraLayerMaskSet = true;
 				}
 
 				// Fires only when the camera renders no layer at all, for example a cullingMask of
-				// 0. A camera with no matching setting still fills its layers, with null.
+				// 0. A camera with no matching setting leaves its layers at their current setting.
 				if(!CameraLayerMaskSet) Debug.LogWarning("No sprite camera settings for camera \""+c.name+"\"");
 			}
 		}
@@ -639,10 +639,10 @@ namespace Rapid.Sprites
 		#region ICollection<SpriteType> implementation
 
 		/// <summary>
-		/// Looks the item up by its Name through Find, so an item that is not present makes Find
-		/// throw instead of returning false.
+		/// Looks the item up by its Id through FindSprite, so an item that is not present returns
+		/// false.
 		/// </summary>
-		public bool Contains(SpriteType item) { return Find(item.Name) == item; }
+		public bool Contains(SpriteType item) { return FindSprite(item.Id) == item; }
 
 		public int IndexOfResource(object resource) { throw new NotSupportedException(); }
 
