@@ -385,8 +385,8 @@ namespace Rapid.Sprites
 			UvSizes[frame] = tileUvs.Size();
 			PixelRects[frame] = pixels;
 			Rect bleedCorrectedUvs = default(Rect);
-			bleedCorrectedUvs.x = tileUvs.xMax + tileUvs.width;
-			bleedCorrectedUvs.y = tileUvs.yMax + tileUvs.height;
+			bleedCorrectedUvs.x = tileUvs.xMax - tileUvs.width;
+			bleedCorrectedUvs.y = tileUvs.yMax - tileUvs.height;
 			bleedCorrectedUvs.xMax = tileUvs.x + tileUvs.width;
 			bleedCorrectedUvs.yMax = tileUvs.y + tileUvs.height;
 			BleedCorrectedUvs[frame] = bleedCorrectedUvs;
@@ -494,7 +494,7 @@ namespace Rapid.Sprites
 						if (currentfn == null || currentfn.Length < 3 || currentfn.StartsWith(prefixName) == false) return;
 						// Suffix positions use the length of the first matched id, so later ids
 						// are expected to have the same length.
-						if (currentfn[cl - 3] == a && currentfn[cl - 2] == b && currentfn[cl - 1] == c)
+						if (currentfn.Length >= cl && currentfn[cl - 3] == a && currentfn[cl - 2] == b && currentfn[cl - 1] == c)
 						{
 							result.Add(new SpriteFrameReference(x, sheet));
 							counting++;
