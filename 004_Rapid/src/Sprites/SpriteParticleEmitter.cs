@@ -239,10 +239,11 @@ namespace Rapid.Sprites
                 if (subEmit)
                 {
                     p.SubTimer += delta;
-                    // SubTimer is never reset here, so once past SubInterval the particle emits on
-                    // every following step.
+                    // SubTimer is reduced by SubInterval on each emit, so the particle emits once
+                    // per interval.
                     if (p.SubTimer > p.SubInterval)
                     {
+                        p.SubTimer -= p.SubInterval;
                         p.SubEmitter.Emit(t.position, t.rotation);
                     }
                 }
