@@ -173,9 +173,9 @@ namespace Rapid.Sprites
             if (_mesh != null) return;
             base.Setup();
             if (_cache == null || _renderer == null || _meshFilter == null) CacheComponents();
-            // In play mode .mesh hands back a per-instance copy, while in the editor sharedMesh is
-            // read so no copy is made and the asset is left alone.
-            var oldmesh = Application.isPlaying ? _meshFilter.mesh : _meshFilter.sharedMesh;
+            // sharedMesh is only read here, so no per-instance copy is made and the asset is left
+            // alone.
+            var oldmesh = _meshFilter.sharedMesh;
 
             _mesh = new Mesh();
             _mesh.MarkDynamic();
@@ -217,8 +217,8 @@ namespace Rapid.Sprites
                 _colors = null;
                 _mesh.colors32 = null;
             }
-            // The assignment matches the read above, so play mode never writes to a shared asset
-            // mesh.
+            // The assigned mesh is the new one made above, so play mode never writes to a shared
+            // asset mesh.
             if (Application.isPlaying) _meshFilter.mesh = _mesh;
             else _meshFilter.sharedMesh = _mesh;
         }
