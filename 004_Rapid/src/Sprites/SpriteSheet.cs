@@ -223,7 +223,7 @@ namespace Rapid.Sprites
 			
 			ReadAnimations(node.TryFindChild("Animations"));
 
-			ReadSpriteTypes(node.TryFindChild("Sprites"));
+			ReadSpriteTypes(node.TryFindChild("Sprites") ?? new XmlNode("Sprites"));
 		}
 	}
 }
