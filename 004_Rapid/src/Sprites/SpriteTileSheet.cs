@@ -64,6 +64,7 @@ namespace Rapid.Sprites
 		public SpriteTileSheet(string name) { _name = name; }
 		public SpriteTileSheet(SpriteAtlasAsset atlas)
 		{
+			_atlas = atlas;
 		}
 
 		/// <summary>
