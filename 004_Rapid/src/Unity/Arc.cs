@@ -119,10 +119,10 @@ namespace Rapid.Unity
         /// </summary>
         public void SetAngles(float start, float end)
         {
-            // Extent is half the span and the centre sits Extent past start. Example: start 0 and
+            // Extent is half the span and the centre sits Extent past start, towards end. Example: start 0 and
             // end π/2 give Extent π/4 and centre π/4.
             Extent = Radians.Wrap(Radians.DifferenceAbs(end, start) * 0.5f);
-            _angle = Radians.Wrap(start + Extent);
+            _angle = Radians.Wrap(Radians.Wrap(end - start) >= 0f ? start + Extent : start - Extent);
         }
 
         public void SetAnglesDegrees(float start, float end)
@@ -181,6 +181,7 @@ namespace Rapid.Unity
         public void Clamp(ref float angleRad)
         {
             Radians.Wrap(ref angleRad);
+            angleRad = _angle + Radians.Wrap(angleRad - _angle);
             // The bounds are not wrapped, so the result can fall outside the wrapped range.
             // Example: centre 0.1 and extent 0.5 clamp to the range -0.4 to 0.6.
             Mathr.Clamp(ref angleRad, _angle - Extent, _angle + Extent);
