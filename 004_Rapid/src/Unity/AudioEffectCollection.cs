@@ -264,8 +264,8 @@ namespace Rapid.Unity
 		}
 
 		public void Pause(bool p) {
-			// The public IgnorePause field is checked, not the IgnorePause flag in Options.
-			if(IgnorePause) return;
+			// Both the public IgnorePause field and the IgnorePause flag in Options are checked.
+			if(IgnorePause || IgnorePauseV) return;
 			for(int i = 0; i < Variations.Count; i++) Variations[i].Pause(p);
 		}
 
