@@ -53,7 +53,7 @@ namespace Rapid.Unity
         public void LoadPrefs()
         {
             // A missing key defaults to 1, so audio starts enabled.
-            AudioEnabledState = PlayerPrefs.GetInt("AudioEnabled", 1) > 0 ? true : false;
+            AudioEnabled = PlayerPrefs.GetInt("AudioEnabled", 1) > 0 ? true : false;
             SoundEffectsVolume.LoadPref();
         }
 
