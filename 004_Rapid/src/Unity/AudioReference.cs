@@ -151,7 +151,7 @@ namespace Rapid.Unity
 
             if (CollectionHandle == null)
             {
-                _failedInit = !Initialize(null);
+                _failedInit = !Initialize(null) || CollectionHandle == null;
             }
 
             return !_failedInit;
