@@ -515,10 +515,10 @@ namespace Rapid.Unity
 				if (index >= size) index = 0;
 				a = _handles[index];
 				
-				// When OverwriteFirstPlayed is set, the first slot checked is taken even if it is
-				// still playing, so the voice handed out longest ago is cut off. Otherwise only a
-				// free voice is returned.
-				if (OverwriteFirstPlayed || a.IsFree)
+				// When OverwriteFirstPlayed is set and the pool is not under _maxNum, the first slot
+				// checked is taken even if it is still playing, so the voice handed out longest
+				// ago is cut off. Otherwise only a free voice is returned.
+				if (a.IsFree || (OverwriteFirstPlayed && size >= _maxNum))
 				{
 					// Stores the chosen slot so the next search begins after it and the voices are
 					// used in turn.
