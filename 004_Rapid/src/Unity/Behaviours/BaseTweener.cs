@@ -164,6 +164,7 @@ namespace Rapid.Unity.Behaviours {
             // Returns to the start value rather than the end; with DisableWhenDone the object is
             // also deactivated.
             Rewind();
+            enabled = false;
             if (DisableWhenDone) SetActive(false);
         }
 
