@@ -103,9 +103,15 @@ namespace Rapid.Unity
 
 		public Component GetOrAddComponent(Type componentType)
 		{
-			// A component added here is not put into the cache, so a later lookup misses it until
-			// ReCache.
-			return GetComponent(componentType) ?? gameObject.AddComponent(componentType);
+			// A component added here is also put into the cache, so a later lookup finds it.
+			Component c = GetComponent(componentType);
+			if (c == null)
+			{
+				c = gameObject.AddComponent(componentType);
+				if (c != null)
+					Components.Add(c);
+			}
+			return c;
 		}
 
 		public Component AddComponent(Type componentType)
@@ -127,8 +133,15 @@ namespace Rapid.Unity
 
 		public Component FindOrAddComponent(string componentName)
 		{
-			// Same as above: the added component stays out of the cache.
-			return FindComponent(componentName) ?? gameObject.AddComponent(componentName);
+			// Same as above: the added component joins the cache.
+			Component c = FindComponent(componentName);
+			if (c == null)
+			{
+				c = gameObject.AddComponent(componentName);
+				if (c != null)
+					Components.Add(c);
+			}
+			return c;
 		}
 
 		public Component AddComponent(string componentName)
@@ -137,15 +150,14 @@ namespace Rapid.Unity
 		}
 
 		/// <summary>
-		/// Because Inherits walks only base classes, this finds a component by class but not by an
-		/// interface it implements.
+		/// Finds a component by class or by an interface it implements.
 		/// </summary>
 		public object GetInterface(Type interfaceType)
 		{
 			for (int i = 0; i < Components.Count; i++)
 			{
 				Component c = Components[i];
-				if (Inherits(interfaceType, c.GetType()))
+				if (interfaceType.IsAssignableFrom(c.GetType()))
 					return (object)c;
 			}
 
@@ -166,7 +178,7 @@ namespace Rapid.Unity
 					return c;
 			}
 
-			// Unlike the Type overload, the new component is appended so later generic lookups see
+			// As in the Type overload, the new component is appended so later generic lookups see
 			// it.
 			T newComponent = gameObject.AddComponent<T>();
 			Components.Add(newComponent);
@@ -199,7 +211,7 @@ namespace Rapid.Unity
 		}
 
 		/// <summary>
-		/// The "as" cast matches implemented interfaces, unlike the Type overload.
+		/// The "as" cast matches implemented interfaces, like the Type overload.
 		/// </summary>
 		public T GetInterface<T>() where T : class
 		{
