@@ -60,7 +60,7 @@ namespace Rapid.Unity
 		public void WriteBytes(System.IO.BinaryWriter writer)
 		{
 			writer.Write(Id);
-			writer.Write(Text);
+			writer.Write(Text ?? string.Empty);
 		}
 	}
 
