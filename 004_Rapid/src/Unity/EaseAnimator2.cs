@@ -229,9 +229,8 @@ namespace Rapid.Unity {
 
         public void SetPercent(float percent) {
             _percentage = _reverse ? 1f - percent : percent;
-            // Time is derived from the already reversed percentage, so in reverse mode the time
-            // counts from the end.
-            _runningTime = _percentage * _currentAnimation.TimeLength;
+            // Time is derived from the unreversed percent, so it counts the same way as in Step.
+            _runningTime = percent * _currentAnimation.TimeLength;
             Animate();
         }
 
@@ -379,9 +378,11 @@ namespace Rapid.Unity {
             _reverse = reversed;
             _delay = delay;
 
-            // Seeds relative mode with the first keyframe, so the first step moves by the change
+            // Seeds relative mode with the starting keyframe, so the first step moves by the change
             // only, not the whole offset.
-            _lastPosition = _currentAnimation.GetPosition(0f);
+            _lastPosition = _currentAnimation.GetPosition(_reverse ? 1f : 0f);
+            _lastPosition.x = _flipX ? -_lastPosition.x : _lastPosition.x;
+            _lastPosition.y = _flipY ? -_lastPosition.y : _lastPosition.y;
 
             StartAnimation();
             if (GetFlags(Options.ActivateOnPlay)) SetActive(true);
