@@ -123,7 +123,7 @@ namespace Rapid.Unity {
 					Vector3 v = p.Velocity * delta;
 
 					float sqrMag = v.SqrMagnitude();
-					if (sqrMag >= splitStepX) {
+					if (_maxStep > 0f && sqrMag >= splitStepX) {
 						Vector3 position = t.position;
 						Quaternion rotation = t.rotation;
 						float lerpA = 0f;
@@ -131,7 +131,7 @@ namespace Rapid.Unity {
 						// travel length of 1.2, lerpA goes 0, 0.5, 1.0 and three effects are
 						// spawned.
 						while (lerpA * lerpA < sqrMag) {
-							position += v * _maxStep;
+							position += v.normalized * _maxStep;
 							lerpA += _maxStep;
 							if (durationByLifeTime)
 								p.Emitter.SpawnDuration(position, p.LifeTime.LerpUnclamped(_durationOverLifeTimeEnd, _durationOverLifeTimeStart));
