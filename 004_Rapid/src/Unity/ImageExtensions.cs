@@ -556,11 +556,11 @@ namespace Rapid.Unity
             overlay.Clamp(ref areaEnd);
 
             Point2 overlaySize = areaEnd - areaStart;
-            // The copied size is capped at the whole grid's size.
-            if (overlaySize.x > grid.Width)
-                overlaySize.x = grid.Width;
-            if (overlaySize.y > grid.Height)
-                overlaySize.y = grid.Height;
+            // The copied size is capped at the grid space left after the offset.
+            if (overlaySize.x > grid.Width - gridOffset.x)
+                overlaySize.x = grid.Width - gridOffset.x;
+            if (overlaySize.y > grid.Height - gridOffset.y)
+                overlaySize.y = grid.Height - gridOffset.y;
 
             Point2 tStart = areaStart;
             Point2 tEnd = gridOffset + overlaySize;
@@ -740,6 +740,7 @@ namespace Rapid.Unity
                     Texture2D tex = new Texture2D(2, 2, format, mipmap, linear)
                     {
                         filterMode = filter,
+                        wrapMode = wrap,
                         anisoLevel = 0
                     };
 
