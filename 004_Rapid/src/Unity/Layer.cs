@@ -29,12 +29,14 @@ namespace Rapid.Unity {
 		}
 
 		/// <summary>
-		/// When a Name attribute is present, Index is not changed by this method.
+		/// When a Name attribute is present, Index is looked up from that name; a name with no
+		/// layer falls back to the Index attribute.
 		/// </summary>
 		public void FromXml(XmlNode node) {
 			XmlAttribute attr = node.TryGetAttribute("Name");
 			if (attr != null) {
-				int layer = LayerMask.NameToLayer(attr.Value);
+				Index = LayerMask.NameToLayer(attr.Value);
+				if (Index < 0) Index = node.TryGetAttributeInt("Index", 0);
 			}
 			else {
 				Index = node.TryGetAttributeInt("Index", 0);
