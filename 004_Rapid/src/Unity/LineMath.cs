@@ -380,9 +380,14 @@ namespace Rapid.Unity
             var c = da.x*da.x + da.y*da.y - circleRadiusSquared;
 
             var determinant = b*b - a*c*4.0f;
-            // Only the discriminant is checked, so this tests the infinite line through the
-            // points. t is never limited to [0,1].
-            return determinant >= 0;
+            // The discriminant tests the infinite line; the roots are then compared with the
+            // segment range [0,1].
+            if (determinant < 0)
+                return false;
+            var determinantSqr = Mathr.Sqrt(determinant);
+            var tA = (-b - determinantSqr)/(a*2.0f);
+            var tB = (-b + determinantSqr)/(a*2.0f);
+            return tA <= 1 && tB >= 0;
         }
 
         /// <summary>
@@ -503,17 +508,16 @@ namespace Rapid.Unity
             // each of the four edges.
             float t0 = 0, t1 = 1;
             var dx = b.x - a.x;
-            // Returns 0 when the segment lies wholly outside, the same value as a segment fully
-            // inside. The -1 in the docs is never returned.
+            // Returns -1 when the segment lies wholly outside.
             if (!Clip(-dx, a.x - rectMin.x, ref t0, ref t1))
-                return 0;
+                return -1;
             if (!Clip(dx, rectMax.x - a.x, ref t0, ref t1))
-                return 0;
+                return -1;
             var dy = b.y - a.y;
             if (!Clip(-dy, a.y - rectMin.y, ref t0, ref t1))
-                return 0;
+                return -1;
             if (!Clip(dy, rectMax.y - a.y, ref t0, ref t1))
-                return 0;
+                return -1;
             var count = 0;
             // Update b first: computing it from a after a had moved would be wrong.
             if (t1 < 1)
@@ -673,9 +677,11 @@ namespace Rapid.Unity
             }
 
 
-            // Perpendicular built in the XY plane. It is zero when ab is parallel to Z, which
-            // collapses the projection.
+            // Perpendicular built in the XY plane. When ab is parallel to Z it would be zero, so
+            // the X axis is used instead.
             var normal = new Vector3(-abLine.y, abLine.x, 0);
+            if (normal.sqrMagnitude == 0)
+                normal = new Vector3(1, 0, 0);
             var binormal = VMath.Cross(abLine, normal);
 
 
