@@ -125,8 +125,8 @@ namespace Rapid.Unity
                 CollisionDragThresholds = null;
             }
 
-            // An empty ProjectileHitEffects becomes null, and InitializeProjectileLookup would
-            // then throw.
+            // An empty ProjectileHitEffects becomes null, which InitializeProjectileLookup
+            // allows for.
             TryInitializeEffects(ref ProjectileHitEffects, null);
         }
 
@@ -136,9 +136,20 @@ namespace Rapid.Unity
         /// <param name="codeLookup">The code lookup.</param>
         public void InitializeProjectileLookup(IStringLookup<int> codeLookup)
         {
-            // Sized by the effect count but indexed by code, so every code must be below
-            // ProjectileHitEffects.Length. Unlisted codes keep 0, the first effect.
-            ProjectileHitLookup = new int[ProjectileHitEffects.Length];
+            if (ProjectileHitEffects == null)
+            {
+                ProjectileHitLookup = new int[0];
+                return;
+            }
+
+            // Sized by the largest code so every mapped code fits. Unlisted codes keep 0, the
+            // first effect.
+            var size = 0;
+            for (var i = 0; i < ProjectileHitEffects.Length; i++)
+            {
+                size = Math.Max(size, codeLookup.Find(ProjectileHitEffects[i].Id) + 1);
+            }
+            ProjectileHitLookup = new int[size];
             for (var i = 0; i < ProjectileHitEffects.Length; i++)
             {
                 // Each effect's Id must resolve to a code; Find throws otherwise.
@@ -186,9 +197,7 @@ namespace Rapid.Unity
                 // CollisionDragThresholds may be null here even when impact thresholds exist.
                 if (collisionDragForce > collisionImpactForce)
                 {
-                    var dragIndex = GetDragIndex(collisionDragForce);
-                    if (dragIndex >= 0)
-                        CollisionDragEffects[dragIndex].Spawn(collision.contacts[i].point, effectRotation);
+                    OnDrag(collision.contacts[i].point, normal, collisionDragForce);
                 }
                 else
                 {
@@ -218,7 +227,7 @@ namespace Rapid.Unity
                 return;
             }
 
-            // -1 means the force exceeded every threshold, and nothing spawns.
+            // -1 means the force fell below every threshold, and nothing spawns.
             var impactIndex = GetImpactIndex(impactForce);
             if (impactIndex >= 0)
                 CollisionEffects[impactIndex].Spawn(point, Quaternion.FromToRotation(Vector3.up, normal));
@@ -261,6 +270,9 @@ namespace Rapid.Unity
             if (CollisionEffects == null)
                 return null;
 
+            if (CollisionImpactThresholds == null)
+                return CollisionEffects[0];
+
             var index = GetImpactIndex(impactForce);
             return index < 0 ? null : CollisionEffects[index];
         }
@@ -289,12 +301,12 @@ namespace Rapid.Unity
         /// <returns>The index or -1 if no match was found.</returns>
         public int GetImpactIndex(float impactForce)
         {
-            // The first threshold at or above the force wins. With ascending thresholds such as
-            // [1,5,10], a force of 3 gives index 1. Thresholds must not be null here.
+            // The first threshold at or below the force wins. With descending thresholds such as
+            // [10,5,1], a force of 3 gives index 2. Thresholds must not be null here.
             for (var i = 0; i < CollisionImpactThresholds.Length; i++)
             {
                 var threshold = CollisionImpactThresholds[i];
-                if (impactForce <= threshold)
+                if (impactForce >= threshold)
                     return i;
             }
 
@@ -312,7 +324,7 @@ namespace Rapid.Unity
             for (var i = 0; i < CollisionDragThresholds.Length; i++)
             {
                 var threshold = CollisionDragThresholds[i];
-                if (dragForce <= threshold)
+                if (dragForce >= threshold)
                     return i;
             }
 
@@ -333,6 +345,9 @@ namespace Rapid.Unity
         /// <param name="rotation">The rotation.</param>
         public void OnProjectileHit(int projectileCode, Vector3 point, Quaternion rotation)
         {
+            if (ProjectileHitEffects == null)
+                return;
+
             // A negative code selects the default first effect.
             if (projectileCode < 0)
             {
@@ -340,8 +355,8 @@ namespace Rapid.Unity
                 return;
             }
 
-            // Codes must be below ProjectileHitLookup.Length or this throws.
-            var index = ProjectileHitLookup[projectileCode];
+            // Codes past ProjectileHitLookup.Length are unlisted and keep 0, the first effect.
+            var index = projectileCode < ProjectileHitLookup.Length ? ProjectileHitLookup[projectileCode] : 0;
             if (index >= 0 &&
                 index < ProjectileHitEffects.Length)
                 ProjectileHitEffects[index].Spawn(point, rotation);
