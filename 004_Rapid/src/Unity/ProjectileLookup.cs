@@ -207,7 +207,8 @@ namespace Rapid.Unity
         {
             // Out-of-range codes are ignored without error. Codes absent from Codes but below
             // Count still map to index 0.
-            if (projectileCode < 0 ||
+            if (RicochetEffects == null ||
+                projectileCode < 0 ||
                 projectileCode >= CodeToIndex.Count)
                 return;
 
@@ -225,12 +226,13 @@ namespace Rapid.Unity
         /// <param name="rotation">The rotation.</param>
         public void OnRicochet(int projectileCode, Vector3 point, Quaternion rotation)
         {
-            if (projectileCode < 0 ||
+            if (RicochetEffects == null ||
+                projectileCode < 0 ||
                 projectileCode >= CodeToIndex.Count)
                 return;
 
 
-            // RicochetEffects is null after Initialize if it was empty, so this throws then.
+            // RicochetEffects is null after Initialize if it was empty, so nothing is spawned then.
             var projectileEffect = RicochetEffects[CodeToIndex[projectileCode]];
             projectileEffect.Spawn(point, rotation);
         }
