@@ -122,10 +122,10 @@ namespace Rapid.Unity
 		/// </summary>
 		public void Create (Vector4 xCoordinates, Vector4 yCoordinates)
 		{
-			// The result depends entirely on the A given to the constructor. A default struct has
-			// a zero A, which makes a and b all zero.
-			a = A * xCoordinates;
-			b = A * yCoordinates;
+			// The result depends entirely on the Ainv given to the constructor. A default struct has
+			// a zero Ainv, which makes a and b all zero.
+			a = Ainv * xCoordinates;
+			b = Ainv * yCoordinates;
 			px = xCoordinates;
 			py = yCoordinates;
 			
