@@ -344,7 +344,7 @@ namespace Rapid.Unity
 		/// </summary>
 		public PhysicMaterialExtended FindPhysicMaterialExtended (PhysicMaterial sourceMat)
 		{
-			if (sourceMat == null)
+			if (sourceMat == null || _physicMaterialLookup == null)
 				return null;
 
 			PhysicMaterialExtended buffer;
