@@ -234,14 +234,14 @@ namespace Rapid.Unity
 
         public void SpawnIntensity(Vector3 position, float intensity)
         {
-            // Burst size is MaxEmit times intensity, rounded up; for example, a MaxEmit of 2.5 and
-            // an intensity of 0.5 give 2 particles.
-            Emit(position, Mathr.CeilInt(_maxEmit * intensity));
+            // Burst size is the default emit amount times intensity, rounded up; for example, a
+            // default of 5 and an intensity of 0.5 give 3 particles.
+            Emit(position, Mathr.CeilInt(_emitterSys.DefaultEmit * intensity));
         }
 
         public void SpawnIntensity(Vector3 position, Quaternion rotation, float intensity)
         {
-            Emit(position, rotation, Mathr.CeilInt(_maxEmit * intensity));
+            Emit(position, rotation, Mathr.CeilInt(_emitterSys.DefaultEmit * intensity));
         }
 
         /// <summary>
