@@ -162,9 +162,9 @@ namespace Rapid.Unity
 					throw new Exception("Couldn't find sub effect \"" + Id + "\" in package \"" + package.PackageName + "\" or globally.");
 			}
 			
-			// This assignment replaces the handle found above with the package lookup result, and
+			// This assignment keeps the handle found above, and
 			// also sets Id.
-			Effect = package.IEffects.TryFind(Id);
+			Effect = _handle;
 			
 			return true;
 		}
