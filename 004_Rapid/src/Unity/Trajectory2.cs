@@ -28,9 +28,9 @@ namespace Rapid.Unity
         /// <returns></returns>
         public static float GetDistance(float velocity, float constantForce, float time)
         {
-            // This is v - g*t, the velocity after time t under constant acceleration. For v=10,
-            // g=9.8 and t=1 it gives 0.2. No position term is included.
-            return velocity - constantForce*time;
+            // This is v*t - g*t*t/2, the distance travelled after time t under constant acceleration. For v=10,
+            // g=9.8 and t=1 it gives 5.1.
+            return velocity*time - 0.5f*constantForce*time*time;
         }
 
         /// <summary>
@@ -78,8 +78,8 @@ namespace Rapid.Unity
         /// <returns></returns>
         public static Vector2 GetDistance(Vector2 velocity, Vector2 gravity, float time)
         {
-            // Component-wise v - g*t, the velocity rather than the position at time t.
-            return velocity - gravity*time;
+            // Component-wise v*t - g*t*t/2, the position at time t.
+            return velocity*time - gravity*(0.5f*time*time);
         }
 
         /// <summary>
