@@ -75,7 +75,8 @@ namespace Rapid.Unity.Gui
 							OnSubmit();
 						}
 					}
-					OnTextChanged(_keyboard.text);
+					if(_keyboard != null)
+						OnTextChanged(_keyboard.text);
 				}
 			}
 			else if(_keyboard.done)
