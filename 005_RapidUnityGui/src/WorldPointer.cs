@@ -48,7 +48,7 @@ namespace Rapid.Unity.Gui
 		public void Update()
 		{
 			// Without a camera the world position stays where it was created, so Delta stays zero.
-			if(Camera == null) return;
+			if(Camera == null || Pointer == null) return;
 			
 			_lastPosition = WorldPosition;
 			WorldPosition = Camera.ScreenToWorldPoint(Pointer.ScreenPosition);
