@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using UnityEngine;
 using Rapid.Xml;
@@ -511,7 +512,7 @@ namespace Rapid.Unity.Localization
                                             // on the terminator, which may be the closing ']'.
                                             pos--;
                                             string scalestr = builder.ToString();
-                                            if (!float.TryParse(scalestr, out current.Scale))
+                                            if (!float.TryParse(scalestr, NumberStyles.Float, CultureInfo.InvariantCulture, out current.Scale))
                                             {
                                                 throw new Exception("Unable to parse scale from " + scalestr);
                                             }
