@@ -83,6 +83,10 @@ namespace Rapid.Unity.Localization
             Current = this;
             _currentFont = DefaultFont;
         }
+        void OnEnable()
+        {
+            Current = this;
+        }
         void OnDisable()
         {
             Current = null;
