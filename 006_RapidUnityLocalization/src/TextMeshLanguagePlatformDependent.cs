@@ -30,7 +30,7 @@ namespace Rapid.Unity.Localization
             return LanguageDatabase.Current.TryGetText(EntryID, DefaultText);
         }
         /// <summary>
-        /// Unlike the base method, this does not call UpdateTextBounds afterwards.
+        /// Like the base method, this calls UpdateTextBounds afterwards.
         /// </summary>
         public override void UpdateText()
         {
@@ -51,6 +51,7 @@ namespace Rapid.Unity.Localization
                         _textMesh.characterSize = _originalScale;
                         _textMesh.text = DefaultText;
                     }
+                    UpdateTextBounds();
                     return;
                 }
             }
@@ -65,6 +66,7 @@ namespace Rapid.Unity.Localization
                 _textMesh.characterSize = _originalScale;
                 _textMesh.text = DefaultText;
             }
+            UpdateTextBounds();
         }
     }
 }
