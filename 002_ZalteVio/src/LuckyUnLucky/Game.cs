@@ -790,6 +790,8 @@ namespace LuckyUnLucky {
             // scheduled shortcut follow-up is cancelled too; other Invokes are not stopped by this.
             StopAllCoroutines();
             CancelInvoke("MoveCompleteEvent");
+            spinning = false;
+            timer = 0f;
 
             Animation2D.StopAndRemoveAllAnimations(currentPlayerTrans);            
 
