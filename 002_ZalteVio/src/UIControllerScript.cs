@@ -2103,7 +2103,7 @@ public class UIControllerScript : MonoBehaviour
     {
         if (player_2_CurrentPosition_Counter == player_1_CurrentPosition_Counter)
         {
-            if (player_2_CurrentPosition_Counter <= 40 && player_2_CurrentPosition_Counter >= 1)
+            if (player_2_CurrentPosition_Counter <= 39 && player_2_CurrentPosition_Counter >= 1)
             {
                 Animation2D.DoAnimate(player_2_GameObject.transform, SetpPositionTransform[player_2_CurrentPosition_Counter + 41].localPosition, Animation2D.AnimationMode.Move, false, 0, MovementAnimationCurve, 0.40f, new Vector3(1.0f, 1.0f, 1.0f));
                 player_2_CurrentPosition_Counter = player_2_CurrentPosition_Counter + 41;
