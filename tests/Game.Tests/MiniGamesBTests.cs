@@ -211,6 +211,7 @@ namespace Game.Tests
             GameObject level = Prefab("Heli", typeof(HelicopterGame), typeof(HeliMovment));
             Resources.Add("Prefab/FlyGame5002 4", level);
             Resources.Add("Prefab/FlyGame5002 5", level);
+            PlayerPrefs.SetInt("HeliLevelCleared", 4);  // saved progress: levels 1 to 4 are open
             Launch(heli);
 
             Click(select.LevelList[1].transform.position);

@@ -49,9 +49,8 @@ namespace ZalteVio.Movies
 		
 		public override void InitializeGame()
 		{
-			// The stored clear count is overwritten with 13 before it is read, so LevelsCLeared
-			// always starts at 13 here.
-			PlayerPrefs.SetInt("HeliLevelCleared", 13);
+			// The stored clear count falls back to the field's starting value before it is read here.
+			PlayerPrefs.SetInt("HeliLevelCleared", PlayerPrefs.GetInt("HeliLevelCleared", LevelsCLeared));
 			LevelsCLeared = PlayerPrefs.GetInt("HeliLevelCleared");
 
             StarParticles.Initialize();
