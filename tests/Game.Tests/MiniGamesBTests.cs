@@ -287,6 +287,7 @@ namespace Game.Tests
             var select = MakeSelection();
             var chase = MakeGame<TDGame>(select);
             Resources.Add("Prefab/Level84TopDown", Prefab("Chase", typeof(TopDownGame)));
+            PlayerPrefs.SetInt("SnakeLevelCleared", 3);  // saved progress: levels 1 to 3 are open
             Launch(chase);
             Click(select.LevelList[2].transform.position);
             Assert.Equal(3, chase.Level);

@@ -66,9 +66,9 @@ using Object = UnityEngine.Object;
 
         public override void InitializeGame()
         {
-            // Stored progress is forced to 11 before it is read, so every level counts as
-            // unlocked.
-            PlayerPrefs.SetInt("SnakeLevelCleared", 1 + 10);
+            // The stored clear count falls back to the field's starting value before it is read
+            // here.
+            PlayerPrefs.SetInt("SnakeLevelCleared", PlayerPrefs.GetInt("SnakeLevelCleared", LevelsCLeared));
             LevelsCLeared = PlayerPrefs.GetInt("SnakeLevelCleared");
 
             SuperScoreEffect.Initialize();
