@@ -255,6 +255,36 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FileStreamer_RefusesAnAnswerWithoutALength()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            var served = System.Threading.Tasks.Task.Run(() =>
+            {
+                using (var client = listener.AcceptTcpClient())
+                using (var stream = client.GetStream())
+                {
+                    stream.Read(new byte[1024], 0, 1024);
+                    byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\n0\r\n\r\n");
+                    stream.Write(answer, 0, answer.Length);
+                }
+            });
+            try
+            {
+                string error;
+                int size;
+                Assert.False(FileStreamer.Instance.StartDownload("localhost", "/movies/movie2.mp4", "chunked_test.mp4", out error, out size, port));
+                Assert.Equal(LanguageDatabase.GetText("NoMovie"), error);
+            }
+            finally
+            {
+                listener.Stop();
+                served.Wait(2000);
+            }
+        }
+
+        [Fact]
         public void LocalMovie_PlaysAndFreesTheLinker()
         {
             MovieLinker linker = MovieLinker.Instance;
