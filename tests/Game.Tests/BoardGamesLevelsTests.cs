@@ -87,6 +87,18 @@ namespace Game.Tests
 			Assert.Equal("MainCamera", Cam.tag);
 		}
 
+		[Fact]
+		public void Gaming8_StartingTheGameKeepsTheSavedProgress()
+		{
+			PlayerPrefs.SetInt("SnakeLevelCleared", 3);
+			Gaming8 game = Add<Gaming8>("Gaming8");
+
+			game.InitializeGame();
+
+			Assert.Equal(3, game.LevelsCLeared);
+			Assert.Equal(3, PlayerPrefs.GetInt("SnakeLevelCleared"));
+		}
+
 		// A Gaming8 level as its prefab holds it: the truck and a rock in its way.
 		static TruckScript Level(out GameObject level)
 		{
