@@ -104,6 +104,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MoviesScreen_FillsItsLastPageToTheLastSlot()
+        {
+            AddPool("MovieIcon", typeof(PooledObject), typeof(SpriteEdit), typeof(GuiButton), typeof(MovieTag));
+            AddPool("LockIcon", typeof(PooledObject), typeof(SpriteEdit));
+            var go = new GameObject("Movies");
+            go.SetActive(false);
+            var screen = go.AddComponent<MoviesScreen>();
+            screen.Movies = new MovieInfo[9];
+            for (int i = 0; i < 9; i++) screen.Movies[i] = new MovieInfo { Id = i % 2 == 0 ? "car" : "truck", Free = true };
+            screen.Pages = new[] { new GameObject("Page").transform };
+            screen.MovieIconPool.Id = "MovieIcon";
+            screen.LockIconPool.Id = "LockIcon";
+            go.SetActive(true);
+
+            // Nine movies fill the one 3 x 3 page exactly.
+            screen.UpdatePages();
+            Assert.Equal(9, screen.Pages[0].childCount);
+        }
+
+        [Fact]
         public void GamesScreen_PutsUnlockedGamesFirst_AndRefusesALockedOne()
         {
             AddPool("LockIcon", typeof(PooledObject), typeof(SpriteEdit));
