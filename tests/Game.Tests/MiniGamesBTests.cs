@@ -204,6 +204,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LabGame_KeepsTheStoredProgressWhenTheAppStartsAgain()
+        {
+            PlayerPrefs.SetInt("LabLevelCleared", 2);
+            var select = MakeSelection();
+            var lab = MakeGame<LabGame>(select);
+            Launch(lab);
+            Assert.Equal(2, PlayerPrefs.GetInt("LabLevelCleared"));
+            Assert.Equal(new[] { false, false, true }, Locks(select));
+        }
+
+        [Fact]
         public void Gaming2_AWonHelicopterLevelScoresAndLoadsTheNext()
         {
             var select = MakeSelection();
