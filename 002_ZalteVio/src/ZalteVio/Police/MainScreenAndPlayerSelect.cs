@@ -193,7 +193,7 @@ public class MainScreenAndPlayerSelect : MonoBehaviour {
 
             if (invoking)
             {
-                CancelInvoke();
+                CancelInvoke("Action_Green_TouchDown");
                 gotoBoard();
             }
             else
@@ -229,7 +229,7 @@ public class MainScreenAndPlayerSelect : MonoBehaviour {
 
             if (invoking)
             {
-                CancelInvoke();
+                CancelInvoke("Action_Red_TouchDown");
                 gotoBoard();
             }
             else
