@@ -198,6 +198,10 @@ namespace Rapid.Unity.Localization
                 DebugMessages);
         }
 
+        private void OnEnable()
+        {
+            Current = this;
+        }
         /// <summary>
         /// Current is cleared on disable, so static accessors fail while this component is
         /// disabled.
