@@ -152,6 +152,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LeavingWhileTheWheelSpins_MovesNoTokenInTheNextMatch()
+        {
+            UnityEngine.Random.seed = 3;
+            _game.enabled = true;
+            RunSeconds(4f);
+            _game.DiceRollCompleteEvent(5);
+            // Five steps, the wheel's fade-in and a second's pause, then the wheel spins.
+            RunSeconds(1f + 5 * 0.6f + 2.5f);
+            _game.stopEverything();
+            _game.enabled = false;
+
+            // The next match: nobody rolls, so the wheel stays still and both tokens stay on the
+            // start square.
+            Vector3 wheel = _game.wheelTrans.localEulerAngles;
+            _game.enabled = true;
+            RunSeconds(12f);
+            Assert.Equal(wheel, _game.wheelTrans.localEulerAngles);
+            Assert.Equal(0, _game.player1place.index);
+            Assert.Equal(0, _game.player2place.index);
+        }
+
+        [Fact]
         public void ReachingTheLastSquare_StopsTheWalkAndShowsTheWinnersTrophy()
         {
             _game.player1isGrreen = true;
