@@ -302,6 +302,22 @@ namespace Game.Tests
             Assert.True(puzzle.PieceHolders[0].Active);
         }
 
+        [Fact]
+        public void Puzzle_APlacedPieceIsNotPickedUpAgain_SoTheLevelWaitsForTheOthers()
+        {
+            PuzzleGame puzzle = NewPuzzle();
+            Run(1);
+            SpriteQuad holder = puzzle.PieceHolders[1];
+            Drag(puzzle, holder, puzzle.Pieces[1].transform.position);
+            Assert.False(holder.Active);
+
+            // Dragging from where the placed piece lies solves nothing more: the level is not won,
+            // so no next level shows the pieces again.
+            Drag(puzzle, holder, puzzle.Pieces[1].transform.position);
+            Run(70);
+            Assert.False(holder.Active);
+        }
+
         // The book app's menu with its store, parental lock and popups.
         BookApp NewApp()
         {
