@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Rapid.Unity.Localization;
@@ -103,6 +104,21 @@ namespace Game.Tests
             LanguageDatabase.LoadText(SystemLanguageExtended.AmericanEnglish, "AmericanEnglish", data, "test", mapped, fallback, false);
             Assert.Equal("two", mapped["B"].Content);
             Assert.False(mapped.ContainsKey("A"));
+        }
+
+        [Fact]
+        public void LoadText_ReadsAnEntrysScale_WhateverTheDevicesCulture()
+        {
+            CultureInfo saved = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("sv-SE");
+            try
+            {
+                Assert.Equal(0.8f, Parse("languages=1\nA [scale=0.8] { one }\n")["A"].Scale);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
+            }
         }
     }
 }
