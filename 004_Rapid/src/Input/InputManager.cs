@@ -508,7 +508,7 @@ namespace Rapid.Input
             // looked up only on the keyboard/mouse device, which must have been initialized.
             if (InputKey.IsJoystickButton(code) == true)
             {
-                int anEnd = _devices.Count;
+                int anEnd = _devices != null ? _devices.Count : 0;
                 for (int c = 0; c < anEnd; c++)
                 {
                     InputDevice aDevice = _devices[c];
@@ -624,7 +624,7 @@ namespace Rapid.Input
         /// </summary>
         public InputKey FindInput(KeyCode code)
         {
-            for (int c = 0; c < _devices.Count; c++)
+            for (int c = 0; _devices != null && c < _devices.Count; c++)
             {
                 InputDevice aDevice = _devices[c];
                 if(  aDevice == null) continue;
