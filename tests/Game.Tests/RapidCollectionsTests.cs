@@ -89,6 +89,11 @@ namespace Game.Tests
             filled.Clear();
             Assert.Equal(39, fill.Fill(new Point2(0, 7), false, filled));
             Assert.Equal(0, fill.Fill(new Point2(8, 0), false, filled));
+
+            // With the ring's corner (5, 5) open, the room touches it, and so the field, only by a corner.
+            grid.Set(5, 5, 0);
+            Assert.Equal(9, fill.Fill(new Point2(3, 3), false, filled));
+            Assert.Equal(49, fill.Fill(new Point2(3, 3), true, filled));
         }
 
         [Fact]
