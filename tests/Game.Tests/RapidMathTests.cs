@@ -135,6 +135,8 @@ namespace Game.Tests
             for (int y = -3; y <= 3; y++)
                 for (int x = -3; x <= 3; x++)
                     Assert.Contains(new Point2(x, y), cells);
+            // A square of size 0 is the origin alone.
+            Assert.Equal(1, RaySegment2.GrowingSquare(0, 0, new RaySegment2[4]));
         }
 
         [Fact]
