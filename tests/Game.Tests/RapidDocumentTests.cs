@@ -248,6 +248,15 @@ namespace Game.Tests
             Assert.True(" \t\r\n".IsCompleteWhiteSpace());
         }
 
+        [Fact]
+        public void StringTools_WordWrapLosesNoCharacter()
+        {
+            // The first word is cut with a '-'; later lines break at spaces only.
+            string wrapped = StringTools.WordWrap("abcdefghijkl mn op qr st", 10);
+            Assert.Equal(3, wrapped.Split('\n').Length);
+            Assert.Equal("abcdefghijklmnopqrst", wrapped.Replace("-", "").Replace(" ", "").Replace("\n", "").Replace("\r", ""));
+        }
+
         [Theory]
         [InlineData("12.7", 13)]
         [InlineData("-12.5", -13)]
