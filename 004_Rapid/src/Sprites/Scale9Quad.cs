@@ -295,9 +295,8 @@ namespace Rapid.Sprites
                 if (rdr != null) rdr.sharedMaterial = _grid.Material;
             }
 
-			// In play mode mesh gives a per-instance copy; in the editor sharedMesh avoids leaking
-			// instanced meshes.
-			Mesh origMesh = Application.isPlaying ? _meshFilter.mesh : _meshFilter.sharedMesh;
+			// sharedMesh is only read here, so no per-instance copy is made and leaked.
+			Mesh origMesh = _meshFilter.sharedMesh;
             _mesh = new Mesh();
             _mesh.MarkDynamic();
             if(origMesh != null) { 
