@@ -285,6 +285,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AudioVariation_OverwriteGrowsThePoolWhileUnderItsLimit()
+        {
+            NewCollector();
+            AudioVariation variation = NewVariation(3, 1, true);
+            variation.Play();
+            variation.Play();
+            Assert.Equal(2, variation.InstanceCount);
+            Assert.False(variation.Get(0).IsFree);
+        }
+
+        [Fact]
         public void AudioVariation_VolumeFollowsTheSoundEffectsGroupAndPlaysAreThrottled()
         {
             AudioEffectCollector collector = NewCollector();
