@@ -296,6 +296,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AudioEffectCollector_StartKeepsTheSavedAudioOff()
+        {
+            PlayerPrefs.SetInt("AudioEnabled", 0);
+            try
+            {
+                NewCollector();
+                Engine.Step();
+                Assert.True(AudioListener.pause);
+            }
+            finally
+            {
+                PlayerPrefs.DeleteKey("AudioEnabled");
+                AudioListener.pause = false;
+            }
+        }
+
+        [Fact]
         public void AudioVariation_VolumeFollowsTheSoundEffectsGroupAndPlaysAreThrottled()
         {
             AudioEffectCollector collector = NewCollector();
