@@ -152,6 +152,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SpriteDatabase_LoadsASheetWithoutSprites()
+        {
+            var db = NewDatabase();
+            string xml = AtlasXml.Substring(0, AtlasXml.IndexOf("  <Sprites>")) + "</SpriteSheet>";
+
+            Assert.Equal(1, db.LoadAtlas(NewAtlas("frames", WriteResource("frames.xml", System.Text.Encoding.UTF8.GetBytes(xml)))));
+            Assert.Empty(db.FindSheet("frames").SpriteTypes);
+        }
+
+        [Fact]
         public void SpriteSheet_BinaryDefinitionLoadsLikeTheXml()
         {
             var db = NewDatabase();
