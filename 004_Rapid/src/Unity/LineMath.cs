@@ -425,6 +425,8 @@ namespace Rapid.Unity
             if (determinant <= 0.00001f)
             {
                 var t = root/divisor;
+                if (t < 0 || t > 1)
+                    return false;
                 intersection = lineA + d*t;
                 return true;
             }
@@ -434,6 +436,8 @@ namespace Rapid.Unity
                 var determinantSqr = Mathr.Sqrt(determinant);
                 // Only the smaller root is used, which is the crossing nearer lineA along d.
                 var t = (root - determinantSqr)/divisor;
+                if (t > 1 || (root + determinantSqr)/divisor < 0)
+                    return false;
                 intersection = lineA + d*t;
                 return true;
             }
@@ -474,6 +478,8 @@ namespace Rapid.Unity
             if (determinant <= 0.00001f)
             {
                 var t = root/divisor;
+                if (t < 0 || t > 1)
+                    return 0;
                 intersectionA = lineA + d*t;
                 return 1;
             }
@@ -487,6 +493,8 @@ namespace Rapid.Unity
                 // tA <= tB when a > 0, so intersectionA comes first along lineA→lineB.
                 var tA = (root - determinantSqr)*divisorInv;
                 var tB = (root + determinantSqr)*divisorInv;
+                if (tA > 1 || tB < 0)
+                    return 0;
 
                 intersectionA = lineA + d*tA;
                 intersectionB = lineA + d*tB;
