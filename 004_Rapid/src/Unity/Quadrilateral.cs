@@ -100,8 +100,8 @@ namespace Rapid.Unity
 			py = new Vector4(q1.y, q2.y, q3.y, q4.y);
 			// a and b hold the four coefficients that Interpolate and XtoL read, in the order
 			// constant, l, m, l*m.
-			a = A * px;
-			b = A * py;
+			a = Ainv * px;
+			b = Ainv * py;
 
 			// Bounds is the box around the four corners. A point inside it can still lie outside
 			// the quad.
