@@ -99,6 +99,8 @@ namespace Game.Tests
             Assert.Equal(1f, Mathr.Abs(first.x), 4);
             Assert.Equal(1f, Mathr.Abs(second.x), 4);
             Assert.False(LineMath.LineSegmentCircleIntersect(new Vector2(-2, 3), new Vector2(2, 3), Vector2.zero, 1f));
+            // A segment beyond the circle misses it, though its line runs through the centre.
+            Assert.False(LineMath.LineSegmentCircleIntersect(new Vector2(2, 0), new Vector2(4, 0), Vector2.zero, 1f));
         }
 
         [Fact]
