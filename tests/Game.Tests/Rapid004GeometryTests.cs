@@ -117,6 +117,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Quadrilateral_MapsUnitPointsOntoItsCorners()
+        {
+            var quad = new Quadrilateral(0f);
+            quad.Create(Vector2.zero, new Vector2(4, 0), new Vector2(4, 2), new Vector2(0, 2));
+            Vector2 centre = quad.Interpolate(new Vector2(0.5f, 0.5f));
+            Assert.Equal(2f, centre.x, 4);
+            Assert.Equal(1f, centre.y, 4);
+            Assert.True(quad.IsInsideQuad(new Vector2(3, 1)));
+            Assert.False(quad.IsInsideQuad(new Vector2(5, 1)));
+        }
+
+        [Fact]
         public void VMath_RectTestsAndCurves()
         {
             Assert.True(VMath.PointInsideRect2(new Vector2(1, 1), Vector2.zero, new Vector2(1, 1)));
