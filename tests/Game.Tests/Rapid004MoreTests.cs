@@ -155,6 +155,18 @@ namespace Game.Tests
             Assert.Throws<Exception>(() => new MultiEffect("Empty").Initialize((IResourcePackage)null));
         }
 
+        [Fact]
+        public void PhysicMaterialExtended_PicksTheEffectOfTheHighestThresholdTheForceReaches()
+        {
+            var material = ScriptableObject.CreateInstance<PhysicMaterialExtended>();
+            MultiEffect hard = new MultiEffect("Hard"), soft = new MultiEffect("Soft");
+            material.CollisionEffects = new[] { hard, soft };
+            material.CollisionImpactThresholds = new[] { 10f, 1f };
+            Assert.Same(hard, material.GetImpactEffect(12f));
+            Assert.Same(soft, material.GetImpactEffect(3f));
+            Assert.Null(material.GetImpactEffect(0.5f));
+        }
+
         static AudioVariation Voice(string name)
         {
             return new AudioVariation { Clip = AudioClip.Create(name, 44100, 1, 44100, false), AllocateNum = 1 };
