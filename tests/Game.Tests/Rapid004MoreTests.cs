@@ -248,6 +248,7 @@ namespace Game.Tests
             Assert.Equal(Vector2.right, m.RotateIntoWorldSpace(Vector2.up));
             Assert.Equal(new Vector2(5, 7), Matrix2x3.Identity.MultiplyPoint(new Vector2(5, 7)));
             Assert.Equal(2f, Trajectory2.GetTime(new Vector2(3, 4), 10f));
+            Assert.Equal(5.1f, Trajectory2.GetDistance(10f, 9.8f, 1f), 4);
         }
     }
 }
