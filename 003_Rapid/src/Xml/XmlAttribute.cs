@@ -3,6 +3,7 @@ namespace Rapid.Xml
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;
+	using System.Globalization;
 	using System.Text;
 
 	// This should be represented as:
@@ -21,7 +22,7 @@ namespace Rapid.Xml
 		public                  XmlAttribute( string name, object a, object b ) { Name = name; Clear(); Add( a ); Add( b ); }
 		public                  XmlAttribute( string name, object a, object b, object c ) { Name = name; Clear(); Add( a ); Add( b ); Add( c ); }
 
-		public static string    GetNumberFriendlyString( object v ) { if( v == null ) return string.Empty; var str = v as string; if( str == null ) str = v.ToString(); return StringTools.FilterSingleSequence( str, "0123456789.,-" ); }
+		public static string    GetNumberFriendlyString( object v ) { if( v == null ) return string.Empty; var str = v as string; if( str == null ) str = Convert.ToString( v, CultureInfo.InvariantCulture ); return StringTools.FilterSingleSequence( str, "0123456789.,-" ); }
 		public static readonly char[] VariableSeparator = { '=' };
 
 		public bool             IsEmpty { get { return Values.Count <= 0; } }
@@ -102,7 +103,7 @@ namespace Rapid.Xml
 				if( ( val as float? ) != null )
 					return (float)val;
 				float floating = 0;
-				try { floating = Convert.ToSingle( GetNumberFriendlyString( val ) ); } catch { }
+				try { floating = Convert.ToSingle( GetNumberFriendlyString( val ), CultureInfo.InvariantCulture ); } catch { }
 				return floating;
 			}
 			return 0;
@@ -115,7 +116,7 @@ namespace Rapid.Xml
 				if( ( val as double? ) != null )
 					return (double)val;
 				double floating = 0;
-				try { floating = Convert.ToDouble( GetNumberFriendlyString( val ) ); } catch { }
+				try { floating = Convert.ToDouble( GetNumberFriendlyString( val ), CultureInfo.InvariantCulture ); } catch { }
 				return floating;
 			}
 			return 0;
@@ -192,9 +193,9 @@ namespace Rapid.Xml
 		public void             Overwrite( XmlAttribute other ) { Name = other.Name; Values.Clear(); Merge( other ); }
 		public override string  ToString() { var builder = new StringBuilder(); ToString( ref builder ); return builder.ToString(); }
 		/// <summary>
-		/// Writes name="v1 v2 …", using each value's ToString().
+		/// Writes name="v1 v2 …", using each value's text in the invariant culture, which the number readers parse back.
 		/// </summary>
-		public void             ToString( ref StringBuilder builder ) { builder.Append( Name ); builder.Append( "=\"" ); for( int i = 0; i < Values.Count; i++ ) { if( i > 0 ) builder.Append( ' ' ); builder.Append( Values[i] ); } builder.Append( "\"" ); }
+		public void             ToString( ref StringBuilder builder ) { builder.Append( Name ); builder.Append( "=\"" ); for( int i = 0; i < Values.Count; i++ ) { if( i > 0 ) builder.Append( ' ' ); builder.Append( Convert.ToString( Values[i], CultureInfo.InvariantCulture ) ); } builder.Append( "\"" ); }
 		public void             Cascade( int tabs, ref StringBuilder builder ) { for( int i = 0; i < tabs; i++ ) builder.Append( "\t" ); ToString( ref builder ); }
 		public string           CombinedValues() { return CombinedValues( ' ' ); }
 		/// <summary>
