@@ -46,6 +46,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Xml_NumbersReadAndWriteWhateverTheDevicesCulture()
+        {
+            var saved = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("sv-SE");
+            try
+            {
+                // The shipped bead level writes its Uvs with a decimal point.
+                Assert.Equal(1.5f, new XmlCollection("<Bead Uv=\"0.5 1.5\"/>").Root["Uv"].TryGetFloat(1));
+                var node = new XmlNode("Bead");
+                node.CreateAttribute("Uv", 0.25f);
+                var path = Path.Combine(_folder, "bead");
+                new XmlCollection(node).SaveToFile(path, true);
+                Assert.Equal(0.25, XmlCollection.Load(path + ".xml").Root["Uv"].TryGetDouble());
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = saved;
+            }
+        }
+
+        [Fact]
         public void Xml_ParsesCommentsSelfClosingAndNesting()
         {
             var doc = new XmlCollection("<?xml version=\"1.0\" encoding=\"utf-8\" ?>\n" +
