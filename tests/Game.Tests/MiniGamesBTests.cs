@@ -204,6 +204,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LabGame_KeepsTheStoredProgressWhenTheAppStartsAgain()
+        {
+            PlayerPrefs.SetInt("LabLevelCleared", 2);
+            var select = MakeSelection();
+            var lab = MakeGame<LabGame>(select);
+            Launch(lab);
+            Assert.Equal(2, PlayerPrefs.GetInt("LabLevelCleared"));
+            Assert.Equal(new[] { false, false, true }, Locks(select));
+        }
+
+        [Fact]
         public void Gaming2_AWonHelicopterLevelScoresAndLoadsTheNext()
         {
             var select = MakeSelection();
@@ -211,6 +222,7 @@ namespace Game.Tests
             GameObject level = Prefab("Heli", typeof(HelicopterGame), typeof(HeliMovment));
             Resources.Add("Prefab/FlyGame5002 4", level);
             Resources.Add("Prefab/FlyGame5002 5", level);
+            PlayerPrefs.SetInt("HeliLevelCleared", 4);  // saved progress: levels 1 to 4 are open
             Launch(heli);
 
             Click(select.LevelList[1].transform.position);
@@ -286,6 +298,7 @@ namespace Game.Tests
             var select = MakeSelection();
             var chase = MakeGame<TDGame>(select);
             Resources.Add("Prefab/Level84TopDown", Prefab("Chase", typeof(TopDownGame)));
+            PlayerPrefs.SetInt("SnakeLevelCleared", 3);  // saved progress: levels 1 to 3 are open
             Launch(chase);
             Click(select.LevelList[2].transform.position);
             Assert.Equal(3, chase.Level);

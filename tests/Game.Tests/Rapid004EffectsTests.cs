@@ -285,6 +285,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AudioVariation_OverwriteGrowsThePoolWhileUnderItsLimit()
+        {
+            NewCollector();
+            AudioVariation variation = NewVariation(3, 1, true);
+            variation.Play();
+            variation.Play();
+            Assert.Equal(2, variation.InstanceCount);
+            Assert.False(variation.Get(0).IsFree);
+        }
+
+        [Fact]
+        public void AudioEffectCollector_StartKeepsTheSavedAudioOff()
+        {
+            PlayerPrefs.SetInt("AudioEnabled", 0);
+            try
+            {
+                NewCollector();
+                Engine.Step();
+                Assert.True(AudioListener.pause);
+            }
+            finally
+            {
+                PlayerPrefs.DeleteKey("AudioEnabled");
+                AudioListener.pause = false;
+            }
+        }
+
+        [Fact]
         public void AudioVariation_VolumeFollowsTheSoundEffectsGroupAndPlaysAreThrottled()
         {
             AudioEffectCollector collector = NewCollector();

@@ -99,6 +99,8 @@ namespace Game.Tests
             Assert.Equal(1f, Mathr.Abs(first.x), 4);
             Assert.Equal(1f, Mathr.Abs(second.x), 4);
             Assert.False(LineMath.LineSegmentCircleIntersect(new Vector2(-2, 3), new Vector2(2, 3), Vector2.zero, 1f));
+            // A segment beyond the circle misses it, though its line runs through the centre.
+            Assert.False(LineMath.LineSegmentCircleIntersect(new Vector2(2, 0), new Vector2(4, 0), Vector2.zero, 1f));
         }
 
         [Fact]
@@ -112,6 +114,18 @@ namespace Game.Tests
             Assert.Equal(1f, product.row1.y, 5);
             var singular = new Matrix2x2(new Vector2(1, 2), new Vector2(2, 4));
             Assert.Throws<Exception>(() => singular.Invert());
+        }
+
+        [Fact]
+        public void Quadrilateral_MapsUnitPointsOntoItsCorners()
+        {
+            var quad = new Quadrilateral(0f);
+            quad.Create(Vector2.zero, new Vector2(4, 0), new Vector2(4, 2), new Vector2(0, 2));
+            Vector2 centre = quad.Interpolate(new Vector2(0.5f, 0.5f));
+            Assert.Equal(2f, centre.x, 4);
+            Assert.Equal(1f, centre.y, 4);
+            Assert.True(quad.IsInsideQuad(new Vector2(3, 1)));
+            Assert.False(quad.IsInsideQuad(new Vector2(5, 1)));
         }
 
         [Fact]

@@ -100,8 +100,8 @@ namespace Rapid.Unity
 			py = new Vector4(q1.y, q2.y, q3.y, q4.y);
 			// a and b hold the four coefficients that Interpolate and XtoL read, in the order
 			// constant, l, m, l*m.
-			a = A * px;
-			b = A * py;
+			a = Ainv * px;
+			b = Ainv * py;
 
 			// Bounds is the box around the four corners. A point inside it can still lie outside
 			// the quad.
@@ -122,10 +122,10 @@ namespace Rapid.Unity
 		/// </summary>
 		public void Create (Vector4 xCoordinates, Vector4 yCoordinates)
 		{
-			// The result depends entirely on the A given to the constructor. A default struct has
-			// a zero A, which makes a and b all zero.
-			a = A * xCoordinates;
-			b = A * yCoordinates;
+			// The result depends entirely on the Ainv given to the constructor. A default struct has
+			// a zero Ainv, which makes a and b all zero.
+			a = Ainv * xCoordinates;
+			b = Ainv * yCoordinates;
 			px = xCoordinates;
 			py = yCoordinates;
 			
