@@ -17,7 +17,7 @@ namespace Game.Tests
 {
     using static TestScene;
 
-    // A16 bead pegboard (BeadBoard, Bead, BeadIron, BeadsLevel) with the shipped colour list and level file.
+    // Bead pegboard (BeadBoard, Bead, BeadIron, BeadsLevel) with the shipped colour list and level file.
     public class AppsBeadBoardTests : IDisposable
     {
         static readonly string[] Colors = { "red", "yellow", "green", "blue", "white", "black" };

@@ -12,7 +12,7 @@ namespace Game.Tests
 {
     using static TestScene;
 
-    // A4 board-game hub (IndiaGameApp, BoardGamesStore on the billing stand-in): the free game opens, the
+    // Board-game hub (IndiaGameApp, BoardGamesStore on the billing stand-in): the free game opens, the
     // others load by scene name only once paid.
     public class AppsBoardGamesTests : IDisposable
     {

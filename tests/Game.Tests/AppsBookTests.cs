@@ -17,7 +17,7 @@ namespace Game.Tests
 {
     using static TestScene;
 
-    // A3 book app (002 ZalteVio/Books, MemoryGameBasic, PuzzleGame): the page-curl reader, the memory and
+    // Book app (002 ZalteVio/Books, MemoryGameBasic, PuzzleGame): the page-curl reader, the memory and
     // puzzle games, and the BookStore gate on the billing stand-in.
     public class AppsBookTests : IDisposable
     {

@@ -6,7 +6,7 @@ using ZalteVio.FIARN;
 
 namespace Game.Tests
 {
-    // A5 four in a row (002 FIARN): the FIAR board rules and its computer player, on the engine stand-in.
+    // Four in a row (002 FIARN): the FIAR board rules and its computer player, on the engine stand-in.
     public class AppsFourInARowTests : IDisposable
     {
         readonly FIAR _board;

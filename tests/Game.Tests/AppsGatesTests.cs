@@ -160,7 +160,7 @@ namespace Game.Tests
         }
     }
 
-    // A18 purchase, parental-lock and expiry gates (002 ZalteVio/): StoreBase on the billing stand-in, which
+    // Purchase, parental-lock and expiry gates (002 ZalteVio/): StoreBase on the billing stand-in, which
     // answers unpaid unless the test pays; ParentLockedPopup; ExpiresByDate.
     public class AppsGatesTests : IDisposable
     {

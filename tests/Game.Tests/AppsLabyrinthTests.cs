@@ -6,7 +6,7 @@ using ZalteVio.LabyrinthGame;
 
 namespace Game.Tests
 {
-    // A2 LabGame maze (002 LabyrinthGame/): the player dragged along the dot graph collects its items in order.
+    // LabGame maze (002 LabyrinthGame/): the player dragged along the dot graph collects its items in order.
     public class AppsLabyrinthTests : IDisposable
     {
         readonly Camera _cam;

@@ -13,7 +13,7 @@ namespace Game.Tests
 {
     using static TestScene;
 
-    // A2 movie app mini-games (MiniGame subclasses): Game9, the memory game with levels.
+    // Movie app mini-games (MiniGame subclasses): Game9, the memory game with levels.
     public class AppsMiniGamesTests : IDisposable
     {
         readonly string _savedResources = Environment.GetEnvironmentVariable("UNITY_STANDIN_RESOURCES");

@@ -17,7 +17,7 @@ namespace Game.Tests
 {
     using static TestScene;
 
-    // A1 movie app screens (MoviesScreen, GamesScreen, PrizeScreen, LanguagePopup) and A15's second
+    // Movie app screens (MoviesScreen, GamesScreen, PrizeScreen, LanguagePopup) and the second
     // WelvoRia app (WelvoRiaAppSprak), on scenes built as the apps' would be.
     public class AppsMoreTests : IDisposable
     {

@@ -16,7 +16,7 @@ namespace Game.Tests
 {
     using static TestScene;
 
-    // A1 movie app (MovieApp, MovieStore on the billing stand-in, funpacks, parental lock) and A17 streaming
+    // Movie app (MovieApp, MovieStore on the billing stand-in, funpacks, parental lock) and streaming
     // (MovieLinker), on a scene built as the app's would be.
     public class AppsMovieTests : IDisposable
     {

@@ -8,7 +8,7 @@ using PoliceSounds = ZalteVio.Police.Sounds;
 
 namespace Game.Tests
 {
-    // A6 police board game (002 ZalteVio.Police): Game's dice, square chain, wheel and cards, run on the
+    // Police board game (002 ZalteVio.Police): Game's dice, square chain, wheel and cards, run on the
     // engine stand-in's frames.
     public class AppsPoliceBoardTests : IDisposable
     {

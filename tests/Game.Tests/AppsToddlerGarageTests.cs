@@ -15,7 +15,7 @@ using Sprite = Rapid.Sprites.Sprite;
 
 namespace Game.Tests
 {
-    // A14 toddler garage app (002 ToddlerGarage/): the garage builder keeps a built car in PlayerPrefs, the paint
+    // Toddler garage app (002 ToddlerGarage/): the garage builder keeps a built car in PlayerPrefs, the paint
     // game fills a region of its outline picture.
     public class AppsToddlerGarageTests : IDisposable
     {

@@ -12,7 +12,7 @@ namespace Game.Tests
 {
     using static TestScene;
 
-    // A15 WelvoRia app (002 WelvoRia/): locks, purchase and restore over the billing stand-in, which answers
+    // WelvoRia app (002 WelvoRia/): locks, purchase and restore over the billing stand-in, which answers
     // unpaid unless the test pays.
     public class AppsWelvoRiaTests : IDisposable
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// A11: the card races FireGame.Game and NewFlyGame.Game; green squares deal lucky cards, red unlucky ones.
+	// The card races FireGame.Game and NewFlyGame.Game; green squares deal lucky cards, red unlucky ones.
 	[Collection("Engine")]
 	public class BoardGamesCardTests : BoardGameScene
 	{

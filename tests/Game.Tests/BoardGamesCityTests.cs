@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// A13 city builder: CityBuildScript with CityButton, CarAI and CitySliderScript on the stand-in.
+	// City builder: CityBuildScript with CityButton, CarAI and CitySliderScript on the stand-in.
 	[Collection("Engine")]
 	public class BoardGamesCityTests : BoardGameScene
 	{

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// A8: the dice race with green and red arrows and a fortune wheel (DiceManager).
+	// The dice race with green and red arrows and a fortune wheel (DiceManager).
 	[Collection("Engine")]
 	public class BoardGamesDiceTests : BoardGameScene
 	{

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// A12: the helicopter flight (HelicopterGame, HeliMovment, MovmentScript).
+	// The helicopter flight (HelicopterGame, HeliMovment, MovmentScript).
 	[Collection("Engine")]
 	public class BoardGamesHeliTests : BoardGameScene
 	{

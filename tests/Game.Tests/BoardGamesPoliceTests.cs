@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// A9: the police-car dice board with card squares (UIControllerScript): two rings of squares,
+	// The police-car dice board with card squares (UIControllerScript): two rings of squares,
 	// 1-40 and 41-80; bad cards on 2, 12, 24 ..., good cards on 8, 18, 26 ...
 	[Collection("Engine")]
 	public class BoardGamesPoliceTests : BoardGameScene

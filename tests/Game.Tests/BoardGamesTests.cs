@@ -137,7 +137,7 @@ namespace Game.Tests
 		}
 	}
 
-	// A10: the dice race with arrows and wheel squares (global Game), and its copy LuckyUnLucky.Game.
+	// The dice race with arrows and wheel squares (global Game), and its copy LuckyUnLucky.Game.
 	[Collection("Engine")]
 	public class BoardGamesTests : BoardGameScene
 	{

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// A7: the wheel race with rock-paper-scissors at the switch and stop squares (GameState, its
+	// The wheel race with rock-paper-scissors at the switch and stop squares (GameState, its
 	// menu MainScreenAndPlayerSelect and GameInfo).
 	[Collection("Engine")]
 	public class BoardGamesWheelTests : BoardGameScene

@@ -17,7 +17,7 @@ namespace Game.Tests
 {
     using static TestScene;
 
-    // A14 toddler garage's driving game and star score screen, and A1 movie app's menu carousel, on scenes
+    // The toddler garage's driving game and star score screen, and the movie app's menu carousel, on scenes
     // built as the apps' would be.
     public class DrivingAndMenuTests : IDisposable
     {
@@ -56,7 +56,7 @@ namespace Game.Tests
             return new SpawnLine { Point1 = At("P1", from, level), Point2 = At("P2", to, level) };
         }
 
-        // ---- A14 driving ----
+        // ---- Driving ----
 
         // The level prefab: a drum road of radius 20 about the X axis, props along its sides, stars 30 degrees
         // ahead of its top, where the driver's camera looks.
@@ -177,7 +177,7 @@ namespace Game.Tests
             Assert.False(lever.enabled);
         }
 
-        // ---- A14 star score screen ----
+        // ---- Star score screen ----
 
         [Fact]
         public void StarScore_SavesTheNewTotal_AndCountsEachLandedStarUpToIt()
@@ -206,7 +206,7 @@ namespace Game.Tests
             Assert.True(screen.IsDone);
         }
 
-        // ---- A1 menu carousel ----
+        // ---- Menu carousel ----
 
         [Fact]
         public void MenuCarousel_SnapsToAnItem_AndOnlyATapOnTheSnappedItemOpensItsScreen()

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L15 SpriteButton, HoverControl, Dragable (005) and L16 LanguageFontCollector and
+    // SpriteButton, HoverControl, Dragable (005) and LanguageFontCollector and
     // SpriteLanguageDependent (006).
     [Collection("Engine")]
     public class GuiMoreTests : IDisposable

@@ -18,7 +18,7 @@ namespace Game.Tests
         public void OnSnap(ScrollList sender) { Snaps++; }
     }
 
-    // L15 world-space GUI controls (005_RapidUnityGui).
+    // World-space GUI controls (005_RapidUnityGui).
     [Collection("Engine")]
     public class GuiTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L16 localization (006_RapidUnityLocalization) with the apps' shipped language file.
+    // Localization (006_RapidUnityLocalization) with the apps' shipped language file.
     [Collection("Engine")]
     public class LocalizationTests
     {

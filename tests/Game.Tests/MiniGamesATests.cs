@@ -11,7 +11,7 @@ using ZalteVio.Movies;
 
 namespace Game.Tests
 {
-    // A2 movie app mini-games: Game1 jigsaw, Game2 butterflies, Game3 colouring, Game4 fire truck,
+    // Movie app mini-games: Game1 jigsaw, Game2 butterflies, Game3 colouring, Game4 fire truck,
     // Game5 side-scrolling car, Game6 whack-a-mole; each built as its scene holds it and run as the
     // movie app runs a game (initialize, reset, start), taps handed to AssignPointer.
     public class MiniGamesATests : IDisposable

@@ -14,7 +14,7 @@ namespace Game.Tests
 {
     using static TestScene;
 
-    // A2 movie app mini-games: Game7 cannon, Game10 fly game, Gaming1 spin, Gaming2 helicopter levels, Gaming6
+    // Movie app mini-games: Game7 cannon, Game10 fly game, Gaming1 spin, Gaming2 helicopter levels, Gaming6
     // picture puzzle, and the level wrappers LabGame, TDGame, policeGaming, each hosted as MovieApp hosts them.
     public class MiniGamesBTests : IDisposable
     {

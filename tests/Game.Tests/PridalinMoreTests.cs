@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	// L13 PixelOperation and L17 UI screen helpers (001_PRIDALIN).
+	// PixelOperation and UI screen helpers (001_PRIDALIN).
 	[Collection("Engine")]
 	public class PridalinMoreTests
 	{

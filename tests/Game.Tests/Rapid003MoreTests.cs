@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L2 Mathr seeking, Radians/Degrees, SmoothingFilter; L3 List8, TimeStateBuffer (003_Rapid).
+    // Mathr seeking, Radians/Degrees, SmoothingFilter; List8, TimeStateBuffer (003_Rapid).
     public class Rapid003MoreTests
     {
         [Theory]

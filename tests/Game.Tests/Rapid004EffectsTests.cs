@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L10 pooling, L11 audio voices, L12 easing (004_Rapid), run on the engine stand-in's frames.
+    // Pooling, audio voices, easing (004_Rapid), run on the engine stand-in's frames.
     public class Rapid004EffectsTests : IDisposable
     {
         public Rapid004EffectsTests()

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L13 2D geometry and image tools (004_Rapid).
+    // 2D geometry and image tools (004_Rapid).
     public class Rapid004GeometryTests
     {
         static readonly Color32 Red = new Color32(255, 0, 0, 255);

@@ -12,8 +12,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L6 PixelTransformations, L7 gamepad axes, L8 ResourceCollector, L9 Scale9/repeating UV quads,
-    // L10 MultiEffect, L11 AudioEffectCollection, L12 tweeners, L13 Matrix2x3/Trajectory2 and the
+    // PixelTransformations, gamepad axes, ResourceCollector, Scale9/repeating UV quads,
+    // MultiEffect, AudioEffectCollection, tweeners, Matrix2x3/Trajectory2 and the
     // Point4 colour sums (004_Rapid).
     [Collection("Engine")]
     public class Rapid004MoreTests : IDisposable

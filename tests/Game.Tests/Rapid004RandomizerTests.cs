@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L14 randomizers: RandomizerBalanced, RandomizerLottery, UnityRandomizer (004_Rapid).
+    // Randomizers: RandomizerBalanced, RandomizerLottery, UnityRandomizer (004_Rapid).
     [Collection("Engine")]
     public class Rapid004RandomizerTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L8 resources: ResourcePackage binary save/read, ResourceDatabase lookups and references,
+    // Resources: ResourcePackage binary save/read, ResourceDatabase lookups and references,
     // ResourceCollection (004_Rapid).
     [Collection("Engine")]
     public class Rapid004ResourceTests : IDisposable

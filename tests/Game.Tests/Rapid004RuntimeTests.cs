@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L6 runtime and clock, L7 input (004_Rapid), run on the engine stand-in's frames.
+    // Runtime and clock, input (004_Rapid), run on the engine stand-in's frames.
     public class Rapid004RuntimeTests : IDisposable
     {
         public Rapid004RuntimeTests()

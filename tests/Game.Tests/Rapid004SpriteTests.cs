@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L9 sprites: SpriteDatabase atlases (XML and binary sheets) and SpriteAnimated playback (004_Rapid).
+    // Sprites: SpriteDatabase atlases (XML and binary sheets) and SpriteAnimated playback (004_Rapid).
     [Collection("Engine")]
     public class Rapid004SpriteTests : IDisposable
     {

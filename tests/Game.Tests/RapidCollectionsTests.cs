@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L3 collections (003_Rapid).
+    // Collections (003_Rapid).
     public class RapidCollectionsTests
     {
         sealed class OpenCell : IEvaluator<int>

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L4 XML documents, L5 SJSON documents and StringTools tokenising (003_Rapid).
+    // XML documents, SJSON documents and StringTools tokenising (003_Rapid).
     public class RapidDocumentTests : IDisposable
     {
         readonly string _folder = Path.Combine(Path.GetTempPath(), "RapidDocumentTests_" + Guid.NewGuid().ToString("N"));

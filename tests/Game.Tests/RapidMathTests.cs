@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // L1 fixed-point maths and L2 integer grid geometry (003_Rapid).
+    // Fixed-point maths and integer grid geometry (003_Rapid).
     public class RapidMathTests
     {
         [Fact]

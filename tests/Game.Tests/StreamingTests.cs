@@ -19,7 +19,7 @@ using Sprite = Rapid.Sprites.Sprite;
 
 namespace Game.Tests
 {
-    // A17 movie streaming and download: MovieLinker asks the server in its settings for a movie's link,
+    // Movie streaming and download: MovieLinker asks the server in its settings for a movie's link,
     // FileStreamer fetches the file, DownloadScreen shows the queue, MovieManagerScreen lists and deletes
     // downloaded movies through PopupDialogYesNo. The servers are the test's own, on loopback addresses.
     public class StreamingTests : IDisposable

@@ -15,7 +15,7 @@ namespace Game.Tests
 {
     using static TestScene;
 
-    // A14 toddler garage app: the content menu's games behind the purchase lock, and the hidden-object
+    // Toddler garage app: the content menu's games behind the purchase lock, and the hidden-object
     // game's menu button and star row.
     public class ToddlerMoreTests : IDisposable
     {
