@@ -78,7 +78,7 @@ public class CarAI : MonoBehaviour
         }
 		// Work happens only when the target cell is inside the 30 by 20 grid and holds an object,
 		// a target exists, and the vehicle is not Moving. Otherwise the vehicle just stands still.
-		if(CurrentPositionX >= 0 && CurrentPositionY >= 0 && CurrentPositionX < 30 && CurrentPositionY < 20 && BuildingScript.SquareList[CurrentPositionX,CurrentPositionY] && WantedSpace && !Moving)
+		if(CurrentPositionX >= 0 && CurrentPositionY >= 0 && CurrentPositionX < CityBuildScript.Width && CurrentPositionY < CityBuildScript.Height && BuildingScript.SquareList[CurrentPositionX,CurrentPositionY] && WantedSpace && !Moving)
 		{
 			// Within 0.2 world units the vehicle counts as arrived and picks its next square.
 			// Farther away, it keeps moving toward the target.
@@ -133,7 +133,7 @@ public class CarAI : MonoBehaviour
                     }
                     // The neighbour must lie inside the 30 by 20 grid, or the SquareList index
                     // would be out of range.
-                    if(CurrentPositionX + helpx >= 0 && CurrentPositionY + helpy >= 0 && CurrentPositionX + helpx < 30 && CurrentPositionY+helpy < 20)
+                    if(CurrentPositionX + helpx >= 0 && CurrentPositionY + helpy >= 0 && CurrentPositionX + helpx < CityBuildScript.Width && CurrentPositionY+helpy < CityBuildScript.Height)
                     {
                         if(BuildingScript.SquareList[CurrentPositionX+helpx,CurrentPositionY+helpy])
                         {
@@ -149,7 +149,7 @@ public class CarAI : MonoBehaviour
                                 // current object, the object extends at least two squares that
                                 // way. That direction is dropped here rather than being walked
                                 // through cell by cell.
-                                if(!Cros&&BuildingScript.SquareList[CurrentPositionX+helpx,CurrentPositionY+helpy] == BuildingScript.SquareList[CurrentPositionX,CurrentPositionY] && CurrentPositionX+helpx+helpx >= 0 && CurrentPositionY + helpy+helpy >= 0 && CurrentPositionX+helpx+helpx < 30 && CurrentPositionY+helpy+helpy < 20)
+                                if(!Cros&&BuildingScript.SquareList[CurrentPositionX+helpx,CurrentPositionY+helpy] == BuildingScript.SquareList[CurrentPositionX,CurrentPositionY] && CurrentPositionX+helpx+helpx >= 0 && CurrentPositionY + helpy+helpy >= 0 && CurrentPositionX+helpx+helpx < CityBuildScript.Width && CurrentPositionY+helpy+helpy < CityBuildScript.Height)
                                 {
                                     if(BuildingScript.SquareList[CurrentPositionX + helpx +helpx,CurrentPositionY +helpy+helpy] && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy+helpy] == BuildingScript.SquareList[CurrentPositionX,CurrentPositionY])
                                     {
@@ -465,7 +465,7 @@ public class CarAI : MonoBehaviour
                                                                         // The bounds and null checks come first. With &&
                                                                         // short-circuiting, SquareList is never read outside
                                                                         // 0 to 29 on x.
-                                                                        if(CurrentPositionX+helpx+helpx >= 0 && CurrentPositionX+helpx+helpx < 30 && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy].name))
+                                                                        if(CurrentPositionX+helpx+helpx >= 0 && CurrentPositionX+helpx+helpx < CityBuildScript.Width && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy].name))
                                                                         {
                                                                             go2 = j;
                                                                             j = BuildingScript.PrefabArray.Length;
@@ -481,7 +481,7 @@ public class CarAI : MonoBehaviour
                                                                     int go2 = -1;
                                                                     for(int j = 0;j<BuildingScript.PrefabArray.Length;j++)
                                                                     {
-                                                                        if(CurrentPositionX+helpx+helpx >= 0 && CurrentPositionX+helpx+helpx < 30 && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy].name))
+                                                                        if(CurrentPositionX+helpx+helpx >= 0 && CurrentPositionX+helpx+helpx < CityBuildScript.Width && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy].name))
                                                                         {
                                                                             go2 = j;
                                                                             j = BuildingScript.PrefabArray.Length;
@@ -528,7 +528,7 @@ public class CarAI : MonoBehaviour
                                                                     for(int j = 0;j<BuildingScript.PrefabArray.Length;j++)
                                                                     {
                                                                         // Y bound is 20, matching the grid height.
-                                                                        if(CurrentPositionY + helpy+helpy >= 0 && CurrentPositionY + helpy+helpy < 20 && BuildingScript.SquareList[CurrentPositionX+helpx,CurrentPositionY+helpy+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx,CurrentPositionY+helpy+helpy].name))
+                                                                        if(CurrentPositionY + helpy+helpy >= 0 && CurrentPositionY + helpy+helpy < CityBuildScript.Height && BuildingScript.SquareList[CurrentPositionX+helpx,CurrentPositionY+helpy+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx,CurrentPositionY+helpy+helpy].name))
                                                                         {
                                                                             go2 = j;
                                                                             j = BuildingScript.PrefabArray.Length;
@@ -544,7 +544,7 @@ public class CarAI : MonoBehaviour
                                                                     int go2 = -1;
                                                                     for(int j = 0;j<BuildingScript.PrefabArray.Length;j++)
                                                                     {
-                                                                        if(CurrentPositionY + helpy+helpy >= 0 && CurrentPositionY + helpy+helpy < 20 && BuildingScript.SquareList[CurrentPositionX+helpx,CurrentPositionY+helpy+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx,CurrentPositionY+helpy+helpy].name))
+                                                                        if(CurrentPositionY + helpy+helpy >= 0 && CurrentPositionY + helpy+helpy < CityBuildScript.Height && BuildingScript.SquareList[CurrentPositionX+helpx,CurrentPositionY+helpy+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx,CurrentPositionY+helpy+helpy].name))
                                                                         {
                                                                             go2 = j;
                                                                             j = BuildingScript.PrefabArray.Length;
@@ -577,7 +577,7 @@ public class CarAI : MonoBehaviour
                                                                     int go2 = -1;
                                                                     for(int j = 0;j<BuildingScript.PrefabArray.Length;j++)
                                                                     {
-                                                                        if(CurrentPositionX+helpx+helpx >= 0 && CurrentPositionX+helpx+helpx < 30 && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy].name))
+                                                                        if(CurrentPositionX+helpx+helpx >= 0 && CurrentPositionX+helpx+helpx < CityBuildScript.Width && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy].name))
                                                                         {
                                                                             go2 = j;
                                                                             j = BuildingScript.PrefabArray.Length;
@@ -593,7 +593,7 @@ public class CarAI : MonoBehaviour
                                                                     int go2 = -1;
                                                                     for(int j = 0;j<BuildingScript.PrefabArray.Length;j++)
                                                                     {
-                                                                        if(CurrentPositionX+helpx+helpx >= 0 && CurrentPositionX+helpx+helpx < 30 && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy].name))
+                                                                        if(CurrentPositionX+helpx+helpx >= 0 && CurrentPositionX+helpx+helpx < CityBuildScript.Width && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy].name))
                                                                         {
                                                                             go2 = j;
                                                                             j = BuildingScript.PrefabArray.Length;
@@ -635,7 +635,7 @@ public class CarAI : MonoBehaviour
                                                                 int go2 = -1;
                                                                 for(int j = 0;j<BuildingScript.PrefabArray.Length;j++)
                                                                 {
-                                                                    if(CurrentPositionX+helpx+helpx >= 0 && CurrentPositionX+helpx+helpx < 30 && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy].name))
+                                                                    if(CurrentPositionX+helpx+helpx >= 0 && CurrentPositionX+helpx+helpx < CityBuildScript.Width && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy].name))
                                                                     {
                                                                         go2 = j;
                                                                         j = BuildingScript.PrefabArray.Length;
@@ -651,7 +651,7 @@ public class CarAI : MonoBehaviour
                                                                 int go2 = -1;
                                                                 for(int j = 0;j<BuildingScript.PrefabArray.Length;j++)
                                                                 {
-                                                                    if(CurrentPositionX+helpx+helpx >= 0 && CurrentPositionX+helpx+helpx < 30 && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy].name))
+                                                                    if(CurrentPositionX+helpx+helpx >= 0 && CurrentPositionX+helpx+helpx < CityBuildScript.Width && BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy] && BuildingScript.PrefabArray[j].name.Equals(BuildingScript.SquareList[CurrentPositionX+helpx+helpx,CurrentPositionY+helpy].name))
                                                                     {
                                                                         go2 = j;
                                                                         j = BuildingScript.PrefabArray.Length;
@@ -708,7 +708,7 @@ public class CarAI : MonoBehaviour
                                 }
                                 else if(Cros)
                                 {
-                                    if(CurrentPositionX + (int)CrosDir.x >= 0 && CurrentPositionY + (int)CrosDir.y >= 0 && CurrentPositionX + (int)CrosDir.x < 30 && CurrentPositionY + (int)CrosDir.y < 20)
+                                    if(CurrentPositionX + (int)CrosDir.x >= 0 && CurrentPositionY + (int)CrosDir.y >= 0 && CurrentPositionX + (int)CrosDir.x < CityBuildScript.Width && CurrentPositionY + (int)CrosDir.y < CityBuildScript.Height)
                                     {
                                         // The next square in the crossing direction holds an
                                         // object, so advance onto it.
