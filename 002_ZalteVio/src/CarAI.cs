@@ -86,10 +86,10 @@ public class CarAI : MonoBehaviour
 			{
 				// Four candidate directions: 0 is y-1, 1 is x-1, 2 is x+1, 3 is y+1.
 				List<int> randomlist = new List<int>();
-				randomlist.Add((int)0);
-				randomlist.Add((int)1);
-				randomlist.Add((int)2);
-				randomlist.Add((int)3);
+				randomlist.Add(0);
+				randomlist.Add(1);
+				randomlist.Add(2);
+				randomlist.Add(3);
                 // Fisher-Yates shuffle. Random.Range with int arguments excludes the upper bound,
                 // so each slot swaps with itself or a later slot, and every order is equally
                 // likely.

@@ -1239,7 +1239,7 @@ public class GameState : MonoBehaviour
 		GameObject audioGameObject = new GameObject("One shot audio2");
 		audioGameObject.transform.parent = transform;
 		audioGameObject.transform.localPosition = Vector3.zero;
-		AudioSource audioSource = (AudioSource)audioGameObject.AddComponent<AudioSource>();
+		AudioSource audioSource = audioGameObject.AddComponent<AudioSource>();
 		audioSource.minDistance = 300f;
 		audioSource.clip = clip;
 		audioSource.volume = volume;

@@ -208,7 +208,7 @@ public class MainScreenAndPlayerSelect : MonoBehaviour {
 				var audioSourceClip = new GameObject("One shot audio2");
 				audioSourceClip.transform.parent = transform;
                 audioSourceClip.transform.localPosition = Vector3.zero;
-                var audioSource = audioSourceClip.AddComponent<AudioSource>() as AudioSource;
+                var audioSource = audioSourceClip.AddComponent<AudioSource>();
                 // With minDistance 300 and linear rolloff, the sound stays near full volume even
                 // with the camera parented source.
                 audioSource.minDistance = 300;

@@ -69,7 +69,7 @@ public class MovieLinker : MonoExtended
 	    var now = DateTime.Now.ToUniversalTime();
 	    TimeSpan span = now - runTime;
 	    // Whole seconds since the Unix epoch in UTC.
-	    return (long)(span.Ticks / TimeSpan.TicksPerSecond);
+	    return span.Ticks / TimeSpan.TicksPerSecond;
 	}
 	
 	public static string HexTime(bool lowercase = false)

@@ -76,7 +76,7 @@ namespace Rapid.Unity.Localization
             {
                 if (Current != null)
                     return Current.LanguageString;
-                return ((SystemLanguage)Application.systemLanguage).ToString();
+                return Application.systemLanguage.ToString();
             }
         }
 

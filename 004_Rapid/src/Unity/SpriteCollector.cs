@@ -36,7 +36,7 @@ namespace Rapid.Unity
             if (Instance == null)
             {
                 GameObject temp = new GameObject("[_Sprites_]");
-                Instance = (SpriteCollector)temp.AddComponent<SpriteCollector>();
+                Instance = temp.AddComponent<SpriteCollector>();
             }
         }
 

@@ -874,7 +874,7 @@ namespace ZalteVio.FIARN
         {
             GameObject go = new GameObject("One shot audio");
             go.transform.position = position;
-            AudioSource source = go.AddComponent<AudioSource>() as AudioSource;
+            AudioSource source = go.AddComponent<AudioSource>();
             source.clip = clip;
             source.volume = volume;
             source.rolloffMode = AudioRolloffMode.Linear;
@@ -892,7 +892,7 @@ namespace ZalteVio.FIARN
             GameObject go = new GameObject("One shot audio");
             go.transform.parent = transform;
             go.transform.localPosition = Vector3.zero;
-            AudioSource source = go.AddComponent<AudioSource>() as AudioSource;
+            AudioSource source = go.AddComponent<AudioSource>();
             source.clip = clip;
             source.volume = volume;
             source.rolloffMode = AudioRolloffMode.Linear;

@@ -904,7 +904,7 @@ public class Game : MonoBehaviour {
 
         audioGameObject.transform.localPosition = Vector3.zero;
 
-        AudioSource audioSource = (AudioSource)audioGameObject.AddComponent<AudioSource>();
+        AudioSource audioSource = audioGameObject.AddComponent<AudioSource>();
 
         audioSource.minDistance = 300f;
 

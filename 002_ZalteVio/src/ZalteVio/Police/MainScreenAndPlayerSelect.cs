@@ -260,7 +260,7 @@ public class MainScreenAndPlayerSelect : MonoBehaviour {
 
         audioGameObject.transform.localPosition = Vector3.zero;
 
-        AudioSource audioSource = (AudioSource)audioGameObject.AddComponent<AudioSource>();
+        AudioSource audioSource = audioGameObject.AddComponent<AudioSource>();
 
         audioSource.minDistance = 300f;
 
