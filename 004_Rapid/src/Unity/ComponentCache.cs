@@ -104,14 +104,14 @@ namespace Rapid.Unity
 		public Component GetOrAddComponent(Type componentType)
 		{
 			// A component added here is also put into the cache, so a later lookup finds it.
-			Component c = GetComponent(componentType);
-			if (c == null)
-			{
-				c = gameObject.AddComponent(componentType);
-				if (c != null)
-					Components.Add(c);
-			}
-			return c;
+			return GetComponent(componentType) ?? Cache(gameObject.AddComponent(componentType));
+		}
+
+		Component Cache(Component added)
+		{
+			if (added != null)
+				Components.Add(added);
+			return added;
 		}
 
 		public Component AddComponent(Type componentType)
@@ -134,14 +134,7 @@ namespace Rapid.Unity
 		public Component FindOrAddComponent(string componentName)
 		{
 			// Same as above: the added component joins the cache.
-			Component c = FindComponent(componentName);
-			if (c == null)
-			{
-				c = gameObject.AddComponent(componentName);
-				if (c != null)
-					Components.Add(c);
-			}
-			return c;
+			return FindComponent(componentName) ?? Cache(gameObject.AddComponent(componentName));
 		}
 
 		public Component AddComponent(string componentName)
