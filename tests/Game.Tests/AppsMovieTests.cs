@@ -223,8 +223,11 @@ namespace Game.Tests
             }
         }
 
-        [Fact]
-        public void FileStreamer_RefusesAnAnswerTooSmallForAMovie()
+        [Theory]
+        // An answer too small for a movie, and one without a Content-Length (chunked).
+        [InlineData("HTTP/1.1 404 Not Found\r\nContent-Length: 9\r\n\r\nNot found")]
+        [InlineData("HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\n0\r\n\r\n")]
+        public void FileStreamer_RefusesAnAnswerThatHoldsNoMovie(string reply)
         {
             var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
             listener.Start();
@@ -235,7 +238,7 @@ namespace Game.Tests
                 using (var stream = client.GetStream())
                 {
                     stream.Read(new byte[1024], 0, 1024);
-                    byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 404 Not Found\r\nContent-Length: 9\r\n\r\nNot found");
+                    byte[] answer = System.Text.Encoding.ASCII.GetBytes(reply);
                     stream.Write(answer, 0, answer.Length);
                 }
             });
@@ -246,36 +249,6 @@ namespace Game.Tests
                 Assert.False(FileStreamer.Instance.StartDownload("localhost", "/movies/none.mp4", "none_test.mp4", out error, out size, port));
                 Assert.Equal(LanguageDatabase.GetText("NoMovie"), error);
                 Assert.False(FileStreamer.Instance.DownloadCompleted);
-            }
-            finally
-            {
-                listener.Stop();
-                served.Wait(2000);
-            }
-        }
-
-        [Fact]
-        public void FileStreamer_RefusesAnAnswerWithoutALength()
-        {
-            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-            var served = System.Threading.Tasks.Task.Run(() =>
-            {
-                using (var client = listener.AcceptTcpClient())
-                using (var stream = client.GetStream())
-                {
-                    stream.Read(new byte[1024], 0, 1024);
-                    byte[] answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nTransfer-Encoding: chunked\r\n\r\n0\r\n\r\n");
-                    stream.Write(answer, 0, answer.Length);
-                }
-            });
-            try
-            {
-                string error;
-                int size;
-                Assert.False(FileStreamer.Instance.StartDownload("localhost", "/movies/movie2.mp4", "chunked_test.mp4", out error, out size, port));
-                Assert.Equal(LanguageDatabase.GetText("NoMovie"), error);
             }
             finally
             {
