@@ -100,8 +100,8 @@ public class Gaming8 : ZalteVio.Movies.MiniGame
 				else
 				{
 					game = Resources.Load("Prefab/Snake3.4") as GameObject;
-					// Past level 11 the last prefab loads and Level resets to 1.
-					Level = 1;
+					// Level 12, the last, and any level past it load the last prefab as level 12.
+					Level = 12;
 				}
 				GameObj = Instantiate(game) as GameObject;
 
@@ -184,9 +184,9 @@ public class Gaming8 : ZalteVio.Movies.MiniGame
 			if(GameObj.transform.GetComponentInChildren<TruckScript>().Win)	
 			{
 				Level ++;
-				// Level 12 marks the final clear, and 14 is saved only when it is cleared for the
-				// first time.
-				if(Level != 12)
+				// Level 13 marks the final clear of level 12, and 14 is saved only when it is cleared
+				// for the first time.
+				if(Level != 13)
 				{
 					NextLevel(0);
 					Destroy(GameObj,2);

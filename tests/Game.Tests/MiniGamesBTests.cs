@@ -314,6 +314,44 @@ namespace Game.Tests
             Assert.True(select.gameObject.activeSelf);
         }
 
+        [Fact]
+        public void Gaming8_TheTwelfthLevelFollowsTheEleventhAndItsWinIsTheFinalClear()
+        {
+            var trophyGo = new GameObject("Trophy");
+            trophyGo.SetActive(false);
+            var trophy = trophyGo.AddComponent<StageTrophy>();
+            trophy.TransitionHandle = new GameObject("TrophyTransition").transform;
+            trophy.FireworksSound = trophyGo.AddComponent<AudioSource>();
+            trophy.Fireworks = new List<PoolReference>();
+            trophy.TropySprite = new GameObject("TrophySprite").AddComponent<SpriteEdit>();
+            trophyGo.SetActive(true);
+            var select = MakeSelection();
+            var truck = MakeGame<Gaming8>(select);
+            Resources.Add("Prefab/Snake3.3", Prefab("Truck11", typeof(TruckScript)));
+            Resources.Add("Prefab/Snake3.4", Prefab("Truck12", typeof(TruckScript)));
+            PlayerPrefs.SetInt("SnakeLevelCleared", 11);  // saved progress: levels 1 to 11 are open
+            Launch(truck);
+            select.gameObject.SetActive(false);
+            truck.Level = 11;
+            truck.OnFadeIn();
+
+            // Level 11 won: the stage screen, then the last level loads as level 12 and opens level 13.
+            truck.GameObj.GetComponentInChildren<TruckScript>().Win = true;
+            Run(1);
+            Assert.Equal("Level 11\nScore 0", _stage.LevelWinText.text);
+            Run(70);
+            Assert.Equal("Truck12(Clone)", truck.GameObj.name);
+            Assert.Equal(12, truck.Level);
+            Assert.Equal(13, PlayerPrefs.GetInt("SnakeLevelCleared"));
+
+            // Level 12 won for the first time: the gold trophy, 14 saved, back on the panel.
+            truck.GameObj.GetComponentInChildren<TruckScript>().Win = true;
+            Run(1);
+            Assert.True(trophy.Active);
+            Assert.Equal(14, PlayerPrefs.GetInt("SnakeLevelCleared"));
+            Assert.True(select.gameObject.activeSelf);
+        }
+
         [Theory]
         [InlineData(typeof(Gaming1), "Prefab/SpinGame")]
         [InlineData(typeof(policeGaming), "Prefab/policeGame")]
