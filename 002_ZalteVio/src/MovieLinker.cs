@@ -272,17 +272,20 @@ public class MovieLinker : MonoExtended
 
 		if (emtyQueue)
 		{
+			// The video heads the queue while its link is asked for, so a second download waits
+			// behind it, and Update leaves it until it has started.
+			_downloadQueue.Add(video);
+			_checkDownloading = false;
 			StartDownload(video, delegate(MovieInfo info, bool failed)
 			{
 				if (failed)
 				{
+					// A failure takes it off the queue, able to download again, and starts the next.
 					video.Downloading = false;
+					OnMovieResult(info, true);
 					return;
 				}
 				DownloadScreen.Instance.Show(video.Icon);
-				// The video is queued only after the server accepts it, so a failure leaves it out
-				// of the queue and able to download again.
-				_downloadQueue.Add(video);
 				enabled = true;
 			});
 		}

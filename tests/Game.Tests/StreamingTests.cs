@@ -208,8 +208,10 @@ namespace Game.Tests
             return anchor.GetComponentsInChildren<MovieTag>().FirstOrDefault(t => t.gameObject.activeInHierarchy && t.Data == movie);
         }
 
-        [Fact]
-        public void Manager_DownloadsAQueueOfMovies_AndListsThemAsLocal()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]  // the second is asked for while the first one's link is still pending
+        public void Manager_DownloadsAQueueOfMovies_AndListsThemAsLocal(bool firstStarted)
         {
             using (var server = new Server(80))
             {
@@ -218,9 +220,9 @@ namespace Game.Tests
                 Engine.Step(0.05f);
                 Assert.NotNull(Listed(_manager.Anchor1, _movies[0]));
 
-                // Once the first has started, the second waits in the queue until the first is done.
+                // The second waits in the queue until the first is done.
                 _manager.OnClick(Listed(_manager.Anchor1, _movies[0]).GetComponent<Button>(), default(WorldPointer));
-                RunUntil(() => DownloadScreen.Instance.Active);
+                if (firstStarted) RunUntil(() => DownloadScreen.Instance.Active);
                 _manager.OnClick(Listed(_manager.Anchor1, _movies[1]).GetComponent<Button>(), default(WorldPointer));
                 RunUntil(() => _movies.All(m => m.Local) && !DownloadScreen.Instance.Active);
 
