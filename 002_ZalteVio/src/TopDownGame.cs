@@ -840,6 +840,11 @@ public class TopDownGame : MonoBehaviour
 		updatelife();
 		UpdateStar();
 		StartB = false;
+		// A caught thief or a won round is cleared too, so the new round starts as the first did.
+		SpawnThief = false;
+		Win = false;
+		LerpTheif = 0;
+		goalspawned = false;
 		LerpUI = 0;
 		LeftUI.transform.localPosition = new Vector3(-18,LeftUI.transform.localPosition.y, LeftUI.transform.localPosition.z);
 		RigthUI.transform.localPosition = new Vector3(18,RigthUI.transform.localPosition.y, RigthUI.transform.localPosition.z);

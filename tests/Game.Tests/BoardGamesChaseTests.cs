@@ -147,5 +147,29 @@ namespace Game.Tests
 			Assert.Equal(-197f, goal.transform.localPosition.y, 0);
 			Assert.False(_game.Win);
 		}
+
+		[Fact]
+		public void Chase_SpaceAfterTheThiefIsCaughtStartsARoundThatPlays()
+		{
+			NewChase();
+			Row(obsticaleScript.ObEnumType.RealOb, 0.5f);
+			Start();
+			RunUntil(() => _game.StartB, 2f);
+			_game.GameTimmer = 10;  // the car has closed on the thief
+			RunUntil(() => _game.Win, 3f);
+			Assert.Equal(4, _game.Life);
+
+			Input.SetKey(KeyCode.Space, true);
+			Engine.Step(0.05f);
+			Input.SetKey(KeyCode.Space, false);
+			RunUntil(() => _game.StartB, 3f);
+			Run(2f);
+
+			// The new round's timer runs and its rock costs a life.
+			Assert.False(_game.SpawnThief);
+			Assert.False(_game.Win);
+			Assert.True(_game.GameTimmer > 1f);
+			Assert.Equal(3, _game.Life);
+		}
 	}
 }
