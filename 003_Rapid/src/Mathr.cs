@@ -12,7 +12,12 @@ namespace Rapid
 	public static class Mathr
 	{
 		[ThreadStatic]
-		public static System.Random RandomNumberGenerator = new System.Random (DateTime.Now.Millisecond + Thread.CurrentThread.GetHashCode ());
+		static System.Random _randomNumberGenerator;
+		public static System.Random RandomNumberGenerator
+		{
+			get { return _randomNumberGenerator ?? (_randomNumberGenerator = new System.Random (DateTime.Now.Millisecond + Thread.CurrentThread.GetHashCode ())); }
+			set { _randomNumberGenerator = value; }
+		}
 
 		#region Constants
 		/// <summary>

@@ -23,6 +23,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Mathr_RandomNumberGeneratorIsSetOnEveryThread()
+        {
+            Assert.NotNull(Mathr.RandomNumberGenerator);
+            System.Random other = null;
+            var thread = new System.Threading.Thread(() => other = Mathr.RandomNumberGenerator);
+            thread.Start();
+            thread.Join();
+            Assert.NotNull(other);
+        }
+
+        [Fact]
         public void Angles_DifferencesTakeTheShortWayRound()
         {
             Assert.Equal(2 * Math.PI - 6, Radians.Difference(3f, -3f), 4);
