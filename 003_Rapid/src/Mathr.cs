@@ -91,13 +91,13 @@ namespace Rapid
 		{
 			var next = NextPowerOfTwo (x);
 			var prev = PreviousPowerOfTwo (x); 
-			return ((x - prev) > (next - x)) ? prev : next;
+			return ((x - prev) < (next - x)) ? prev : next;
 		}
 		public static long ClosestPowerOfTwo (long x) 
 		{
 			var next = NextPowerOfTwo (x);
 			var prev = PreviousPowerOfTwo (x); 
-			return ((x - prev) > (next - x)) ? prev : next;
+			return ((x - prev) < (next - x)) ? prev : next;
 		}
 
 		/// <summary>

@@ -122,6 +122,18 @@ namespace Game.Tests
             Assert.Equal(new Short2((short)nx, (short)ny), new Short2((short)x, (short)y).Normal);
         }
 
+        [Theory]
+        [InlineData(5, 4)]
+        [InlineData(8, 8)]
+        [InlineData(6, 8)]
+        [InlineData(13, 16)]
+        public void Mathr_ClosestPowerOfTwoTakesTheNearerPower(int x, int expected)
+        {
+            Assert.Equal(expected, Mathr.ClosestPowerOfTwo(x));
+            Assert.Equal(expected, Mathr.ClosestPowerOfTwo((long)x));
+            Assert.Equal(new Point2(expected, expected), new Point2(x, x).ClosestPowerOfTwo);
+        }
+
         [Fact]
         public void Grid_GrowingSquareCoversEachRingCellOnce()
         {
