@@ -195,7 +195,7 @@ namespace Rapid
 										 out float normalX, out float normalY )
 		{
 			// Only the signs of the components are used. (5, 0) gives (1, 0), (0, -3) gives (0,
-			// -1), Zero gives (0, 0), and (5, -2) gives (1.41421356237, -1.41421356237).
+			// -1), Zero gives (0, 0), and (5, -2) gives (0.70710678118, -0.70710678118).
 			if( cardinalDirection.x == 0 ) {
 				normalX = 0;
 				normalY = cardinalDirection.y > 0 ? 1 : cardinalDirection.y < 0 ? -1 : 0;
@@ -203,8 +203,8 @@ namespace Rapid
 				normalX = cardinalDirection.x > 0 ? 1 : cardinalDirection.x < 0 ? -1 : 0;
 				normalY = 0;
 			} else {
-				normalX = cardinalDirection.x > 0 ? 1.41421356237f : -1.41421356237f;
-				normalY = cardinalDirection.y > 0 ? 1.41421356237f : -1.41421356237f;
+				normalX = cardinalDirection.x > 0 ? 0.70710678118f : -0.70710678118f;
+				normalY = cardinalDirection.y > 0 ? 0.70710678118f : -0.70710678118f;
 			}
 		}
 

@@ -339,10 +339,10 @@ namespace Rapid
 			// Not a cardinal axis
 			else
 			{
-				// A diagonal input gives components of plus or minus the square root of two, not a
-				// unit-length vector.
-				normalX = cardinalDirection.x > 0 ? 1.41421356f : -1.41421356f;
-				normalY = cardinalDirection.y > 0 ? 1.41421356f : -1.41421356f;
+				// A diagonal input gives components of plus or minus one over the square root of
+				// two, a unit-length vector.
+				normalX = cardinalDirection.x > 0 ? 0.70710678f : -0.70710678f;
+				normalY = cardinalDirection.y > 0 ? 0.70710678f : -0.70710678f;
 			}
 		}
 

@@ -120,6 +120,15 @@ namespace Game.Tests
         {
             Assert.Equal(new Point2(nx, ny), new Point2(x, y).Normal);
             Assert.Equal(new Short2((short)nx, (short)ny), new Short2((short)x, (short)y).Normal);
+
+            // VectorNormal points the same way at unit length: 0.7071 on each axis of a diagonal.
+            Point2.VectorNormal(new Point2(x, y), out float px, out float py);
+            Short2.VectorNormal(new Short2((short)x, (short)y), out float sx, out float sy);
+            float unit = nx != 0 && ny != 0 ? 0.70710678f : 1f;
+            Assert.Equal(nx * unit, px, 5);
+            Assert.Equal(ny * unit, py, 5);
+            Assert.Equal(nx * unit, sx, 5);
+            Assert.Equal(ny * unit, sy, 5);
         }
 
         [Theory]
