@@ -933,13 +933,13 @@ namespace Rapid
 		/*!
 		The grid is converted into integrals. Normalized value between
 		0 and 1 is treated as an index between 0 and 1. Whichever index is
-		smallest is adjusted by moving one grid unit up or down.	*/
+		nearest its cell edge is adjusted by moving one grid unit up or down.	*/
 		public Point2 NearestNeighbor( float posX, float posY )
 		{
 			// Offsets are taken from the cell centre. When they tie, y is moved, and an offset of
 			// exactly 0 on the moved axis goes to the +1 side.
 			Point2 re = this; float a = posX - 0.5f - x; float b = posY - 0.5f - y;
-			if( Mathr.Abs( a ) < Mathr.Abs( b ) ) re.x = a < 0.0f ? x - 1 : x + 1;
+			if( Mathr.Abs( a ) > Mathr.Abs( b ) ) re.x = a < 0.0f ? x - 1 : x + 1;
 			else re.y = b < 0.0f ? y - 1 : y + 1; return re;
 		}
 

@@ -1556,7 +1556,7 @@ namespace Rapid
 			// 1.
 			float dx = posX - .5f - x;
 			float dy = posY - .5f - y;
-			if (Mathr.Abs(dx) < Mathr.Abs(dy))
+			if (Mathr.Abs(dx) > Mathr.Abs(dy))
 				p.x = (short)(dx < 0 ? x - 1 : x + 1);
 			else
 				p.y = (short)(dy < 0 ? y - 1 : y + 1);

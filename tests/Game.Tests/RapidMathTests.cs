@@ -184,6 +184,17 @@ namespace Game.Tests
             Assert.Equal(40L, Mask.ToIndex(Mask.ToFlag64(40)));
         }
 
+        [Theory]
+        [InlineData(2.9f, 3.6f, 3, 3)]
+        [InlineData(2.1f, 3.4f, 1, 3)]
+        [InlineData(2.6f, 3.05f, 2, 2)]
+        [InlineData(2.45f, 3.95f, 2, 4)]
+        public void Grid_NearestNeighborIsAcrossTheNearestEdge(float posX, float posY, int x, int y)
+        {
+            Assert.Equal(new Point2(x, y), new Point2(2, 3).NearestNeighbor(posX, posY));
+            Assert.Equal(new Short2((short)x, (short)y), new Short2((short)2, (short)3).NearestNeighbor(posX, posY));
+        }
+
         [Fact]
         public void Grid_NeighborsAndBoxes()
         {
