@@ -31,6 +31,8 @@ namespace Game.Tests
             var path = Path.Combine(_folder, "level");
             new XmlCollection(root).SaveToFile(path, true);
             Assert.True(File.Exists(path + ".xml"));
+            // Without overwrite the file saved before, extension added, is kept.
+            new XmlCollection(new XmlNode("Other")).SaveToFile(path, false);
 
             var loaded = XmlCollection.Load(path + ".xml");
             Assert.Equal("Level", loaded.Root.Name);

@@ -174,9 +174,9 @@ namespace Rapid.Xml
         public void SaveToFile(string file, bool overwrite)
         {
             if (string.IsNullOrEmpty(file)) throw new Exception("Null/empty file path.");
-            if (!overwrite && File.Exists(file)) return;
             // Always saves with a .xml extension. "a.txt" becomes "a.txt.xml".
             if (Path.GetExtension(file).ToLower() != ".xml") file += ".xml";
+            if (!overwrite && File.Exists(file)) return;
             StreamWriter writer = null;
             try
             {
