@@ -50,6 +50,13 @@ namespace Game.Tests
             grid.ShiftLoopContents(1, 1);
             Assert.Equal(1, grid.Get(1, 1));
             Assert.Equal(9, grid.Get(0, 0));
+            // A zero component leaves that axis where it is.
+            grid.ShiftLoopContents(0, 1);
+            Assert.Equal(1, grid.Get(1, 0));
+            Assert.Equal(9, grid.Get(0, 1));
+            grid.ShiftLoopContents(-1, 0);
+            Assert.Equal(1, grid.Get(0, 0));
+            Assert.Equal(9, grid.Get(2, 1));
         }
 
         [Fact]

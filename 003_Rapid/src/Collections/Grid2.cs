@@ -860,8 +860,10 @@ namespace Rapid.Collections
 
 		public void ShiftLoopContents(int directionX, int directionY)
 		{
-			ShiftLoopContentsX(directionX > 0 ? TurnDirection.Right : TurnDirection.Left);
-			ShiftLoopContentsY(directionY > 0 ? HeadDirection.Up : HeadDirection.Down);
+			if (directionX != 0)
+				ShiftLoopContentsX(directionX > 0 ? TurnDirection.Right : TurnDirection.Left);
+			if (directionY != 0)
+				ShiftLoopContentsY(directionY > 0 ? HeadDirection.Up : HeadDirection.Down);
 		}
 
 		public void ShiftLoopContents(IGrid2<T> source, Point2 amount)
