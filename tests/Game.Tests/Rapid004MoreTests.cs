@@ -237,6 +237,11 @@ namespace Game.Tests
             fade.Out();
             Engine.Run(8);
             Assert.Equal(0, quad.Tint.a);
+            // Over 2 s, 0.5 s in is a quarter of the way.
+            fade.Play(2f);
+            fade.AnimationTime = 0.5f;
+            Assert.Equal(0.5f, fade.AnimationTime, 4);
+            Assert.Equal(0.25f, fade.CurrentValue, 4);
             Assert.Equal(3f, new SimpleTween { UseCurve = true, Curve = AnimationCurve.Linear(0, 0, 1, 1), Start = 2, End = 4 }.Sample(0.5f), 4);
         }
 

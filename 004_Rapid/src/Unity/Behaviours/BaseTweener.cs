@@ -19,10 +19,7 @@ namespace Rapid.Unity.Behaviours {
 
         public bool IsPlaying { get { return enabled; } }
         public float AnimationPercent { get { return Tweener.Percent; } set { Tweener.Percent = value; } }
-        /// <summary>
-        /// The setter writes Percent, not Time, so a value assigned here is read back as a percent.
-        /// </summary>
-        public float AnimationTime { get { return Tweener.Time; } set { Tweener.Percent = value; } }
+        public float AnimationTime { get { return Tweener.Time; } set { Tweener.Time = value; } }
         public float CurrentValue { get { return Tweener.Sample(); } }
 
         // ----------------------------------- 
