@@ -183,6 +183,38 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SpriteTileSheet_BytesReadBackInStep()
+        {
+            const string tilesXml =
+@"<TileSheet Name=""ignored"" TileSize=""32"" Padding=""2"">
+  <Tiles Count=""2"">
+    <Ground>
+      <Grass Position=""0 0"" Solid=""true""/>
+      <Water><Calm><A Position=""1 0""/><B Position=""2 0""/></Calm></Water>
+    </Ground>
+  </Tiles>
+  <Frames><Frame Id=""cloud"" Flags=""None"" Uvs=""0.5 0.5 0.25 0.5"" Offset=""-1 -1 1 1""/></Frames>
+</TileSheet>";
+            var db = NewDatabase();
+            var atlas = NewAtlas("tiles", WriteResource("tiles.xml", System.Text.Encoding.UTF8.GetBytes(tilesXml)));
+            Assert.Equal(2, db.LoadAtlas(atlas));
+            SpriteTileSheet sheet = db.FindTileMap("tiles");
+
+            var stream = new MemoryStream();
+            var writer = new BinaryWriter(stream);
+            sheet.WriteBytes(writer);
+            writer.Write("next");
+            stream.Position = 0;
+            var reader = new BinaryReader(stream);
+            var copy = new SpriteTileSheet(atlas);
+            copy.ReadBytes(reader);
+
+            Assert.Equal(new object[] { "tiles", 32, 2 }, new object[] { copy.Name, copy.TileSize, copy.Padding });
+            Assert.Equal(sheet.GetUvs(new Point2(2, 1)), copy.GetUvs(new Point2(2, 1)));
+            Assert.Equal("next", reader.ReadString());
+        }
+
+        [Fact]
         public void ResourcePackage_SpriteAtlasRoundTripsAndLoads()
         {
             var resources = new ResourceDatabase();

@@ -220,6 +220,16 @@ namespace Rapid.Sprites
 			writer.Write(_name);
 			writer.Write(_tileSize);
 			writer.Write(_padding);
+
+			// The counts ReadBytes takes next: all frames, tiles, the frames after the tile frames,
+			// and sprites. Tile frames come first, so the last loaded tile's last range ends them.
+			int tileFrames = 0;
+			for(int i = 0; i < _tileFrameGroups.Length; i++)
+				if(_tileFrameGroups[i] != null) tileFrames = _tileFrameGroups[i][_tileFrameGroups[i].Length - 1].EndIndex;
+			writer.Write(_frames.Count);
+			writer.Write(_tileFrameGroups.Length);
+			writer.Write(_frames.Count - tileFrames);
+			writer.Write(_spriteTypes != null ? _spriteTypes.Count : 0);
 		}
 
 		public override void ReadBytes(BinaryReader reader)
