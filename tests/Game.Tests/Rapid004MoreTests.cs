@@ -133,6 +133,14 @@ namespace Game.Tests
             quad.UVOffset = new Vector2(1.25f, 0);
             Assert.Equal(0.25f, quad.UVOffset.x, 5);
             Assert.Equal(new Vector2(2.25f, 1), go.GetComponent<MeshFilter>().mesh.uv[3]);
+
+            // A custom rect shows its own part of the texture: x 8..16 and y 16..32 of 32x32.
+            quad.UVOffset = Vector2.zero;
+            quad.UseCustomPixelRect = quad.UvsSetWidth = quad.UvsSetHeight = true;
+            quad.PixelRect = new Rect(8, 16, 8, 16);
+            quad.InitializeUVs();
+            Vector2[] uv = go.GetComponent<MeshFilter>().mesh.uv;
+            Assert.Equal(new[] { new Vector2(0.25f, 0.5f), new Vector2(0.5f, 1f) }, new[] { uv[1], uv[3] });
         }
 
         [Fact]

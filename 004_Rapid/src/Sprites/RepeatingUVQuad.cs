@@ -46,7 +46,8 @@ namespace  Rapid.Sprites
 		private     Vector2                 _unitsToUvs         = Vector2.zero;
 
         /// <summary>
-        /// Set only when UseCustomPixelRect is on; UpdateUVs never reads them.
+        /// The custom pixel rect's corners in texture UVs, set only when UseCustomPixelRect is on;
+        /// UpdateUVs maps each repeat onto them.
         /// </summary>
         private     Vector2                 _uvInsetMin;
         private     Vector2                 _uvInsetMax;
@@ -91,8 +92,8 @@ namespace  Rapid.Sprites
 
             if (UseCustomPixelRect)
             {
-                _uvInsetMin = new Vector2(PixelRect.x * _unitsToUvs.x, PixelRect.y * _unitsToUvs.y);
-                _uvInsetMax = new Vector2(PixelRect.xMax * _unitsToUvs.x, PixelRect.yMax * _unitsToUvs.y);
+                _uvInsetMin = new Vector2(PixelRect.x / tex.width, PixelRect.y / tex.height);
+                _uvInsetMax = new Vector2(PixelRect.xMax / tex.width, PixelRect.yMax / tex.height);
             }
 			
             UpdateUVs();
@@ -146,6 +147,8 @@ namespace  Rapid.Sprites
 					    break;
                 }
                 _uvs[i]        = new Vector2(baseUV.x * offsetX, baseUV.y * offsetY) + _uvOffset;
+                if (UseCustomPixelRect)
+                    _uvs[i]    = new Vector2(_uvInsetMin.x + _uvs[i].x * (_uvInsetMax.x - _uvInsetMin.x), _uvInsetMin.y + _uvs[i].y * (_uvInsetMax.y - _uvInsetMin.y));
 			}
 
             // Setup runs lazily when the mesh has not been built yet, as when UpdateUVs is called
