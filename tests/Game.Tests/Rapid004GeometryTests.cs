@@ -52,6 +52,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Aabb2_ResizeKeepsTheAnchoredSides()
+        {
+            var box = new Aabb2(new Vector2(0, 0), new Vector2(2, 2));
+            box.Resize(new Vector2(4, 4), RectangleAnchor2.TopLeft);
+            Assert.Equal(new Vector2(0, -2), box.Min);
+            Assert.Equal(new Vector2(4, 2), box.Max);
+
+            box = new Aabb2(new Vector2(0, 0), new Vector2(2, 2));
+            box.ResizeY(3, RectangleAnchor2.Bottom);
+            Assert.Equal(new Vector2(0, 0), box.Min);
+            Assert.Equal(new Vector2(2, 3), box.Max);
+        }
+
+        [Fact]
         public void LineMath_SegmentsLinesAndRaysIntersect()
         {
             Vector2 hit;

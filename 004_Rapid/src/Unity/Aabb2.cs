@@ -348,8 +348,8 @@ namespace Rapid.Unity
 
         public void ResizeY(float units, RectangleAnchor2 anchor)
         {
-            // Top-row anchors keep Min.y and place Max.y; bottom-row anchors keep Max.y and place
-            // Min.y; middle-row anchors keep the centre.
+            // Top-row anchors keep Max.y and place Min.y; bottom-row anchors keep Min.y and place
+            // Max.y; middle-row anchors keep the centre.
             switch (anchor)
             {
                 case RectangleAnchor2.None: break;
@@ -358,7 +358,7 @@ namespace Rapid.Unity
                 case RectangleAnchor2.Top:
                 case RectangleAnchor2.TopRight:
                     {
-                        Max.y = Min.y + units;
+                        Min.y = Max.y - units;
                         break;
                     }
 
@@ -366,7 +366,7 @@ namespace Rapid.Unity
                 case RectangleAnchor2.Bottom:
                 case RectangleAnchor2.BottomRight:
                     {
-                        Min.y = Max.y - units;
+                        Max.y = Min.y + units;
                         break;
                     }
 
