@@ -66,6 +66,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Radians2_RandomDeviantStaysNearTheVector()
+        {
+            var v = new Vector2(3, 4);
+            Assert.Equal(v, Radians2.RandomDeviant(v, 0f));
+            for (int i = 0; i < 20; i++)
+            {
+                Vector2 d = Radians2.RandomDeviant(v, 0.01f);
+                Assert.Equal(5f, d.magnitude, 4);
+                Assert.True(Vector2.Dot(d, v) > 24f);
+            }
+        }
+
+        [Fact]
         public void LineMath_SegmentsLinesAndRaysIntersect()
         {
             Vector2 hit;

@@ -65,9 +65,8 @@ namespace Rapid.Unity {
             angle *= Random.Range(-Mathf.PI * 2f, Mathf.PI * 2f);
             float s = Mathr.Sin(angle);
             float c = Mathr.Cos(angle);
-            // This is not a plain rotation by angle: at angle 0 it gives (-y, x), a quarter turn
-            // of v.
-            return new Vector2(s * v.x - c * v.y, c * v.x + s * v.y);
+            // A plain rotation by angle: at angle 0 it gives v unchanged.
+            return new Vector2(c * v.x - s * v.y, s * v.x + c * v.y);
         }
 
         public static void Rotate(ref Vector2 v, float radians) {
