@@ -100,6 +100,10 @@ namespace Game.Tests
             IPooled only = single.SpawnGet(Vector3.zero);
             Assert.NotNull(only);
             Assert.Null(single.GetObject(Vector3.zero));
+            Assert.Null(single.SpawnGet(Vector3.zero));
+            Assert.Null(single.SpawnGet(Vector3.zero, Quaternion.identity));
+            Assert.Null(single.SpawnGetDelayed(Vector3.zero, Quaternion.identity, 0.1f));
+            Assert.Null(new PoolReference(single).SpawnGet(Vector3.zero));
 
             Pool pool = NewPool(2, 0);
             IPooled a = pool.SpawnGet(Vector3.zero);

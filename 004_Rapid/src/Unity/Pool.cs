@@ -480,6 +480,8 @@ namespace Rapid.Unity
 		public IPooled SpawnGet(Vector3 position)
 		{
 			var instance = GetObject(position);
+			if (instance == null)
+				return null;
 			instance.Spawn();
 			return instance;
 		}
@@ -487,6 +489,8 @@ namespace Rapid.Unity
 		public IPooled SpawnGet(Vector3 position, Quaternion rotation)
 		{
 			var instance = GetObject(position);
+			if (instance == null)
+				return null;
 			instance.transform.localRotation = rotation;
 			instance.Spawn();
 			return instance;
@@ -498,6 +502,8 @@ namespace Rapid.Unity
 		public IPooled SpawnGetDelayed(Vector3 position, Quaternion rotation, float delay)
 		{
 			var instance = GetObject(position);
+			if (instance == null)
+				return null;
 			instance.transform.localRotation = rotation;
 			instance.Spawn(delay);
 			return instance;

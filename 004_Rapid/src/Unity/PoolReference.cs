@@ -280,9 +280,11 @@ namespace Rapid.Unity
 
         public virtual T SpawnGet()
         {
-            // Throws if the pool returns null or an object that is not T, because Spawn is called
-            // on the result without a check.
+            // Returns null, spawning nothing and telling no listener, when the pool has no free
+            // object or the object is not T.
             _temp = PoolHandle.GetObject() as T;
+            if (_temp == null)
+                return null;
             _temp.Spawn();
             OnSpawn(_temp);
             return _temp;
@@ -291,6 +293,8 @@ namespace Rapid.Unity
         public virtual T SpawnGet(Vector3 position)
         {
             _temp = PoolHandle.GetObject(position) as T;
+            if (_temp == null)
+                return null;
             _temp.Spawn();
             OnSpawn(_temp);
             return _temp;
@@ -301,6 +305,8 @@ namespace Rapid.Unity
             // Rotation is applied after positioning but before Spawn, so the object is oriented
             // when listeners are notified.
             _temp = PoolHandle.GetObject(position) as T;
+            if (_temp == null)
+                return null;
             ((IBehaviour)_temp).transform.localRotation = rotation;
             _temp.Spawn();
             OnSpawn(_temp);
@@ -310,6 +316,8 @@ namespace Rapid.Unity
         public virtual T SpawnGetDelayed(Vector3 position, Quaternion rotation, float delay)
         {
             _temp = PoolHandle.GetObject(position) as T;
+            if (_temp == null)
+                return null;
             ((IBehaviour)_temp).transform.localRotation = rotation;
             // Listeners are notified immediately, even though the object itself spawns only after
             // the delay.
