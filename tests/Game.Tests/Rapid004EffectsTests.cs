@@ -172,6 +172,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Pool_LoadSkipsWhatAFullPoolCannotTakeAndPlacesNodesWithoutPosition()
+        {
+            Pool pool = NewPool(1, 0);
+            var saved = new XmlNode("Pool");
+            saved.Add(new XmlNode("PooledObject"));
+            pool.Load(saved);
+            IPooled only = Assert.Single(pool.GetAllObjects());
+            Assert.True(only.Active);
+            Assert.Equal(Vector3.zero, only.Position3);
+
+            pool.Load(pool.Save());
+            Assert.Equal(1, pool.Instances);
+        }
+
+        [Fact]
         public void Pool_TellsListenersAndRemovesObjects()
         {
             Pool pool = NewPool(0, 0);

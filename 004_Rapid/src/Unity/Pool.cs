@@ -896,15 +896,19 @@ namespace Rapid.Unity
 		}
 		
 		/// <summary>
-		/// Each child node leases a new object at its saved position, so loading into a non-empty
-		/// pool adds to what is already spawned.
+		/// Each child node leases a new object at its saved position (the prefab's when it has
+		/// none), so loading into a non-empty pool adds to what is already spawned; nodes a full
+		/// capped pool cannot take are skipped.
 		/// </summary>
 		public void Load(XmlNode node)
 		{
 			for (int i = 0; i < node.Count; ++i)
 			{
 				var n = node.Children[i];
-				var obj = this.GetObject(n.TryGetAttribute("Position").GetVector3());
+				var pos = n.TryGetAttribute("Position");
+				var obj = pos != null ? this.GetObject(pos.GetVector3()) : this.GetObject();
+				if (obj == null)
+					continue;
 				obj.LoadStateXml(n);
 				obj.Spawn();
 			}
