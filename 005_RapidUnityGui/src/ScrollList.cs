@@ -557,7 +557,7 @@ namespace Rapid.Unity.Gui
 					
 					isRemoved = true;
 					if(i < 0 || i >= _containedControls.Count)
-						break;
+						continue;
 					
 					nextControl = _containedControls[i];
 				}

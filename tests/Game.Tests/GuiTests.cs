@@ -157,6 +157,24 @@ namespace Game.Tests
             Assert.Equal(1, list.SnappedIndex);
         }
 
+        // Removing the first item moves each following item up one slot, leaving no gap at slot 0.
+        [Fact]
+        public void ScrollList_RemoveTheFirstItem_MovesTheOthersUp()
+        {
+            var list = new GameObject("List").AddComponent<ScrollList>();
+            var items = new List<Control>();
+            for (int i = 0; i < 3; i++)
+            {
+                items.Add(new GameObject("Item" + i).AddComponent<Control>());
+                list.Add(items[i]);
+            }
+
+            list.Remove(items[0]);
+
+            Assert.Equal(0f, items[1].transform.localPosition.y);
+            Assert.Equal(1f, items[2].transform.localPosition.y);
+        }
+
         [Fact]
         public void TextInput_KeepsTypedTextWhileSelected_AndSubmitsIt()
         {
