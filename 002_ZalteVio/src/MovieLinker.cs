@@ -413,6 +413,7 @@ public class MovieLinker : MonoExtended
 	{
 		if (failed)
 		{
+			video.Downloading = false;
 			if (Application.isEditor)
 			{
 				Debug.LogWarning("Failed movie download.");

@@ -262,7 +262,8 @@ namespace Game.Tests
 
         // The link fetch fails (404) or the file server named in the link cannot be reached (FileStreamer
         // asks port 80 of the host named): the movie is not queued, no download screen shows, an error
-        // shows, and the movie can be asked for again.
+        // shows, and the movie can be asked for again. A second movie asked for meanwhile waits in the
+        // queue, fails in the same way when its turn comes, and can be asked for again too.
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -274,10 +275,12 @@ namespace Game.Tests
                 _linker.ServerMoviePath = linkAnswered ? "/movies" : "/none";
                 MovieInfo movie = _movies[0];
                 _linker.Download(movie);
-                RunUntil(() => PopupDialog.ErrorInstance.Active);
+                _linker.Download(_movies[1]);
+                RunUntil(() => !_linker.enabled);
 
                 Assert.True(PopupDialog.ErrorInstance.Active);
                 Assert.False(movie.Downloading);
+                Assert.False(_movies[1].Downloading);
                 Assert.False(DownloadScreen.Instance.Active);
             }
         }
