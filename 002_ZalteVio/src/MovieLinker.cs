@@ -183,6 +183,7 @@ public class MovieLinker : MonoExtended
 
 		IsPlaying = true;
 
+		var wasInBackground = Application.runInBackground;
 		Application.runInBackground = true;
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
@@ -201,6 +202,7 @@ public class MovieLinker : MonoExtended
 			}
 			LaunchMovie("file://" + path);
 			IsPlaying = false;
+			StartCoroutine(EnableSleep(0.1f, wasInBackground));
 			yield break;
 		}
 
@@ -208,6 +210,7 @@ public class MovieLinker : MonoExtended
 		{
 			PopupDialog.ShowPopup(LanguageDatabase.GetText("NoServer"), 2.5f, true);
 			IsPlaying = false;
+			StartCoroutine(EnableSleep(0.1f, wasInBackground));
 			yield break;
 		}
 
@@ -216,6 +219,7 @@ public class MovieLinker : MonoExtended
 		if (result.Result == null)
 		{
 			IsPlaying = false;
+			StartCoroutine(EnableSleep(0.1f, wasInBackground));
 			yield break;
 		}
 
@@ -237,6 +241,7 @@ public class MovieLinker : MonoExtended
 		}
 
 		IsPlaying = false;
+		StartCoroutine(EnableSleep(0.1f, wasInBackground));
 	}
 
 	private void LaunchMovie(string url)

@@ -189,12 +189,21 @@ namespace Game.Tests
             using (var server = new Server(0))
             {
                 _linker.ServerUrl = server.Host;
+                Application.runInBackground = false;
+                Screen.sleepTimeout = SleepTimeout.SystemSetting;
                 _linker.StreamMovie("car");
                 Engine.Step(0.05f);
                 Assert.True(_linker.IsPlaying);
+                // The screen stays awake and the app runs in the background while the movie is on,
+                // and both are given back shortly after it ends.
+                Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
+                Assert.True(Application.runInBackground);
                 RunUntil(() => !_linker.IsPlaying);
+                TestScene.Run(3);
 
                 Assert.False(_linker.IsPlaying);
+                Assert.Equal(SleepTimeout.SystemSetting, Screen.sleepTimeout);
+                Assert.False(Application.runInBackground);
                 string file = _linker.GetMoviePath("car");
                 Assert.Equal("car_" + LanguageDatabase.CurrentLanguageString + "_720P.mp4", file);
                 // <ServerMoviePath>/<token>/<hex time>/link.php?id=<file>
