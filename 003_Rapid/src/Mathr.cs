@@ -1352,7 +1352,7 @@ namespace Rapid
 		/// </summary>
 		/// <param name="val"></param>
 		/// <returns></returns>
-		public static int CeilInt (float val) { return val < 0f ? ((int)val) : (int)(val - Epsilon) + 1; }
+		public static int CeilInt (float val) { return val <= 0f ? ((int)val) : (int)(val - Epsilon) + 1; }
 		/// <summary>
 		/// Gets the float ceiling value of the supplied value.
 		/// 1.000 -> 1.000
@@ -1372,7 +1372,7 @@ namespace Rapid
 		/// </summary>
 		/// <param name="val"></param>
 		/// <returns></returns>
-		public static int CeilInt (double val) { return val < 0d ? ((int)val) : (int)(val - 0.000001) + 1; }
+		public static int CeilInt (double val) { return val <= 0d ? ((int)val) : (int)(val - 0.000001) + 1; }
 		/// <summary>
 		/// Gets the float absolute floor value of the supplied value.
 		/// 1.000 -> 1.000

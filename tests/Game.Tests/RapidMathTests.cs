@@ -144,6 +144,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Mathr_CeilAndSnapToWholeSteps()
+        {
+            Assert.Equal(0, Mathr.CeilInt(0f));
+            Assert.Equal(0f, Mathr.Ceil(0f));
+            Assert.Equal(0, Mathr.CeilInt(0d));
+            Assert.Equal(0d, Mathr.Ceil(0d));
+            Assert.Equal(1, Mathr.CeilInt(0.5f));
+            Assert.Equal(-1, Mathr.CeilInt(-1.5d));
+        }
+
+        [Fact]
         public void Grid_GrowingSquareCoversEachRingCellOnce()
         {
             var segments = RaySegment2.GrowingSquare(0, 3);
