@@ -1532,7 +1532,7 @@ namespace Rapid
 		/// <param name="val"></param>
 		/// <param name="toInterval"></param>
 		/// <returns></returns>
-		public static int Snap (int val, int toInterval) { return RoundInt (val / toInterval) * toInterval; }
+		public static int Snap (int val, int toInterval) { return RoundInt ((double)val / toInterval) * toInterval; }
 		#endregion
 
 		#region Circular Computation

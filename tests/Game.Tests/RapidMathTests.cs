@@ -152,6 +152,10 @@ namespace Game.Tests
             Assert.Equal(0d, Mathr.Ceil(0d));
             Assert.Equal(1, Mathr.CeilInt(0.5f));
             Assert.Equal(-1, Mathr.CeilInt(-1.5d));
+
+            Assert.Equal(10, Mathr.Snap(9, 5));
+            Assert.Equal(-10, Mathr.Snap(-8, 5));
+            Assert.Equal(5, Mathr.Snap(7, 5));
         }
 
         [Fact]
