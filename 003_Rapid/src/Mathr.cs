@@ -393,7 +393,7 @@ namespace Rapid
 		public static byte DifferenceCyclical (byte a, byte b)
 		{ 
 			var diff = Abs (a - b);
-			return (byte)((diff > 127) ? (254 - diff) : diff);
+			return (byte)((diff > 127) ? (256 - diff) : diff);
 		}
 		#endregion
 

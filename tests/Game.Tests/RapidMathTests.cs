@@ -144,6 +144,13 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void Mathr_CyclicalDifferencesTakeTheShorterWay()
+        {
+            Assert.Equal((byte)1, Mathr.DifferenceCyclical((byte)0, (byte)255));
+            Assert.Equal((byte)128, Mathr.DifferenceCyclical((byte)200, (byte)72));
+        }
+
+        [Fact]
         public void Mathr_CeilAndSnapToWholeSteps()
         {
             Assert.Equal(0, Mathr.CeilInt(0f));
