@@ -1627,7 +1627,7 @@ namespace Rapid
 		public static int Difference (int a, int b) { return Abs (a > b ? a - b : b - a); }
 		/// <summary>
 		/// Returns the difference between to cyclical floats,
-		/// reduced below half of the min-max range.
+		/// reduced to at most half of the min-max range.
 		/// </summary>
 		/// <param name="a"></param>
 		/// <param name="b"></param>
@@ -1639,7 +1639,7 @@ namespace Rapid
 			var range = max - min;
 			var halfVal = range * 0.5f;
 			var diff = Abs (b - a);
-			while (diff >= halfVal) diff -= halfVal;
+			while (diff > halfVal) diff = Abs (range - diff);
 			return diff;
 		}
 		/// <summary>

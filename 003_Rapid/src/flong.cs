@@ -390,8 +390,8 @@ namespace Rapid
         public static flong Difference(flong a, flong b) => Abs(a > b ? a - b : b - a);
 
         /// <summary>
-        /// Each step subtracts half the span, so the result always lies in [0, half). Zero-width
-        /// ranges loop forever.
+        /// Each step folds the distance back by the span, so the result always lies in [0, half].
+        /// Zero-width ranges loop forever unless a equals b.
         /// </summary>
         public static flong DifferenceCyclical(flong a, flong b, flong min, flong max)
         {
@@ -399,7 +399,7 @@ namespace Rapid
             flong half = dist * Half;
 
             flong diff = Abs(b - a);
-            while(diff >= half) diff -= half;
+            while(diff > half) diff = Abs(dist - diff);
 
             return diff;
         }

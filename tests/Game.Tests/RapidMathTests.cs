@@ -148,6 +148,11 @@ namespace Game.Tests
         {
             Assert.Equal((byte)1, Mathr.DifferenceCyclical((byte)0, (byte)255));
             Assert.Equal((byte)128, Mathr.DifferenceCyclical((byte)200, (byte)72));
+
+            Assert.Equal(10f, Mathr.DifferenceCyclical(0f, 350f, 0f, 360f));
+            Assert.Equal(180f, Mathr.DifferenceCyclical(0f, 180f, 0f, 360f));
+            Assert.Equal(20f, Mathr.DifferenceCyclical(-350f, 350f, 0f, 360f));
+            Assert.Equal(160, flong.DifferenceCyclical(flong.Zero, flong.FromWholeNumber(200), flong.Zero, flong.FromWholeNumber(360)).IntValue);
         }
 
         [Fact]
