@@ -2134,12 +2134,12 @@ namespace Rapid
 
 			if (diff < -halfMin)
 			{
-				output = (max - start + end) * value;
+				output = (max - min - start + end) * value;
 				return start + output;
 			} 
 			else if (diff > halfMin)
 			{
-				output = -(max - end + start) * value;
+				output = -(max - min - end + start) * value;
 				return start + output;
 			} 
 			else return start + diff * value;

@@ -534,11 +534,11 @@ namespace Rapid
 
             var shift = end - start;
             if(shift < -range) {
-                diff = (max - start + end) * value;
+                diff = (max - min - start + end) * value;
                 return start + diff;
             }
             else if (shift > range) {
-                diff = -(max - end + start) * value;
+                diff = -(max - min - end + start) * value;
                 return start + diff;
             }
 

@@ -144,7 +144,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Mathr_CyclicalDifferencesTakeTheShorterWay()
+        public void Mathr_CyclicalDifferencesAndLerpTakeTheShorterWay()
         {
             Assert.Equal((byte)1, Mathr.DifferenceCyclical((byte)0, (byte)255));
             Assert.Equal((byte)128, Mathr.DifferenceCyclical((byte)200, (byte)72));
@@ -153,6 +153,13 @@ namespace Game.Tests
             Assert.Equal(180f, Mathr.DifferenceCyclical(0f, 180f, 0f, 360f));
             Assert.Equal(20f, Mathr.DifferenceCyclical(-350f, 350f, 0f, 360f));
             Assert.Equal(160, flong.DifferenceCyclical(flong.Zero, flong.FromWholeNumber(200), flong.Zero, flong.FromWholeNumber(360)).IntValue);
+
+            // Across the wrap of -180..180: 170 to -170 is 20 long, through 180.
+            Assert.Equal(180f, Mathr.CircularLerp(0.5f, 170f, -170f, -180f, 180f));
+            Assert.Equal(-180f, Mathr.CircularLerp(0.5f, -170f, 170f, -180f, 180f));
+            flong f180 = flong.FromWholeNumber(180), f170 = flong.FromWholeNumber(170);
+            Assert.Equal(180, flong.CircularLerp(flong.Half, f170, -f170, -f180, f180).IntValue);
+            Assert.Equal(-180, flong.CircularLerp(flong.Half, -f170, f170, -f180, f180).IntValue);
         }
 
         [Fact]
