@@ -139,9 +139,10 @@ namespace Rapid
 		public static Point2 GetSmallest<T>( T points ) where T : struct, IEnumerable<Point2>
 		{
 			// Points compare by sum of absolute components. The strict < keeps the first of equal
-			// sums, and an empty sequence returns MaxValue.
+			// sums, and an empty sequence returns MaxValue. The sums of MaxValue and MinValue
+			// overflow, so the first point always replaces either seed.
 			var dist = Point2.MaxValue;
-			foreach( var p in points ) if( p < dist ) dist = p;
+			foreach( var p in points ) if( p < dist || dist == Point2.MaxValue ) dist = p;
 			return dist;
 		}
 
@@ -151,7 +152,7 @@ namespace Rapid
 		{
 			// The strict > keeps the first of equal sums, and an empty sequence returns MinValue.
 			var dist = Point2.MinValue;
-			foreach( var p in points ) if( p > dist ) dist = p;
+			foreach( var p in points ) if( p > dist || dist == Point2.MinValue ) dist = p;
 			return dist;
 		}
 
@@ -165,7 +166,7 @@ namespace Rapid
 			min = Point2.MaxValue;
 			max = Point2.MinValue;
 			foreach( var p in points )
-				{ if( p < min ) min = p; if( p > max ) max = p; }
+				{ if( p < min || min == Point2.MaxValue ) min = p; if( p > max || max == Point2.MinValue ) max = p; }
 		}
 
 

@@ -24,12 +24,12 @@ namespace Rapid
 		/// <summary>
 		/// Vector with the maximum value for every member.
 		/// </summary>
-		public static readonly Short2 MaxValue = new Short2((float)int.MaxValue, (float)int.MaxValue);
+		public static readonly Short2 MaxValue = new Short2(short.MaxValue, short.MaxValue);
 
 		/// <summary>
 		/// Vector with the minimum value for every member.
 		/// </summary>
-		public static readonly Short2 MinValue = new Short2((float)int.MinValue, (float)int.MinValue);
+		public static readonly Short2 MinValue = new Short2(short.MinValue, short.MinValue);
 
 		#endregion
 

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Mathr seeking, Radians/Degrees, SmoothingFilter; List8, TimeStateBuffer (003_Rapid).
+    // Mathr seeking, Radians/Degrees, SmoothingFilter; List8, TimeStateBuffer; Short2/Point2 searches (003_Rapid).
     public class Rapid003MoreTests
     {
         [Theory]
@@ -73,6 +73,20 @@ namespace Game.Tests
             var full = new List8<int>(Enumerable.Range(0, 255));
             Assert.Equal(255, full.Count);
             Assert.Throws<Exception>(() => full.Add(1));
+        }
+
+        [Fact]
+        public void Short2_Point2_SmallestAndBiggestOfPoints()
+        {
+            var shorts = new ArraySegment<Short2>(new[] { new Short2((short)3, (short)-4), new Short2((short)1, (short)2), new Short2((short)-5, (short)5) });
+            Short2 min, max;
+            Short2.GetMinMax(shorts, out min, out max);
+            Assert.Equal(new[] { new Short2((short)1, (short)2), new Short2((short)1, (short)2), new Short2((short)-5, (short)5) }, new[] { Short2.GetSmallest(shorts), min, max });
+            var points = new ArraySegment<Point2>(new[] { new Point2(3, -4), new Point2(1, 2), new Point2(-5, 5) });
+            Point2 pmin, pmax;
+            Point2.GetMinMax(points, out pmin, out pmax);
+            Assert.Equal(new[] { new Point2(1, 2), new Point2(1, 2), new Point2(-5, 5) }, new[] { Point2.GetSmallest(points), pmin, pmax });
+            Assert.Equal(Point2.Zero, Point2.GetBiggest(new ArraySegment<Point2>(new[] { Point2.Zero })));
         }
 
         sealed class Stamps : TimeStateBuffer
