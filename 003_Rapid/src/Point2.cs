@@ -857,11 +857,11 @@ namespace Rapid
 		public bool SingleStepTo( Point2 p )
 		{
 			// Only one axis moves per call: y when its remaining gap is strictly larger, otherwise
-			// x. The result tells whether that moved axis now matches p. From (0, 0) towards (1,
-			// 1), the first call sets x to 1 and returns true while y is still 0.
+			// x. The result tells whether the whole point now matches p. From (0, 0) towards (1,
+			// 1), the first call sets x to 1 and returns false while y is still 0.
 			var d = p - this;
-			if( Mathr.Abs( d.y ) > Mathr.Abs( d.x ) ) { y += Mathr.SignZero( d.y ); return y == p.y; }
-			else { x += Mathr.SignZero( d.x ); return x == p.x; }
+			if( Mathr.Abs( d.y ) > Mathr.Abs( d.x ) ) { y += Mathr.SignZero( d.y ); return this == p; }
+			else { x += Mathr.SignZero( d.x ); return this == p; }
 		}
 
 

@@ -1443,14 +1443,14 @@ namespace Rapid
 			if (Mathr.Abs(step.y) > Mathr.Abs(step.x))
 			{
 				// Only the axis with the larger remaining distance moves, and ties move x. The
-				// return value reports that axis reaching its target, not the whole point.
+				// return value reports the whole point reaching its target.
 				y += Mathr.SignZero(step.y);
-				return y == p.y;
+				return this == p;
 			}
 			else
 			{
 				x += Mathr.SignZero(step.x);
-				return x == p.x;
+				return this == p;
 			}
 		}
 

@@ -89,6 +89,19 @@ namespace Game.Tests
             Assert.Equal(Point2.Zero, Point2.GetBiggest(new ArraySegment<Point2>(new[] { Point2.Zero })));
         }
 
+        [Fact]
+        public void Short2_Point2_SingleStepToIsTrueOnlyAtTheTarget()
+        {
+            // Towards (2, 1) x moves twice, then y: x matches on the second step, y only on the third.
+            var p = Point2.Zero;
+            var s = Short2.Zero;
+            var target = new Point2(2, 1);
+            var shortTarget = new Short2((short)2, (short)1);
+            Assert.Equal(new[] { false, false, true }, new[] { p.SingleStepTo(target), p.SingleStepTo(target), p.SingleStepTo(target) });
+            Assert.Equal(new[] { false, false, true }, new[] { s.SingleStepTo(shortTarget), s.SingleStepTo(shortTarget), s.SingleStepTo(shortTarget) });
+            Assert.Equal(target, p);
+        }
+
         sealed class Stamps : TimeStateBuffer
         {
             public Stamps(int size) : base(size) { }
