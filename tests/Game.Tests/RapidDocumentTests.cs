@@ -158,6 +158,7 @@ namespace Game.Tests
                 "empty = null\n" +
                 "size = 3 4 5\n" +
                 "player = {\n\tlives = 3\n\tname = \"Ann\"\n\tlocked = FALSE\n}\n" +
+                "pet = {age = 4 name = \"Rex\"}\n" +
                 "last = -1\n");
 
             var root = doc.Root;
@@ -171,8 +172,9 @@ namespace Game.Tests
             Assert.Equal("Ann", player.Get("name"));
             Assert.Equal(false, player.Get("locked"));
             Assert.Equal(-1.0, root.Get("last"));
-            Assert.Equal(7, root.Count);
-            Assert.Equal(1, root.ChildNodeCount);
+            Assert.Equal(new object[] { 4.0, "Rex" }, root.GetNode("pet").Values.Values);
+            Assert.Equal(8, root.Count);
+            Assert.Equal(2, root.ChildNodeCount);
         }
 
         [Fact]

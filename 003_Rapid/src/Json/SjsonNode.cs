@@ -261,9 +261,7 @@ namespace Rapid.Json
                                 string str = builder.ToString();
                                 builder.Length = 0;
                                 node.Values.Add(key, str);
-                                // Skipping past the quote together with the loop's final ++i also
-                                // skips the character after it.
-                                ++i; // Move past "
+                                // i stays on the closing quote; the loop's final ++i moves past it.
                             }
                             else
                             {
