@@ -159,6 +159,7 @@ namespace Game.Tests
                 "size = 3 4 5\n" +
                 "player = {\n\tlives = 3\n\tname = \"Ann\"\n\tlocked = FALSE\n}\n" +
                 "pet = {age = 4 name = \"Rex\"}\n" +
+                "box = {tall = true w = 2}\n" +
                 "last = -1\n");
 
             var root = doc.Root;
@@ -173,8 +174,9 @@ namespace Game.Tests
             Assert.Equal(false, player.Get("locked"));
             Assert.Equal(-1.0, root.Get("last"));
             Assert.Equal(new object[] { 4.0, "Rex" }, root.GetNode("pet").Values.Values);
-            Assert.Equal(8, root.Count);
-            Assert.Equal(2, root.ChildNodeCount);
+            Assert.Equal(new object[] { true, 2.0 }, root.GetNode("box").Values.Values);
+            Assert.Equal(9, root.Count);
+            Assert.Equal(3, root.ChildNodeCount);
         }
 
         [Fact]

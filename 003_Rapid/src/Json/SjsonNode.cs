@@ -312,6 +312,9 @@ namespace Rapid.Json
                             else
                             {
                                 node.Values.Add(key, d);
+                                // Steps back so the loop's ++i lands on the character after the
+                                // number.
+                                --i;
                             }
                             break;
                         }
