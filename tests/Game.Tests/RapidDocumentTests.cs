@@ -160,6 +160,7 @@ namespace Game.Tests
                 "player = {\n\tlives = 3\n\tname = \"Ann\"\n\tlocked = FALSE\n}\n" +
                 "pet = {age = 4 name = \"Rex\"}\n" +
                 "box = {tall = true w = 2}\n" +
+                "pen = {dog = {in = true}}\n" +
                 "last = -1\n");
 
             var root = doc.Root;
@@ -175,8 +176,9 @@ namespace Game.Tests
             Assert.Equal(-1.0, root.Get("last"));
             Assert.Equal(new object[] { 4.0, "Rex" }, root.GetNode("pet").Values.Values);
             Assert.Equal(new object[] { true, 2.0 }, root.GetNode("box").Values.Values);
-            Assert.Equal(9, root.Count);
-            Assert.Equal(3, root.ChildNodeCount);
+            Assert.Equal(true, root.GetNode("pen").GetNode("dog").Get("in"));
+            Assert.Equal(10, root.Count);
+            Assert.Equal(4, root.ChildNodeCount);
         }
 
         [Fact]

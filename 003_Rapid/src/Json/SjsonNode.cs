@@ -57,7 +57,8 @@ namespace Rapid.Json
 
         /// <summary>
         /// Reads key = value pairs into node until a matching '}' or the end of the data; i is
-        /// shared across recursion so each child goes on from where its parent stopped.
+        /// shared across recursion so each child goes on from where its parent stopped. A child
+        /// returns with i on its '}', which the parent's ++i steps past.
         /// </summary>
         private static void RecursiveCollectData(ref string data, ref int i, StringBuilder builder, SjsonNode node)
         {
@@ -89,7 +90,6 @@ namespace Rapid.Json
                         (node.HasSubChildNodes ? SjsonNodeLayout.Default : SjsonNodeLayout.Packed) :
                         (charCount > 5 ? SjsonNodeLayout.Default : SjsonNodeLayout.Packed);
 
-                    ++i;
                     return;
                 }
 
@@ -191,22 +191,22 @@ namespace Rapid.Json
                     default:
                         {
                             // Words other than numbers, strings or nodes are matched without
-                            // regard to case; i steps past a known word, while an unknown one
-                            // skips the rest of its line.
+                            // regard to case; i stops on the last letter of a known word, while
+                            // an unknown one skips the rest of its line.
                             if (StringTools.MatchAnyCase(data, i, "false"))
                             {
                                 node.Values.Add(key, false);
-                                i += 5;
+                                i += 4;
                             }
                             else if (StringTools.MatchAnyCase(data, i, "true"))
                             {
                                 node.Values.Add(key, true);
-                                i += 4;
+                                i += 3;
                             }
                             else if (StringTools.MatchAnyCase(data, i, "null"))
                             {
                                 node.Values.Add(key, null);
-                                i += 4;
+                                i += 3;
                             }
                             else
                             {
@@ -319,8 +319,8 @@ namespace Rapid.Json
                             break;
                         }
                 }
-                // Always skips one more character, which normally is the separator after the
-                // value.
+                // Always skips one more character: the last one of the value, or the newline
+                // that ends an unknown word's line.
                 ++i;
             }
         }
