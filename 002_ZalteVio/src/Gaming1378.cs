@@ -623,7 +623,7 @@ public class Gaming1378 : MiniGame, IGuiEventReciever
 
             if (current.SingleStepTo(_startPos))
             {
-                // we hit a blocked tile
+                // we reached the start
                 break;
             }
         }
