@@ -52,6 +52,13 @@ namespace Game.Tests
             pkg.Texts.Add(new TextResource("greeting", "hello"));
             pkg.Texts.Add(new TextResource("farewell", "bye"));
             pkg.Binaries.Add(new BinaryResource("blob", new byte[] { 1, 2, 3 }));
+            // Initialize leaves the projectile and drag arrays, empty here, null.
+            var stone = ScriptableObject.CreateInstance<PhysicMaterialExtended>();
+            stone.Material = new PhysicMaterial("stone") { bounciness = 0.25f };
+            stone.CollisionEffects = new[] { new MultiEffect("hard"), new MultiEffect("soft") };
+            stone.CollisionImpactThresholds = new[] { 10f, 1f };
+            stone.Initialize();
+            pkg.AddPhysicMaterial(stone);
 
             long unread;
             var copy = RoundTrip(pkg, out unread);
@@ -61,6 +68,13 @@ namespace Game.Tests
             Assert.Equal(2, copy.Texts.Count);
             Assert.Equal("bye", copy.Texts.TryFind("farewell").Text);
             Assert.Equal(new byte[] { 1, 2, 3 }, ((BinaryResource)copy.TryFindResource("blob")).Bytes);
+            PhysicMaterialExtended readStone = copy.PhysicMaterialsExtended.TryFind("stone");
+            Assert.Equal(0.25f, readStone.Material.bounciness);
+            Assert.Equal(new[] { "hard", "soft" }, Array.ConvertAll(readStone.CollisionEffects, e => e.Id));
+            Assert.Equal(new[] { 10f, 1f }, readStone.CollisionImpactThresholds);
+            Assert.Null(readStone.ProjectileHitEffects);
+            Assert.Null(readStone.CollisionDragEffects);
+            Assert.Null(readStone.CollisionDragThresholds);
         }
 
         [Fact]

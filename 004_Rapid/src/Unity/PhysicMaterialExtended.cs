@@ -385,20 +385,90 @@ namespace Rapid.Unity
                 writer.Write(material.staticFriction2);
             }
 
-            // ProjectileHitEffects must be non-null here, as must CollisionEffects below.
-            writer.Write(ProjectileHitEffects.Length);
-            for (var i = 0; i < ProjectileHitEffects.Length; i++)
-            {
-                ProjectileHitEffects[i].WriteBytes(writer);
-            }
+            // Each array is written as its length, -1 for null (Initialize turns an empty array
+            // into null), then its items.
+            WriteEffects(writer, ProjectileHitEffects);
 
             writer.Write(ProjectilesBounce);
 
-            writer.Write(CollisionEffects.Length);
+            WriteEffects(writer, CollisionEffects);
+            WriteThresholds(writer, CollisionImpactThresholds);
+            WriteEffects(writer, CollisionDragEffects);
+            WriteThresholds(writer, CollisionDragThresholds);
         }
 
+        /// <summary>
+        /// Reads what WriteBytes wrote, into a new PhysicMaterial; an unknown version reads nothing
+        /// more.
+        /// </summary>
         public void ReadBytes(BinaryReader reader)
         {
+            if (reader.ReadInt32() != PhysicMaterialExtendedBinVersion) return;
+
+            Material = new PhysicMaterial(reader.ReadString());
+            {
+                var material = Material;
+                material.bounceCombine = (PhysicMaterialCombine)reader.ReadInt32();
+                material.bounciness = reader.ReadSingle();
+                material.dynamicFriction = reader.ReadSingle();
+                material.dynamicFriction2 = reader.ReadSingle();
+                material.frictionCombine = (PhysicMaterialCombine)reader.ReadInt32();
+                material.frictionDirection2 = UnityBinarySerialization.ReadVector3(reader);
+                material.staticFriction = reader.ReadSingle();
+                material.staticFriction2 = reader.ReadSingle();
+            }
+
+            ProjectileHitEffects = ReadEffects(reader);
+
+            ProjectilesBounce = reader.ReadBoolean();
+
+            CollisionEffects = ReadEffects(reader);
+            CollisionImpactThresholds = ReadThresholds(reader);
+            CollisionDragEffects = ReadEffects(reader);
+            CollisionDragThresholds = ReadThresholds(reader);
+        }
+
+        static void WriteEffects(BinaryWriter writer, MultiEffect[] effects)
+        {
+            writer.Write(effects != null ? effects.Length : -1);
+            for (var i = 0; effects != null && i < effects.Length; i++)
+            {
+                effects[i].WriteBytes(writer);
+            }
+        }
+
+        static MultiEffect[] ReadEffects(BinaryReader reader)
+        {
+            var length = reader.ReadInt32();
+            if (length < 0) return null;
+            var effects = new MultiEffect[length];
+            for (var i = 0; i < length; i++)
+            {
+                effects[i] = new MultiEffect();
+                effects[i].ReadBytes(reader);
+            }
+            return effects;
+        }
+
+        static void WriteThresholds(BinaryWriter writer, float[] thresholds)
+        {
+            writer.Write(thresholds != null ? thresholds.Length : -1);
+            for (var i = 0; thresholds != null && i < thresholds.Length; i++)
+            {
+                writer.Write(thresholds[i]);
+            }
+        }
+
+        static float[] ReadThresholds(BinaryReader reader)
+        {
+            var length = reader.ReadInt32();
+            if (length < 0) return null;
+            var thresholds = new float[length];
+            for (var i = 0; i < length; i++)
+            {
+                thresholds[i] = reader.ReadSingle();
+            }
+            return thresholds;
         }
     }
 }
