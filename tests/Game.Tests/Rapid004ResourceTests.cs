@@ -111,6 +111,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ResourcePackage_MergesIntoAFreshPackage()
+        {
+            // The source has texts, a cubemap and an effect, and none of its other collections.
+            var source = new ResourcePackage("source");
+            source.InitializeDeadCollections(texts: 1, cubemaps: 1);
+            source.Texts.Add(new TextResource("greeting", "hello"));
+            var sky = new Cubemap { name = "sky" };
+            source.Cubemaps.Add(sky);
+            var boom = new MultiEffect("boom");
+            source.AddEffect(boom);
+
+            var merged = new ResourcePackage("merged");
+            merged.Merge(source);
+
+            Assert.Equal("hello", merged.Texts.TryFind("greeting").Text);
+            Assert.Same(sky, merged.Cubemaps.TryFind("sky"));
+            Assert.Same(boom, merged.Effects.TryFind("boom"));
+        }
+
+        [Fact]
         public void ResourceDatabase_EarlierPackagesShadowLaterOnesAndTypedLookupLooksPastThem()
         {
             var db = new ResourceDatabase();

@@ -635,32 +635,34 @@ namespace Rapid.Unity
 
 
 		/// <summary>
-		/// Each target collection is filled only when the source collection has items. Text,
-		/// binary, cubemap and effect collections are added to directly, so they must already exist
-		/// here.
+		/// Each target collection is filled only when the source collection exists and has items.
+		/// Text, binary, cubemap and effect collections are added to directly, so those still
+		/// missing here are created first.
 		/// </summary>
 		public void Merge(IResourcePackage package)
 		{
-			if (package.ITexts.Count > 0)
+			InitializeDeadCollections(texts: package.ITexts != null ? package.ITexts.Count : 0, binaries: package.IBinaries != null ? package.IBinaries.Count : 0,
+				cubemaps: package.ICubemaps != null ? package.ICubemaps.Count : 0, effects: package.IEffects != null ? package.IEffects.Count : 0);
+			if (package.ITexts != null && package.ITexts.Count > 0)
 			{
 				Texts.AddRange(package.ITexts);
 			}
-			if (package.IBinaries.Count > 0)
+			if (package.IBinaries != null && package.IBinaries.Count > 0)
 			{
 				Binaries.AddRange(package.IBinaries);
 			}
-			if (package.IAnimationClips.Count > 0) AddAnimationClips(package.IAnimationClips);
-			if (package.IAudioClips.Count > 0) AddAudioClips(package.IAudioClips);
-			if (package.ITextures2D.Count > 0) AddTextures2D(package.ITextures2D);
-			if (package.ITextures3D.Count > 0) AddTextures3D(package.ITextures3D);
-			if (package.ICubemaps.Count > 0) Cubemaps.AddRange(package.ICubemaps);
-			if (package.IMaterials.Count > 0) AddMaterials(package.IMaterials);
-			if (package.IMeshes.Count > 0) AddMeshes(package.IMeshes);
-			if (package.IFonts.Count > 0) AddFonts(package.IFonts);
-			if (package.IPhysicMaterialsExtended.Count > 0) AddPhysicMaterials(package.IPhysicMaterialsExtended);
-			if (package.IPools.Count > 0) AddPools(package.IPools);
-			if (package.IEffects.Count > 0) Effects.AddRange(package.IEffects);
-			if (package.ISpriteAtlases.Count > 0) AddSpriteAtlases(package.ISpriteAtlases);
+			if (package.IAnimationClips != null && package.IAnimationClips.Count > 0) AddAnimationClips(package.IAnimationClips);
+			if (package.IAudioClips != null && package.IAudioClips.Count > 0) AddAudioClips(package.IAudioClips);
+			if (package.ITextures2D != null && package.ITextures2D.Count > 0) AddTextures2D(package.ITextures2D);
+			if (package.ITextures3D != null && package.ITextures3D.Count > 0) AddTextures3D(package.ITextures3D);
+			if (package.ICubemaps != null && package.ICubemaps.Count > 0) Cubemaps.AddRange(package.ICubemaps);
+			if (package.IMaterials != null && package.IMaterials.Count > 0) AddMaterials(package.IMaterials);
+			if (package.IMeshes != null && package.IMeshes.Count > 0) AddMeshes(package.IMeshes);
+			if (package.IFonts != null && package.IFonts.Count > 0) AddFonts(package.IFonts);
+			if (package.IPhysicMaterialsExtended != null && package.IPhysicMaterialsExtended.Count > 0) AddPhysicMaterials(package.IPhysicMaterialsExtended);
+			if (package.IPools != null && package.IPools.Count > 0) AddPools(package.IPools);
+			if (package.IEffects != null && package.IEffects.Count > 0) Effects.AddRange(package.IEffects);
+			if (package.ISpriteAtlases != null && package.ISpriteAtlases.Count > 0) AddSpriteAtlases(package.ISpriteAtlases);
 		}
 
 		/// <summary>
