@@ -128,6 +128,24 @@ namespace Game.Tests
             Assert.Equal("hello", merged.Texts.TryFind("greeting").Text);
             Assert.Same(sky, merged.Cubemaps.TryFind("sky"));
             Assert.Same(boom, merged.Effects.TryFind("boom"));
+
+            // A package asset's text and binary assets, as the resource database adds the asset.
+            string dir = Directory.CreateTempSubdirectory("Rapid004Resources").FullName;
+            File.WriteAllText(Path.Combine(dir, "farewell.txt"), "bye");
+            string saved = Environment.GetEnvironmentVariable("UNITY_STANDIN_RESOURCES");
+            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", dir);
+            var farewell = Resources.Load<TextAsset>("farewell");
+            Environment.SetEnvironmentVariable("UNITY_STANDIN_RESOURCES", saved);
+            Directory.Delete(dir, true);
+            var asset = ResourcePackageAsset.Create("asset");
+            asset.TextAssets = new[] { farewell };
+            asset.BinaryAssets = new[] { farewell };
+
+            var db = new ResourceDatabase();
+            db.AddPackageAsset(asset);
+
+            Assert.Equal("bye", db.TryFindText("farewell").Text);
+            Assert.Equal(farewell.bytes, db.TryFindBinary("farewell").Bytes);
         }
 
         [Fact]

@@ -671,6 +671,7 @@ namespace Rapid.Unity
 		public void Merge(ResourcePackageAsset package) 
 		{
 			package.PackageHandle = this;
+			InitializeDeadCollections(texts: package.TextAssets.Length, binaries: package.BinaryAssets.Length);
 			if (package.TextAssets.Length > 0) 
 			{
 				for (int i = 0; i < package.TextAssets.Length; i++) 
