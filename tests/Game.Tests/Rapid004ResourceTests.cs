@@ -22,6 +22,7 @@ namespace Game.Tests
         public void Dispose()
         {
             ResourceDatabase.Current = null;
+            PoolCollector.Current = null;
             Engine.Reset();
         }
 
@@ -146,6 +147,51 @@ namespace Game.Tests
 
             Assert.Equal("bye", db.TryFindText("farewell").Text);
             Assert.Equal(farewell.bytes, db.TryFindBinary("farewell").Bytes);
+        }
+
+        // A pooled object that is an effect spawner itself.
+        class PooledSpark : PooledObject, IEffectSpawner
+        {
+            public string Id { get { return name; } }
+            public int Instances { get { return 0; } }
+            public GameObject GetInstance(int index) { return null; }
+            public void Spawn(Vector3 position, Quaternion rotation) { }
+            public void SpawnDelayed(Vector3 position, Quaternion rotation, float delay) { }
+            public bool OneShot { get { return true; } }
+            public float MinLifeTime { get { return 0; } }
+            public float MaxLifeTime { get { return 0; } }
+            public IEffect IGetEffect() { return null; }
+            public void SpawnIntensity(Vector3 position, float intensity) { }
+            public void SpawnIntensity(Vector3 position, Quaternion rotation, float intensity) { }
+            public void SpawnDelayed(Vector3 position, Quaternion rotation, float delay, float intensity) { }
+            public void SpawnDuration(Vector3 position, float duration) { }
+        }
+
+        static Pool EffectPool<T>(string name) where T : Component
+        {
+            var prefab = new GameObject(name);
+            prefab.AddComponent<T>();
+            prefab.SetActive(false);
+            return new Pool(prefab, 0, 0, false, false, true, "Effects", false, false);
+        }
+
+        [Theory]
+        [InlineData(false, true)]
+        [InlineData(false, false)]
+        public void ResourcePackage_LoadPoolsAddsThePoolEffectsToAPackageWithoutEffects(bool debugMessages, bool throwExceptions)
+        {
+            PoolCollector.Current = new PoolCollector();
+            var sparks = new ResourcePackage("sparks");
+            Pool spark = EffectPool<PooledSpark>("Spark");
+            sparks.AddPool(spark);
+            var fades = new ResourcePackage("fades");
+            fades.AddPool(EffectPool<FadeOutRemove>("Fade"));
+
+            sparks.LoadPools(debugMessages, throwExceptions);
+            fades.LoadPools(debugMessages, throwExceptions);
+
+            Assert.Same(spark.IPooledPrefab, Assert.Single(sparks.Effects));
+            Assert.IsType<PoolEffectReference<IEffect>>(Assert.Single(fades.Effects));
         }
 
         [Fact]

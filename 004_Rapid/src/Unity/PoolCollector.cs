@@ -215,8 +215,8 @@ namespace Rapid.Unity
 			// Projectile effects get the projectile reference type. Every other IEffect prefab
 			// gets the plain reference.
 			if ( prefab is IEffectProjectile )
-				pkg.IEffects.Add( new PoolEffectProjectileReference<IEffectProjectile>(p) );
-			else pkg.IEffects.Add( new PoolEffectReference<IEffect>(p) );
+				pkg.AddEffect( new PoolEffectProjectileReference<IEffectProjectile>(p) );
+			else pkg.AddEffect( new PoolEffectReference<IEffect>(p) );
 		}
 		
 		#endregion

@@ -1073,7 +1073,7 @@ namespace Rapid.Unity
 				var eff = pool.IPooledPrefab as IEffectSpawner;
 				// Effects found on pool prefabs join the package's effect collection, making them
 				// reachable by id.
-				if (eff != null) IEffects.Add(eff);
+				if (eff != null) AddEffect(eff);
 			}
 		}
 
