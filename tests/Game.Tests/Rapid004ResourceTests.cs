@@ -178,6 +178,7 @@ namespace Game.Tests
         [Theory]
         [InlineData(false, true)]
         [InlineData(false, false)]
+        [InlineData(true, false)]
         public void ResourcePackage_LoadPoolsAddsThePoolEffectsToAPackageWithoutEffects(bool debugMessages, bool throwExceptions)
         {
             PoolCollector.Current = new PoolCollector();

@@ -1051,6 +1051,7 @@ namespace Rapid.Unity
 					{
 						Debug.LogWarning("Failed to load pools [" + errorCount + "]:\n" + sbMissing.ToString());
 					}
+					InitializePoolEffects();
 				}
 				else 
 				{
