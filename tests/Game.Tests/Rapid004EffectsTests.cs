@@ -205,6 +205,33 @@ namespace Game.Tests
             Assert.Throws<Exception>(() => new Pool(null, 0, 0, false, false, true, "Generic", false, false));
         }
 
+        class Counter : PooledObject
+        {
+            public int Count;
+            public override void Clone(Rapid.Unity.ICloneable source) { Count = ((Counter)source).Count; }
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void Pool_CloneObjectCopiesTheSourceObjectsState(bool lazyClone)
+        {
+            var prefab = new GameObject("Counter");
+            prefab.AddComponent<Counter>();
+            prefab.SetActive(false);
+            var pool = new Pool(prefab, 0, 0, false, false, true, "Generic", lazyClone, false);
+            IPooled source = pool.SpawnGet(new Vector3(1, 2, 0));
+            // A used object for the clone, woken up so its component cache is filled.
+            pool.SpawnGet(Vector3.zero).DeSpawn();
+            ((Counter)source).Count = 5;
+
+            IPooled clone = pool.CloneObject(source);
+
+            Assert.NotSame(source, clone);
+            Assert.Equal(5, ((Counter)clone).Count);
+            Assert.Equal(new Vector3(1, 2, 0), clone.Position3);
+        }
+
         class Tinted : MonoBehaviour, IColorable
         {
             public string Name { get { return name; } }

@@ -737,8 +737,8 @@ namespace Rapid.Unity
 				return null;
 			
 			if (_lazyClone)
-				CloneFlat(_prefabPooled, inst);
-			else CloneRecursive(_prefab.gameObject, inst.gameObject);
+				CloneFlat(sourceObject, inst);
+			else CloneRecursive(sourceObject.gameObject, inst.gameObject);
 			
 			return inst;
 		}
